@@ -1,0 +1,6 @@
+using System;
+
+namespace DBMGameModel.Logic.Abilities {
+    public class RequiredParameter : Attribute {
+    }
+}

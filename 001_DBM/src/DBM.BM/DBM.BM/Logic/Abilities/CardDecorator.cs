@@ -1,0 +1,12 @@
+namespace DBMGameModel.Logic.Abilities
+{
+    public enum CardDecorator
+    {
+        None,
+        Disable,
+        FlipDown,
+        Wound,
+        Soul,
+        Activable
+    }
+}

@@ -1,0 +1,10 @@
+namespace DBMGameModel.Logic.Abilities
+{
+    public enum CardTypes
+    {
+        Any,
+        Room,
+        Spell,
+        Item
+    }
+}

@@ -1,0 +1,7 @@
+namespace DBMGameModel.Logic.Abilities.Commands
+{
+    public interface IBuildRestrictionCommand
+    {
+        bool CanRoomBeBuilt(Room roomToBuild);
+    }
+}

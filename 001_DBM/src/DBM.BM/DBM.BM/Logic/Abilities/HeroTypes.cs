@@ -1,0 +1,9 @@
+namespace DBMGameModel.Logic.Abilities
+{
+    public enum HeroTypes
+    {
+        Any,
+        Ordinary,
+        Epic
+    }
+}

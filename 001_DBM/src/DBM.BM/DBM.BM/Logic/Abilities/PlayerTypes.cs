@@ -1,0 +1,10 @@
+namespace DBMGameModel.Logic.Abilities
+{
+    public enum PlayerTypes
+    {
+        Any,
+        Opponent,
+        Opponents,
+        Owner
+    }
+}

@@ -1,0 +1,11 @@
+namespace DBMGameModel.Logic
+{
+    public enum SpellCategory
+    {
+        None,
+        SummonToDungeon,
+        NullAction,
+        BullAction,
+        DebuffDamage
+    }
+}

@@ -1,0 +1,18 @@
+namespace DBM.Services.Log
+{
+    public enum LogCategory
+    {
+        IA,
+        GameLogic,
+        UI,
+        TargetResolverSB,
+        Multiplayer,
+        PassAndPlay,
+        Crash,
+        Purchase,
+        ServerActivation,
+        WebUtils,
+        Test,
+        ConsoleTest
+    }
+}

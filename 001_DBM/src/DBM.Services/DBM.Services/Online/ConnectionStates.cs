@@ -1,0 +1,12 @@
+namespace DBM.Services.Online
+{
+    public enum ConnectionStates
+    {
+        Offline,
+        Connecting,
+        InLobby,
+        InRoom,
+        InGame,
+        Unknown,
+    }
+}

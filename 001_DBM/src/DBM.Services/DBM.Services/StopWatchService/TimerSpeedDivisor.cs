@@ -1,0 +1,8 @@
+namespace DBM.Services.StopWatchService
+{
+    public enum TimerSpeedDivisor
+    {
+        Normal,
+        SlowDown
+    }
+}

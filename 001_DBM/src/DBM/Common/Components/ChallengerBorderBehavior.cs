@@ -1,0 +1,29 @@
+using DBM.Resources.Atlas;
+
+namespace DBM.Common.Components
+{
+    public class ChallengerBorderBehavior : BaseBorderBehavior
+    {
+        protected override bool InternalUpdateBorderStyle()
+        {
+            var updated = true;
+
+            switch (this.borderStyle)
+            {
+                case BorderStyles.Yellow:
+                    this.spriteAtlas.TextureValue = InGameGUI.challenger_panel_selected_yellow;
+                    break;
+
+                case BorderStyles.Red:
+                    this.spriteAtlas.TextureValue = InGameGUI.challenger_panel_selected_red;
+                    break;
+
+                default:
+                    updated = false;
+                    break;
+            }
+
+            return updated;
+        }
+    }
+}

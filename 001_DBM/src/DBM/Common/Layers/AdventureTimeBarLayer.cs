@@ -1,0 +1,9 @@
+using WaveEngine.Framework.Managers;
+
+namespace DBM.Common.Layers
+{
+    public class AdventureTimeBarLayer : VirtualScreenAlphaScissorLayer
+    {
+        public AdventureTimeBarLayer(RenderManager renderManager) : base(renderManager) { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DBM.Scenes.GamePlay.Components
+{
+    public enum CardSelectorType
+    {
+        Default,
+        Rearrange,
+        Blind,
+        Tutorial
+    }
+}

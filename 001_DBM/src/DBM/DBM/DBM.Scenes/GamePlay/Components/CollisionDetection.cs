@@ -1,0 +1,9 @@
+namespace DBM.Scenes.GamePlay.Components
+{
+    public enum CollisionDetection
+    {
+        Default,
+        Distance,
+        DrawOrder
+    }
+}

@@ -1,0 +1,8 @@
+namespace DBM.Scenes.GamePlay.Components
+{
+    public enum ScrollType
+    {
+        Horizontal,
+        Vertical
+    }
+}

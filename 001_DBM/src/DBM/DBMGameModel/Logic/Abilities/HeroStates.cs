@@ -1,0 +1,9 @@
+namespace DBMGameModel.Logic.Abilities
+{
+    public enum HeroStates
+    {
+        Any,
+        Dead,
+        Alive
+    }
+}

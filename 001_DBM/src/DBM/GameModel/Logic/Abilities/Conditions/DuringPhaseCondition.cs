@@ -1,0 +1,38 @@
+using DBMGameModel.Info;
+using System;
+namespace DBMGameModel.Logic.Abilities.Conditions
+{
+    public class DuringPhase : BaseCondition
+    {
+        [RequiredParameter]
+        public GamingInfo.GamePhases Phase;
+
+        public DuringPhase(AbilityUnit ability) : base(ability)
+        {
+        }
+
+        public override bool CheckCondition(GameBoard gameboard)
+        {
+            bool result;
+            if (this.Phase == GamingInfo.GamePhases.Build)
+            {
+                result = (gameboard.CurrentGamePhase == GameBoard.GamePhases.BuildPhase_a);
+            }
+            else
+            {
+                result = (gameboard.CurrentGamePhase == GameBoard.GamePhases.AdventurePhase_b || gameboard.CurrentGamePhase == GameBoard.GamePhases.AdventurePhase_c);
+            }
+            return result;
+        }
+
+        public override void Setup(string[] parameters)
+        {
+            this.Phase = (GamingInfo.GamePhases)Enum.Parse(typeof(GamingInfo.GamePhases), parameters[0]);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("During [{0}] phase", this.Phase);
+        }
+    }
+}

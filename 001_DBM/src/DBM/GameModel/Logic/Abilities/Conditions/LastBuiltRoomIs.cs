@@ -1,0 +1,45 @@
+using DBMGameModel.Info;
+using System;
+using System.Linq;
+namespace DBMGameModel.Logic.Abilities.Conditions
+{
+    public class LastBuiltRoomIs : BaseCondition
+    {
+        [RequiredParameter]
+        public RoomInfo.RoomLevels RoomLevel;
+
+        [RequiredParameter]
+        public RoomInfo.RoomTypes RoomType;
+
+        public LastBuiltRoomIs(AbilityUnit ability) : base(ability)
+        {
+        }
+
+        public override bool CheckCondition(GameBoard gameboard)
+        {
+            bool result = false;
+            Room lastRoomBuilded = gameboard.GetOwnerPlayer(this.ability.AbilityOwner).LastRoomBuilded;
+            result = (lastRoomBuilded != null);
+            if (result && this.RoomLevel != RoomInfo.RoomLevels.Any)
+            {
+                result = (this.RoomLevel == RoomInfo.RoomLevels.Advanced == lastRoomBuilded.IsAdvanced);
+            }
+            if (result && this.RoomType != RoomInfo.RoomTypes.Any)
+            {
+                result = (this.RoomType.ToString() == lastRoomBuilded.RoomType.ToString());
+            }
+            return result;
+        }
+
+        public override void Setup(string[] parameters)
+        {
+            this.RoomLevel = (RoomInfo.RoomLevels)Enum.Parse(typeof(RoomInfo.RoomLevels), parameters[0]);
+            this.RoomType = (RoomInfo.RoomTypes)Enum.Parse(typeof(RoomInfo.RoomTypes), parameters[1]);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Last build Room is [{0}] [{1}]", this.RoomLevel, this.RoomType);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Linq;
+namespace DBMGameModel.Logic.Abilities.LuredConditions
+{
+    public class LuredByFewerSouls : BaseLuredCondition
+    {
+        public LuredByFewerSouls(LogicCardBase heroOwner) : base(heroOwner)
+        {
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Lured by Wounds", new object[0]);
+        }
+
+        protected override System.Collections.Generic.IEnumerable<Boss> GetBosses(GameBoard gameboard)
+        {
+            int minSouls = gameboard.InGamePlayersPriorized.Min((Boss p) => p.Souls);
+            return from p in gameboard.InGamePlayersPriorized
+                   where p.Souls == minSouls
+                   select p;
+        }
+    }
+}

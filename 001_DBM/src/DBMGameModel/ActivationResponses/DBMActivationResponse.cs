@@ -1,0 +1,7 @@
+namespace DBMGameModel.ActivationResponses
+{
+    public class DBMActivationResponse
+    {
+        public ActivationResponseType ResponseType { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace DBMGameModel.Info
+{
+    public enum AIRoomFactorTypes
+    {
+        Kill,
+        Spell,
+        Combo,
+        Positive,
+        Destroy,
+        Negative,
+        Lure,
+        Advanced
+    }
+}

@@ -1,0 +1,10 @@
+namespace DBMGameModel.Info
+{
+    public enum AISpellTarget
+    {
+        Player,
+        All,
+        Hero,
+        Enemy,
+    }
+}

@@ -1,0 +1,7 @@
+namespace DBMGameModel.Info
+{
+    public class AbilityInfo
+    {
+        public AbilityUnitInfo[] AbilityUnitInfo { get; internal set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DBMGameModel.Info
+{
+    public enum AbilityUnitTypes
+    {
+        AndOr,
+        And,
+        Or
+    }
+}

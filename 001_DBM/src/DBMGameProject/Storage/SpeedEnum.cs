@@ -1,0 +1,9 @@
+namespace DBMGameProject.Storage
+{
+    public enum SpeedEnum
+    {
+        Slow,
+        Normal,
+        Fast
+    }
+}

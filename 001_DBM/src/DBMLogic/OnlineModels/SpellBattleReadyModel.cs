@@ -1,0 +1,7 @@
+namespace DBMGameModel.Logic.OnlineModels
+{
+    public class SpellBattleReadyModel : MessageBaseModel
+    {
+        public string SpellBattleHash;
+    }
+}

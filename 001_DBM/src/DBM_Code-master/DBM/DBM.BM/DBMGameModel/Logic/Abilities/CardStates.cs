@@ -1,0 +1,9 @@
+namespace DBMGameModel.Logic.Abilities
+{
+    public enum CardStates
+    {
+        Any,
+        FaceUp,
+        FaceDown
+    }
+}

@@ -1,0 +1,11 @@
+namespace DBM.Common.Components
+{
+    public enum BorderStyles
+    {
+        None,
+        Yellow,
+        YellowGlow,
+        Red,
+        GreenGlow
+    }
+}

@@ -1,0 +1,57 @@
+using DBMGameModel.Info;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+namespace DBMGameModel.Logic.Abilities.Conditions
+{
+    public class OwnerHasFewerThanOpponent : BaseCondition
+    {
+        [RequiredParameter]
+        public CardInfo.CardTypes CardType;
+
+        public OwnerHasFewerThanOpponent(AbilityUnit ability) : base(ability)
+        {
+        }
+
+        public override bool CheckCondition(GameBoard gameboard)
+        {
+            bool result = false;
+            Boss ownerPlayer = gameboard.GetOwnerPlayer(this.ability.AbilityOwner);
+            IEnumerable<Boss> opponents = gameboard.GetOpponents(ownerPlayer);
+            Boss boss = null;
+            using (System.Collections.Generic.IEnumerator<Boss> enumerator = opponents.GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    Boss current = enumerator.Current;
+                    if (boss == null || (boss.RoomsInHand.Count < current.RoomsInHand.Count && boss.SpellsInHand.Count < current.SpellsInHand.Count))
+                    {
+                        boss = current;
+                    }
+                }
+            }
+            if (boss != null)
+            {
+                if (this.CardType == CardInfo.CardTypes.Any || this.CardType == CardInfo.CardTypes.Room)
+                {
+                    result = (result || ownerPlayer.RoomsInHand.Count < boss.RoomsInHand.Count);
+                }
+                if (this.CardType == CardInfo.CardTypes.Any || this.CardType == CardInfo.CardTypes.Spell)
+                {
+                    result = (result || ownerPlayer.SpellsInHand.Count < boss.SpellsInHand.Count);
+                }
+            }
+            return result;
+        }
+
+        public override void Setup(string[] parameters)
+        {
+            this.CardType = (CardInfo.CardTypes)Enum.Parse(typeof(CardInfo.CardTypes), parameters[0]);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Owner have fewer [{0}] than an opponent", this.CardType);
+        }
+    }
+}

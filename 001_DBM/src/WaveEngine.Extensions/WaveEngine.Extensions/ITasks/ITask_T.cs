@@ -1,0 +1,7 @@
+namespace WaveEngine.Extensions.ITasks
+{
+    public interface ITask<T> : ITask
+    {
+        T Result { get; }
+    }
+}

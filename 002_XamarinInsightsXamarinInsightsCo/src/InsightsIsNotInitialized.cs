@@ -1,0 +1,12 @@
+using System;
+
+namespace Xamarin.InsightsCore
+{
+	class InsightsIsNotInitialized : Exception
+	{
+		public InsightsIsNotInitialized()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Xamarin.InsightsCore
+{
+  internal interface IMockUnhandledExceptionEventEmitter
+  {
+    event EventHandler<PortableUnhandledExceptionEventArgs> UnhandledException;
+  }
+
+}

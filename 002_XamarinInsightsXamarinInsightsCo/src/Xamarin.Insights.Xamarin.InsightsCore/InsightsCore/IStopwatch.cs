@@ -1,0 +1,13 @@
+namespace Xamarin.InsightsCore
+{
+  internal interface IStopwatch
+  {
+    void Start();
+
+    void Stop();
+
+    void Restart();
+
+    long ElapsedMilliseconds { get; }
+  }
+}

@@ -1,0 +1,9 @@
+namespace Xamarin.InsightsCore
+{
+  internal enum MessageBusEvent
+  {
+    SendDeviceInfo,
+
+    NetworkActive
+  }
+}

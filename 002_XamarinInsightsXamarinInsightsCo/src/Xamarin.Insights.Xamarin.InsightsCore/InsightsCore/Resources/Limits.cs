@@ -1,0 +1,5 @@
+namespace Xamarin.InsightsCore.Resources {
+ internal struct Numbers {
+  public const int MaxJournalSize = 262144;
+ }
+}

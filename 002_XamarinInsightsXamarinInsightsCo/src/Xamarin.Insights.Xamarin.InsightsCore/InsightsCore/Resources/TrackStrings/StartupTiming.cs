@@ -1,0 +1,8 @@
+namespace Xamarin.InsightsCore.Resources.TrackStrings
+{
+    internal struct StartupTiming
+    {
+        public const string Key = "X-Startup-Timing";
+        public const string EstimatedStartupTime = "X-Xamarin-Duration";
+    }
+}

@@ -1,0 +1,4 @@
+namespace Xamarin.InsightsCore.States {
+
+enum CompressionMode { Compress, Decompress, Uncompressed }
+}

@@ -1,0 +1,4 @@
+namespace Xamarin.InsightsCore.States {
+
+ enum CompressionType { None, GZip }
+}

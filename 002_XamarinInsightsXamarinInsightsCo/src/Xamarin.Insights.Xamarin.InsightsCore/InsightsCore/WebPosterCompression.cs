@@ -1,0 +1,8 @@
+namespace Xamarin.InsightsCore {
+	internal enum WebPosterCompression
+	{
+		None,
+		GZip
+	}
+
+}
