@@ -19,6 +19,12 @@ namespace Xamarin.InsightsCore
 
 		private readonly string apiKey;
 
+		// The collector's address: INSIGHTS_API_URL when set.
+		static private string ApiHost
+		{
+			get { return Environment.GetEnvironmentVariable("INSIGHTS_API_URL") ?? "https://api.telemetry.example/api"; }
+		}
+
 		static private readonly Regex emptyJournal = new Regex(@"^\s*\[?\s*\]?\s*$");
 
         public struct CommunicationResult
@@ -111,7 +117,7 @@ namespace Xamarin.InsightsCore
 					SendData (memstream.ToArray (), CompressionType.GZip);
 				}
 			} else {
-				string endpoint = string.Format ("{0}/{1}?apikey={2}", "https://api.telemetry.example/api", "collected", apiKey);
+				string endpoint = string.Format ("{0}/{1}?apikey={2}", ApiHost, "collected", apiKey);
 				webPoster.WebPostString (endpoint, data, CompressionType.None);
 			}
 		}
@@ -120,7 +126,7 @@ namespace Xamarin.InsightsCore
 		{
             if (data.Length < 1)
                 return;
-			string endpoint = string.Format ("{0}/{1}?apikey={2}", "https://api.telemetry.example/api", "collected", apiKey);
+			string endpoint = string.Format ("{0}/{1}?apikey={2}", ApiHost, "collected", apiKey);
 			webPoster.WebPostBytes (endpoint, data, compressionType);
 		}
 
@@ -152,7 +158,7 @@ namespace Xamarin.InsightsCore
 
 		private CommunicationResult AttemptCommunication (Journal upstreamedData)
 		{
-			networkAvailability.TestCommunication("https://api.telemetry.example/api");
+			networkAvailability.TestCommunication(ApiHost);
 			if (networkAvailability.IsActive) {
 				if (SendOldJournals (upstreamedData.JournalName)) {
 					// re-test connectivity in case it went away while we were sending an enormous block of old data

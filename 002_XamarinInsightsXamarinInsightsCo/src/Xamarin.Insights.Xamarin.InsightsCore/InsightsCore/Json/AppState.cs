@@ -1,0 +1,8 @@
+namespace Xamarin.InsightsCore.Json
+{
+  internal class AppState
+  {
+    public bool Backgrounded;
+    public long MemoryUse;
+  }
+}

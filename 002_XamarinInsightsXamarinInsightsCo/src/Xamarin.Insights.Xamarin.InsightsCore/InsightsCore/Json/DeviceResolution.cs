@@ -1,0 +1,8 @@
+namespace Xamarin.InsightsCore.Json
+{
+  internal class DeviceResolution
+  {
+    public float Height;
+    public float Width;
+  }
+}
