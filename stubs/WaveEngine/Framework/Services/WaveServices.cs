@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WaveEngine.Common;
+using WaveEngine.Common.Graphics;
 
 namespace WaveEngine.Framework.Services
 {
@@ -24,6 +25,30 @@ namespace WaveEngine.Framework.Services
         public static Storage Storage { get { return GetService<Storage>(); } }
 
         public static Platform Platform { get { return GetService<Platform>(); } }
+
+        public static ViewportManager ViewportManager { get { return GetService<ViewportManager>(); } }
+
+        public static ScreenContextManager ScreenContextManager { get { return GetService<ScreenContextManager>(); } }
+
+        public static Input Input { get { return GetService<Input>(); } }
+
+        public static TouchPanel TouchPanel { get { return GetService<TouchPanel>(); } }
+
+        public static TimerFactory TimerFactory { get { return GetService<TimerFactory>(); } }
+
+        public static Random Random { get { return GetService<Random>(); } }
+
+        public static Assets Assets { get { return GetService<Assets>(); } }
+
+        public static TaskScheduler TaskScheduler { get { return GetService<TaskScheduler>(); } }
+
+        public static InAppPurchase InAppPurchase { get { return GetService<InAppPurchase>(); } }
+
+        public static MusicPlayer MusicPlayer { get { return GetService<MusicPlayer>(); } }
+
+        public static SoundPlayer SoundPlayer { get { return GetService<SoundPlayer>(); } }
+
+        public static GraphicsDevice GraphicsDevice { get; private set; }
 
         public static void RegisterService<T>(T service) where T : Service
         {
@@ -114,8 +139,20 @@ namespace WaveEngine.Framework.Services
 
         private static void RegisterEngineServices()
         {
+            GraphicsDevice = new GraphicsDevice();
             RegisterService(new Storage());
             RegisterService(new Platform());
+            RegisterService(new ViewportManager());
+            RegisterService(new ScreenContextManager());
+            RegisterService(new Input());
+            RegisterService(new TouchPanel());
+            RegisterService(new TimerFactory());
+            RegisterService(new Random());
+            RegisterService(new Assets());
+            RegisterService(new TaskScheduler());
+            RegisterService(new InAppPurchase());
+            RegisterService(new MusicPlayer());
+            RegisterService(new SoundPlayer());
         }
     }
 }
