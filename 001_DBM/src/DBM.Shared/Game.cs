@@ -20,7 +20,6 @@ using DBM.Common.Utils;
 using DBM.Scenes.Settings;
 using DBM.Scenes.Gameplay;
 using DBM.Services.Log;
-using WaveEngine.Common.Attributes;
 using DBM.Services.StopWatchService;
 using DBM.Storage;
 using DBM.Services.AppPurchase;

@@ -14,7 +14,7 @@ using DBMGameModel;
 
 namespace DBM.Services
 {
-    public class CardInfoService : Service, LogicLogger.ICardInfoService
+    public class CardInfoService : Service, DBMGameModel.Logic.LogicLogger.ICardInfoService
     {
         Dictionary<GameDecks, string> cardDecksPaths;
         Dictionary<string, GameDecks> cardDeckNamesDictionary;

@@ -10,7 +10,6 @@ using DBM.AI;
 using DBMGameModel;
 using DBM.Services.Online;
 using DBM.Services.PlayerInteraction;
-using DBMGameModel.Logic.ExpansionB;
 using DBMGameModel.Logic.Abilities;
 
 namespace DBM.Extensions
@@ -53,7 +52,7 @@ namespace DBM.Extensions
             return humanBossInfo;
         }
 
-        public static void InititalizeGameBoardTestingOnline(this GameBoard gameboard, OnlineFlowManager onlineFlowManager, LogicLogger.GameBoardFlowInfo gameboardFlowInfo)
+        public static void InititalizeGameBoardTestingOnline(this GameBoard gameboard, OnlineFlowManager onlineFlowManager, DBMGameModel.Logic.LogicLogger.GameBoardFlowInfo gameboardFlowInfo)
         {
             foreach (var gameboardPlayer in gameboard.Players)
             {

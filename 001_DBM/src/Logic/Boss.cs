@@ -235,7 +235,7 @@ namespace DBMGameModel.Logic
             dungeonSlot.BuildRoom(roomToBeBuilt);
             RoomsInHand.Remove(roomToBeBuilt);
         }
-        internal bool UndoBuildRoom(Room roomToUndoBuild)
+        internal bool UndoBuildRoom(Room roomToUndoBuild = null)
         {
             var slotsToUndo = this.Dungeon.Where(slot => slot.PendingToBeBuilt && (roomToUndoBuild == null || roomToUndoBuild == slot.TopRoom)).ToList();
 

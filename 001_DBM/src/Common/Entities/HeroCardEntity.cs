@@ -1,6 +1,6 @@
 using DBM.Common.Components;
 using DBM.Common.Layers;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using DBM.Scenes.GamePlay.Components;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Services;

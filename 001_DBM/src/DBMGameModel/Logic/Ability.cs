@@ -5,7 +5,6 @@ using DBMGameModel.Info;
 using DBMGameModel.Logic.Abilities.Commands;
 using DBMGameModel.Logic.Abilities.Commands.Interfaces;
 using DBMGameModel.Logic.Abilities.Triggers;
-using DBMGameModel.Utils;
 
 namespace DBMGameModel.Logic.Abilities
 {

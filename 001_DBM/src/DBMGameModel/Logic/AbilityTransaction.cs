@@ -4,11 +4,7 @@ using System.Linq;
 using System.Text;
 using DBM.Services.Log;
 using DBMGameModel.Info;
-using DBMGameModel.Info.Card;
-using DBMGameModel.Info.Types;
-using DBMGameModel.Logic.Abilities.Actions;
 using DBMGameModel.Logic.Abilities.Targets;
-using DBMGameModel.Utils;
 using Newtonsoft.Json;
 
 namespace DBMGameModel.Logic.Abilities
@@ -40,7 +36,7 @@ namespace DBMGameModel.Logic.Abilities
         private bool doGameboardCallBacks;
 
         public AbilityTransaction(
-            Ability ability, IEnumerable<AbilityUnit> AbilityUnits, GameBoard gameboard, bool doGameboardCallBacks)
+            Ability ability, IEnumerable<AbilityUnit> AbilityUnits, GameBoard gameboard, bool doGameboardCallBacks = false)
         {
             this.AbilityUnits = AbilityUnits.ToList();
             this.AbilityOwner = ability.AbilityOwner as LogicCardBase;

@@ -1,13 +1,9 @@
 using DBM.Services.Log;
-using DBMGameModel.Activation;
 using DBMGameModel.Info;
 using DBMGameModel.Logic.Abilities;
 using DBMGameModel.Logic.Abilities.Conditions;
-using DBMGameModel.Logic.Abilities.Conditions.BooleanExpressions;
-using DBMGameModel.Logic.Abilities.Effects;
 using DBMGameModel.Logic.Abilities.Triggers;
 using DBMGameModel.Logic.LogicLogger;
-using DBMGameModel.Serialization;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections;
@@ -638,7 +634,7 @@ namespace DBMGameModel.Logic
             }
             else if (type == typeof(Hero) && this.DeckHeroes.Any())
             {
-                var heroType = epicHero ? HeroInfo.HeroTypes.Epic : HeroInfo.HeroTypes.Normal;
+                var heroType = epicHero ? HeroInfo.HeroTypes.Epic : HeroInfo.HeroTypes.Ordinary;
                 sourceCards = this.DeckHeroes.Where(h => h.HeroType == heroType).Cast<LogicCardBase>();
                 if (multiTreasure)
                 {

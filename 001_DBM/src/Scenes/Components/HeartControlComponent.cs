@@ -2,7 +2,6 @@ namespace DBM.Scenes.GamePlay.Components
 {
     using DBM.Common.Entities;
     using ExitGames.Client.Photon;
-    using WaveEngine.Common.Attributes;
     using WaveEngine.Components.Graphics2D;
     using WaveEngine.Extensions.Behaviors;
     using WaveEngine.Extensions.ITasks;

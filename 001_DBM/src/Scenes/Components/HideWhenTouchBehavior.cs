@@ -8,7 +8,6 @@ namespace DBM.Scenes.GamePlay.Components
     using WaveEngine.Framework.Services;
     using WaveEngine.Framework.Animation;
     using WaveEngine.Framework.Physics2D;
-    using WaveEngine.Common.Attributes;
 
     [Obsolete]
     public class HideWhenTouchBehavior : Behavior

@@ -5,7 +5,6 @@ namespace DBM.Scenes.GamePlay.Components
     using System.Linq;
     using WaveEngine.Framework;
     using DBM.Common.Entities;
-    using WaveEngine.Common.Attributes;
     using WaveEngine.Framework.Graphics;
     using WaveEngine.Common.Math;
     using WaveEngine.Framework.Services;

@@ -3,7 +3,6 @@ namespace DBM.Scenes.GamePlay.Components
     using DBM.Common.Entities;
     using DBM.Scenes.GamePlay.Entities;
     using DBM.Services.StopWatchService;
-    using WaveEngine.Common.Attributes;
     using WaveEngine.Framework;
     using WaveEngine.Framework.Services;
 

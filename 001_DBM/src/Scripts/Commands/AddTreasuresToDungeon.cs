@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DBMGameModel.Info;
 using DBMGameModel.Logic.Abilities.Commands.Interfaces;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 
 namespace DBMGameModel.Logic.Abilities.Commands
 {

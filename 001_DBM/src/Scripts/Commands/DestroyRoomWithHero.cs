@@ -1,5 +1,5 @@
 using DBMGameModel.Info;
-using DBMGameModel.Info.RoomInfo;
+using static DBMGameModel.Info.RoomInfo;
 using DBMGameModel.Logic.Abilities.Commands.Interfaces;
 using System;
 

@@ -1,7 +1,7 @@
 using System;
 using DBMGameModel.Info;
 using DBMGameModel.Logic.Abilities.Commands.Interfaces;
-using DBMGameModel.Info.RoomInfo;
+using static DBMGameModel.Info.RoomInfo;
 
 namespace DBMGameModel.Logic.Abilities.Commands
 {

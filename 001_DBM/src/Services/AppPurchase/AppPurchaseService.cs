@@ -1,6 +1,4 @@
-using DBM.Helpers;
 using DBM.Services.Log;
-using DBM.Services.UserCustomization;
 using DBM.Storage;
 using DBMGameModel;
 using DBMGameModel.ActivationResponses;
@@ -12,7 +10,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using WaveEngine.Common;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Guide;
 using WaveEngine.Components;
 using WaveEngine.Framework.Services;

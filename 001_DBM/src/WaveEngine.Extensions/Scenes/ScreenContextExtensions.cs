@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Components.Cameras;
 using WaveEngine.Components.UI;

@@ -2,7 +2,7 @@ using DBM.Common.Entities;
 using DBM.Common.Layers;
 using DBM.Factories;
 using DBM.Resources;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using DBM.Storage;
 using System;
 using WaveEngine.Common.Graphics;

@@ -3,14 +3,14 @@ namespace DBMGameModel.Logic
     /// <summary>
     /// String provider. To override strings create a class inherited from this class. Put logic class with old name after new one to map old strings to new class.
     /// </summary>
-    public class LogicStrings
+    public static class LogicStrings
     {
         public static string TargetRoom = "Target{0}<Room>";
         public static string TargetSpell = "Target{0}<Spell>";
         public static string TargetHero = "Target{0}<Hero>";
         public static string TargetBoss = "Target{0}<Boss>";
 
-        public static string NameOrDefault(object target, int number = 0)
+        public static string NameOrDefault(this object target, int number = 0)
         {
             string resultStr = string.Empty;
             string retStr2 = string.Empty;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DBMGameModel.Logic.Abilities;
 using DBMGameModel.Info;
-using DBMGameModel.Tools;
-using DBMGameModel.Managers;
 using System;
 
 namespace DBMGameModel.Logic

@@ -5,7 +5,7 @@ using DBM.Common.Entities;
 using DBM.Common.Layers;
 using DBM.Factories;
 using DBM.Resources;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using DBM.Resources.Sounds.BS;
 using DBM.Resources.Sprites;
 using DBM.Scenes.GamePlay;

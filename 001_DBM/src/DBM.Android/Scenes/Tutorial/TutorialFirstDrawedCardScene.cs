@@ -6,7 +6,6 @@ using DBM.Factories;
 using DBM.Scenes.BiomeSelector.Components;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Scenes.Tutorial.Behaviors;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.Graphics2D;
 using WaveEngine.Extensions.ITasks;

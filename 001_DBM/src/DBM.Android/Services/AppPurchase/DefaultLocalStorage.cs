@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DBM.Services.GameStorage;
 using DBMGameProject.Storage;
 
 namespace DBM.Services.AppPurchase

@@ -4,7 +4,7 @@ namespace DBM.Common.Components
     using System.Collections.Generic;
     using System.Linq;
     using DBM.Common.Entities;
-    using DBM.Resources.Audio;
+    using static DBM.Resources.Audio;
     using DBM.Services;
     using Math = System.Math;
     using WaveEngine.Common.Math;

@@ -1,4 +1,4 @@
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 
 namespace DBM.Common.Components
 {

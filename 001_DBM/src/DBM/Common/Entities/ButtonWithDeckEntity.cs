@@ -12,7 +12,6 @@ using WaveEngine.Extensions.Components;
 using WaveEngine.Framework.Animation;
 using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Physics2D;
-using DBM.Resources.Audio;
 using DBM.Resources;
 using DBM.Services;
 using DBM.ViewModels;

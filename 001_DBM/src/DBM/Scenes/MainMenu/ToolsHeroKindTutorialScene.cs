@@ -1,5 +1,4 @@
 using System.IO;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;
 using WaveEngine.Components;

@@ -1,4 +1,4 @@
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using DBM.Storage;
 using DBMGameModel;
 using DBMGameModel.Info;
@@ -40,7 +40,7 @@ namespace DBM.Services.AppPurchase
         {
             get
             {
-                return items.Where(i => i.Deck != GameDecks.EmptyDeck).OrderBy(i => i.ReleaseOrder);
+                return items.Where(i => i.Deck != GameDecks.None).OrderBy(i => i.ReleaseOrder);
             }
         }
 
@@ -56,7 +56,7 @@ namespace DBM.Services.AppPurchase
         {
             get
             {
-                return items.Where(i => i.Deck != GameDecks.EmptyDeck && i.IsUnlocked).Select(d => d.Deck);
+                return items.Where(i => i.Deck != GameDecks.None && i.IsUnlocked).Select(d => d.Deck);
             }
         }
 

@@ -20,6 +20,7 @@ namespace DBM.Services.Online
     using WaveEngine.Framework.Services;
     using EventData = ExitGames.Client.Photon.EventData;
     using Hashtable = System.Collections.Hashtable;
+    using RoomInfo = ExitGames.Client.Photon.LoadBalancing.RoomInfo;
 
     public class OnlineService : UpdatableService
     {
@@ -494,7 +495,7 @@ namespace DBM.Services.Online
                 var parameters = photonEvent[ParameterCode.Data] as Hashtable;
                 var eventCode = (DBMEventCode)photonEvent.Code;
 
-                var serializedMessage = parameters[2] as string;
+                var serializedMessage = parameters[(byte)DBMEventContentCode.Content] as string;
                 if (serializedMessage != null)
                 {
                     message = JsonConvert.DeserializeObject<TMessage>(serializedMessage);
@@ -504,7 +505,7 @@ namespace DBM.Services.Online
                 this.playersInRoom.TryGetValue(actorNumber, out player);
 
                 string playerName = this.client.GetPlayerUsername(player);
-                LogService.Instance.LogInfo(LogCategory.Multiplayer, $"Event Received: [{actorNumber}:{parameters[1]}] {playerName} {eventCode} -> {message}");
+                LogService.Instance.LogInfo(LogCategory.Multiplayer, $"Event Received: [{actorNumber}:{parameters[(byte)DBMEventContentCode.EventOrderIndex]}] {playerName} {eventCode} -> {message}");
 
                 handler(this, message);
             }

@@ -1,6 +1,6 @@
 using System;
 using DBM.Common.Layers;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;
 using WaveEngine.Extensions.Behaviors;

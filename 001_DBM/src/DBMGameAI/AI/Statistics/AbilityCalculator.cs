@@ -153,7 +153,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA041(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			var hero = gameState.ActiveHero;
@@ -175,7 +175,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA042(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			var hero = gameState.ActiveHero;
@@ -202,7 +202,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA043(GameBoard gameState, Boss player,  Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 			
 			var spells = gameState.SpellBattleCards.Where(card => card is Spell).Where(spell => gameState.GetOwnerPlayer(spell) != player).Cast<Spell>();
@@ -240,7 +240,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA044(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var hero = gameState.ActiveHero;
@@ -268,7 +268,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA045(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			var hero = gameState.ActiveHero;
@@ -311,7 +311,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA046(GameBoard gameState, Boss player, Ability ability, bool filterByAbilities)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			// Check opponents where we can harm them.
@@ -349,7 +349,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA048(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			var averageCards = 0.0;
@@ -371,7 +371,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA049(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			var averageCards = 0.0;
@@ -393,7 +393,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA050(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			if (AIHelper.Instance.GetBuildableRooms(gameState, player).Count() < 2)
@@ -430,7 +430,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA052(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var averageCards = 0.0;
@@ -457,7 +457,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA053(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var hero = gameState.ActiveHero;
@@ -484,7 +484,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA054(GameBoard gameState, Boss activePlayer, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var opponents = AIHelper.Instance.GetOpponentsOrdered(gameState, activePlayer).Select(p => p.Item1);
@@ -506,7 +506,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA055(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var opponents = gameState.GetOpponents(player).OrderByDescending(p => p.Souls);
@@ -535,7 +535,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA009(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			bool ok = false;
@@ -594,7 +594,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA024(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			var rooms = player.RoomsInHand.Where(r => r.RoomType == RoomInfo.RoomTypes.Monster).OrderBy(r => !player.CanBuildRoom(gameState, r, true)).OrderBy(r => RoomCalculator.CalculateValue(gameState, player, r));
@@ -614,7 +614,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA028(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var boulderRamp = ability.AbilityOwner as Room;
@@ -645,7 +645,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA030(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			if (gameState.CurrentGamePhase == GameBoard.GamePhases.BuildPhase_a ||
@@ -667,7 +667,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA038(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var target = gameState.GetOpponents(player).
@@ -689,7 +689,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA039(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			if (gamePhase == GamePhase.Mid)
@@ -724,7 +724,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckTPU013(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			foreach(var opponent in AIHelper.Instance.GetOpponentsOrdered(gameState, player).Select(p => p.Item1))
@@ -748,7 +748,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckTPU012(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var hero = gameState.ActiveHero;
@@ -845,7 +845,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckTHK016(GameBoard gameState, Boss player, Ability ability, RoomTypes roomTypes)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			var hero = gameState.ActiveHero;
@@ -1224,7 +1224,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA032(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var myScore = AIHelper.Instance.GetScore(gameState, player).Count(s => s.Item2 > 0);
@@ -1246,7 +1246,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckKSA013(GameBoard gameState, Boss player, Ability ability)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early || gamePhase == GamePhase.Mid)
 				return null;
 
 			var scs = new AbilitySelectedInformation(gameState, ability);
@@ -1303,7 +1303,7 @@ namespace DBM.AI.Statistics
 		private static Tuple<double, AbilitySelectedInformation> CheckBMA040And047(GameBoard gameState, Boss player, Ability ability, IEnumerable<ILogicCard> rooms)
 		{
 			var gamePhase = AIHelper.Instance.GetGamePhase(gameState);
-			if (gamePhase == GamePhase.Unknown || gamePhase == GamePhase.Early)
+			if (gamePhase == GamePhase.Setup || gamePhase == GamePhase.Early)
 				return null;
 
 			var hero = gameState.ActiveHero;

@@ -1,5 +1,5 @@
 using System;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Services;
 using DBMGameProject.Storage;
 using WaveEngine.Common.Math;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DBM.Common.Entities;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Scenes.GamePlay.Components;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Services;

@@ -24,7 +24,7 @@ namespace DBMGameModel.Logic.Abilities.Commands
         {
             this.RoomLevel = (RoomLevels)Enum.Parse(typeof(RoomLevels), parameters[0]);
             this.RoomType = (RoomTypes)Enum.Parse(typeof(RoomTypes), parameters[1]);
-            if (this.RoomLevel == RoomLevels.Default && this.RoomType == RoomTypes.Default)
+            if (this.RoomLevel == RoomLevels.Any && this.RoomType == RoomTypes.Any)
             {
                 throw new ArgumentException("The command is not restrictive");
             }

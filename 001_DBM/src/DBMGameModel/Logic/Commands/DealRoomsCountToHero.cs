@@ -63,13 +63,13 @@ namespace DBMGameModel.Logic.Abilities.Commands
         private int CalculateRoomsCount(GameBoard gameboard)
         {
             IEnumerable<Room> rooms = gameboard.GetOwnerPlayer(this.Target1).DungeonActiveRooms;
-            if (this.RoomLevel != RoomLevels.Default)
+            if (this.RoomLevel != RoomLevels.Any)
             {
                 bool advancedValue = this.RoomLevel == RoomLevels.Advanced;
                 rooms = rooms.Where(room => room.IsAdvanced == advancedValue);
             }
 
-            if (this.RoomType != RoomTypes.Default)
+            if (this.RoomType != RoomTypes.Any)
             {
                 rooms = rooms.Where(room => room.RoomType.ToString() == this.RoomType.ToString());
             }

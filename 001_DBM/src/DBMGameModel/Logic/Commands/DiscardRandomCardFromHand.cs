@@ -74,12 +74,12 @@ namespace DBMGameModel.Logic.Abilities.Commands
         {
             this.discardedCards = new List<ILogicCard>();
             IEnumerable<ILogicCard> cards = Enumerable.Empty<ILogicCard>();
-            if (this.CardType == CardTypes.Default || this.CardType == CardTypes.Room)
+            if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Room)
             {
                 cards = cards.Union(this.Target1.RoomsInHand);
             }
 
-            if (this.CardType == CardTypes.Default || this.CardType == CardTypes.Spell)
+            if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell)
             {
                 cards = cards.Union(this.Target1.SpellsInHand);
             }

@@ -1,10 +1,9 @@
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using System;
 using System.Collections.Generic;
 using WaveEngine.Adapter;
 using WaveEngine.Common;
 using WaveEngine.Common.Math;
-using WaveEngine.Common.Media;
 using WaveEngine.Extensions.Resources;
 using WaveEngine.Framework.Services;
 using WaveEngine.Framework.Sound;

@@ -4,14 +4,14 @@ using WaveEngine.Common;
 using DBMGameModel.Logic;
 using DBMGameLogic.Models;
 using WaveEngine.Framework.Services;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using System.Text.RegularExpressions;
 using DBMGameModel.Info;
 using WaveEngine.Framework.Graphics;
 using WaveEngine.Extensions.Services;
 using WaveEngine.Components;
 using DBMGameProject.Storage;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Services.Log;
 
 namespace DBM.Services
@@ -268,7 +268,7 @@ namespace DBM.Services
 
             bool isLegendBackNeeded             = (gameStats.IsBacker && gameSettings.LegendaryEnabled );
 
-            GameDecks deck = (logicCard is Item) ? GameDecks.BuccaneerSet : GameDecks.ThiefSet;
+            GameDecks deck = (logicCard is Item) ? GameDecks.ToolsHeroKind : GameDecks.BaseDeck;
             
             var folderPath = this.cardInfoService.GetCardDeckPath(deck) + "Assets/";
             var textureName = logicCard.GetType().Name.ToLowerInvariant();

@@ -1,7 +1,7 @@
 using DBM.Common;
 using DBM.Common.Components;
 using DBM.Common.Entities;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Services;
 using DBM.Services.StopWatchService;
 using DBMGameModel.Logic;

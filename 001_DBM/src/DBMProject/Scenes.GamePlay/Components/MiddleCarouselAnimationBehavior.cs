@@ -4,7 +4,6 @@ using DBM.Common.Layers;
 using DBM.Extensions;
 using DBM.Factories;
 using System;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.Gestures;

@@ -8,11 +8,8 @@ using DBM.Common.Layers;
 using DBM.Common.Scenes;
 using DBM.Factories;
 using DBM.Resources;
-using DBM.Resources.Atlas;
-using DBM.Resources.Audio;
 using DBM.Scenes.DeckBuilding.Components;
 
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.Gestures;

@@ -1,6 +1,5 @@
 using System;
 
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.Gestures;
 using WaveEngine.Framework;

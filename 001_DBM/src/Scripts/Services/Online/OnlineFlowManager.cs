@@ -6,14 +6,12 @@ namespace DBM.Services.Online
     using DBMGameModel.Logic.OnlineModels;
     using DBM.Services.Log;
     using DBM.Services.PlayerInteraction;
-    using ExitGames.Client.Photon.LoadBalancing;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using WaveEngine.Extensions;
     using WaveEngine.Extensions.ITasks;
     using WaveEngine.Framework.Services;
-    using DBM.Presenter;
 
     public class OnlineFlowManager : IDisposable, IOnlineFlowSender
     {

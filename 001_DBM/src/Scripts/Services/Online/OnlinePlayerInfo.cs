@@ -1,6 +1,6 @@
 namespace DBM.Services.Online
 {
-    using DBM.Resources.Atlas;
+    using static DBM.Resources.Atlas;
     using DBMGameProject.Storage;
     using ExitGames.Client.Photon.LoadBalancing;
 

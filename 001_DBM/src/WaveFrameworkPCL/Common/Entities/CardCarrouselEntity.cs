@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Extensions.ITasks;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Graphics;

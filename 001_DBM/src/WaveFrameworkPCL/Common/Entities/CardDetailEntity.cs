@@ -1,10 +1,9 @@
 using DBM.Common.Components;
 using DBM.Factories;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Services;
 using System;
 using System.Collections.Generic;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.Gestures;
 using WaveEngine.Components.UI;

@@ -2,7 +2,7 @@ using System;
 using DBM.Common.Components;
 using DBM.Common.Layers;
 using DBM.Factories;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using DBM.Services;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;

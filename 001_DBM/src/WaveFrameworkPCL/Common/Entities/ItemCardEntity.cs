@@ -1,7 +1,6 @@
 using DBM.Common.Components;
 using DBM.Services;
 using System;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.Graphics2D;
 using WaveEngine.Components.Graphics3D;

@@ -1,5 +1,4 @@
 using System;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.UI;
 using WaveEngine.Extensions.Behaviors;

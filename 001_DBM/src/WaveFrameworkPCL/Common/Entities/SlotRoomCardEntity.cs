@@ -2,7 +2,7 @@ using System;
 using DBM.Scenes.GamePlay.Components;
 using DBM.Scenes.GamePlay.Entities;
 using WaveEngine.Common.Math;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 
 namespace DBM.Common.Entities
 {

@@ -1,4 +1,3 @@
-using DBMGameModel.Logic.Exceptions;
 
 namespace DBMGameModel.Logic.Abilities.Targets {
     public class BossDungeon : RoomInDungeon {

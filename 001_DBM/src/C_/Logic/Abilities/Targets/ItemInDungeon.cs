@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using DBMGameModel.Logic.Exceptions;
 
 namespace DBMGameModel.Logic.Abilities.Targets {
     public class ItemInDungeon : ComposedTargetProvider {

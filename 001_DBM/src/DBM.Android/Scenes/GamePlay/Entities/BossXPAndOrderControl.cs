@@ -5,7 +5,7 @@ namespace DBM.Scenes.GamePlay.Entities
     using DBM.Common.Entities;
     using DBM.Common.Layers;
     using DBM.Resources;
-    using DBM.Resources.Atlas;
+    using static DBM.Resources.Atlas;
     using DBM.Services;
     using DBMGameModel.Logic;
     using WaveEngine.Components.Graphics2D;

@@ -3,7 +3,7 @@ namespace DBM.Scenes.GamePlay.Entities
     using System;
     using DBM.Common.Components;
     using DBM.Common.Layers;
-    using DBM.Resources.Atlas;
+    using static DBM.Resources.Atlas;
     using DBM.Scenes.GamePlay.Components;
     using WaveEngine.Common.Math;
     using WaveEngine.Components.Gestures;

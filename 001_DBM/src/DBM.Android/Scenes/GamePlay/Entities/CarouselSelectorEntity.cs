@@ -4,7 +4,7 @@ namespace DBM.Scenes.GamePlay.Entities
     using DBM.Common.Components;
     using DBM.Common.Entities;
     using DBM.Common.Layers;
-    using DBM.Resources.Atlas;
+    using static DBM.Resources.Atlas;
     using DBM.Scenes.GamePlay.Components;
     using System;
     using WaveEngine.Components.Gestures;

@@ -8,7 +8,7 @@ namespace DBM.Scenes.GamePlay.Entities
     using DBM.Scenes.GamePlay.Components;
     using WaveEngine.Extensions.Components;
     using WaveEngine.Framework;
-    using DBM.Resources.Atlas;
+    using static DBM.Resources.Atlas;
     using DBM.Resources;
 
     public class DoneButtonEntity : UIButtonEntity

@@ -1,7 +1,4 @@
 using WaveEngine.Common;
-using WaveEngine.Common.Attributes;
-using WaveEngine.Common.Media;
-using WaveEngine.Framework.Configuration;
 using WaveEngine.Framework.Services;
 
 namespace DBM.Interfaces

@@ -7,8 +7,7 @@ namespace DBM.Scenes.GamePlay
     using DBM.Common.Layers;
     using DBM.Factories;
     using DBM.Resources;
-    using DBM.Resources.Atlas;
-    using DBM.Resources.Audio;
+    using static DBM.Resources.Audio;
     using DBM.Resources.Sprites;
     using DBM.Scenes.MainMenu;
     using DBM.Services;

@@ -11,7 +11,6 @@ using WaveEngine.Components;
 using WaveEngine.Extensions.ITasks;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Services;
-using WaveEngine.Common.Attributes;
 using DBM.Services;
 using DBM.Extensions;
 using DBM.Scenes.GamePlay.SceneBehaviors;

@@ -15,7 +15,7 @@ namespace DBM.Scenes.GamePlay.Components
     using WaveEngine.Framework.Services;
 
     using DBM.Common.Layers;
-    using DBM.Resources.Atlas;
+    using static DBM.Resources.Atlas;
 
     public class RupisLoadingBehavior : Behavior
     {

@@ -18,7 +18,7 @@ using WaveEngine.Framework.Animation;
 
 namespace DBM.Scenes.MainMenu
 {
-    using DBM.Resources.Atlas;
+    using static DBM.Resources.Atlas;
 
     public class OptionsScene : DBM.Common.DBMMenuBaseScene
     {

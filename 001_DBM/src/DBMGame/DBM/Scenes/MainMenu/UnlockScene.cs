@@ -3,7 +3,7 @@ using DBM.Common.Entities;
 using DBM.Common.Layers;
 using DBM.Factories;
 using DBM.Resources;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using System;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;

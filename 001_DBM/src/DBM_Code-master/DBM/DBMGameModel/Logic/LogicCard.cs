@@ -1,4 +1,7 @@
 using DBMGameModel.Info;
+using System;
+using System.Collections.Generic;
+using System.Text;
 
 namespace DBMGameModel.Logic
 {
@@ -13,5 +16,48 @@ namespace DBMGameModel.Logic
         ILogicCard ShallowCopy();
 
         string GetDescription(GameBoard gameboard);
+    }
+
+    public abstract class LogicCardBase : ILogicCard
+    {
+        public int UniqueID { get; private set; }
+
+        public string CardNumber { get; private set; }
+
+        public int AlternativeArtId { get; private set; }
+
+        public CardInfo.TreasureTypes[] Treasures { get; private set; }
+
+        public Abilities.Ability Ability { get; set; }
+
+        public string Description { get; set; }
+
+        protected LogicCardBase(CardInfo info, int uniqueID, int alternativeArtId = 0)
+        {
+            this.UniqueID = uniqueID;
+            this.CardNumber = info.CardNumber;
+            this.AlternativeArtId = alternativeArtId;
+            this.Treasures = info.Treasures ?? new CardInfo.TreasureTypes[0];
+            this.Description = info.Description;
+        }
+
+        public virtual ILogicCard ShallowCopy()
+        {
+            var cardCopy = this.MemberwiseClone() as LogicCardBase;
+            cardCopy.Ability = this.Ability.ShallowCopy(cardCopy);
+            return cardCopy;
+        }
+
+        public virtual string GetDescription(GameBoard gameboard)
+        {
+            return this.Description;
+        }
+
+        internal virtual byte[] GetHashBytes()
+        {
+            var bytes = new List<byte>(BitConverter.GetBytes(this.UniqueID));
+            bytes.AddRange(Encoding.UTF8.GetBytes(this.CardNumber));
+            return bytes.ToArray();
+        }
     }
 }

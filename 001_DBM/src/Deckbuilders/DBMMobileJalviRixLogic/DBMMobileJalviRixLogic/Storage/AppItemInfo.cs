@@ -1,4 +1,4 @@
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using System.Collections.Generic;
 using DBMGameModel.Info;
 

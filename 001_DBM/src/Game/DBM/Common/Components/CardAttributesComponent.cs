@@ -1,7 +1,7 @@
 using System;
 using DBM.Extensions;
-using DBM.Resources.Atlas;
-using DBM.Resources.Audio;
+using static DBM.Resources.Atlas;
+using static DBM.Resources.Audio;
 using DBM.Scenes.GamePlay.Components;
 using DBM.Services;
 using DBMGameModel.Logic;

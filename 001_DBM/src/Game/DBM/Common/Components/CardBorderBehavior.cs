@@ -6,7 +6,7 @@ using WaveEngine.Common.Math;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Framework.Services;
 using WaveEngine.Framework.Graphics;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using WaveEngine.Components.Particles;
 
 namespace DBM.Common.Components

@@ -17,10 +17,10 @@ namespace DBMGameModel.Logic.Abilities.Commands
         public int Number;
 
         [RequiredParameter]
-        public RoomInfo.RoomTypes RoomType;
+        public RoomTypes RoomType;
 
         [RequiredParameter]
-        public RoomInfo.RoomLevels RoomLevel;
+        public RoomLevels RoomLevel;
 
         public DealHeroIfDungeon(AbilityUnit ability) : base(ability)
         {
@@ -29,8 +29,8 @@ namespace DBMGameModel.Logic.Abilities.Commands
         public override void SetParameters(string[] parameters)
         {
             this.Number = int.Parse(parameters[0]);
-            this.RoomType = (RoomInfo.RoomTypes)Enum.Parse(typeof(RoomInfo.RoomTypes), parameters[1]);
-            this.RoomLevel = (RoomInfo.RoomLevels)Enum.Parse(typeof(RoomInfo.RoomLevels), parameters[2]);
+            this.RoomType = (RoomTypes)Enum.Parse(typeof(RoomTypes), parameters[1]);
+            this.RoomLevel = (RoomLevels)Enum.Parse(typeof(RoomLevels), parameters[2]);
         }
 
         public override bool SetTarget(ILogicCard target)

@@ -8,7 +8,7 @@ namespace DBMGameModel.Logic.Abilities.Conditions
         public int Number;
 
         [RequiredParameter]
-        public CardInfo.CardTypes CardType;
+        public CardTypes CardType;
 
         public OpponnentHasMoreThanInHand(AbilityUnit ability) : base(ability)
         {
@@ -23,11 +23,11 @@ namespace DBMGameModel.Logic.Abilities.Conditions
                 while (enumerator.MoveNext())
                 {
                     Boss current = enumerator.Current;
-                    if (this.CardType == CardInfo.CardTypes.Any || this.CardType == CardInfo.CardTypes.Room)
+                    if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Room)
                     {
                         result = (result || current.RoomsInHand.Count - ownerPlayer.RoomsInHand.Count >= this.Number);
                     }
-                    if (this.CardType == CardInfo.CardTypes.Any || this.CardType == CardInfo.CardTypes.Spell)
+                    if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell)
                     {
                         result = (result || current.SpellsInHand.Count - ownerPlayer.SpellsInHand.Count >= this.Number);
                     }
@@ -39,7 +39,7 @@ namespace DBMGameModel.Logic.Abilities.Conditions
         public override void Setup(string[] parameters)
         {
             this.Number = int.Parse(parameters[0]);
-            this.CardType = (CardInfo.CardTypes)Enum.Parse(typeof(CardInfo.CardTypes), parameters[1]);
+            this.CardType = (CardTypes)Enum.Parse(typeof(CardTypes), parameters[1]);
         }
 
         public override string ToString()

@@ -7,7 +7,7 @@ namespace DBMGameModel.Logic.Abilities.Conditions
     public class OwnerHasFewerThanOpponent : BaseCondition
     {
         [RequiredParameter]
-        public CardInfo.CardTypes CardType;
+        public CardTypes CardType;
 
         public OwnerHasFewerThanOpponent(AbilityUnit ability) : base(ability)
         {
@@ -32,11 +32,11 @@ namespace DBMGameModel.Logic.Abilities.Conditions
             }
             if (boss != null)
             {
-                if (this.CardType == CardInfo.CardTypes.Any || this.CardType == CardInfo.CardTypes.Room)
+                if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Room)
                 {
                     result = (result || ownerPlayer.RoomsInHand.Count < boss.RoomsInHand.Count);
                 }
-                if (this.CardType == CardInfo.CardTypes.Any || this.CardType == CardInfo.CardTypes.Spell)
+                if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell)
                 {
                     result = (result || ownerPlayer.SpellsInHand.Count < boss.SpellsInHand.Count);
                 }
@@ -46,7 +46,7 @@ namespace DBMGameModel.Logic.Abilities.Conditions
 
         public override void Setup(string[] parameters)
         {
-            this.CardType = (CardInfo.CardTypes)Enum.Parse(typeof(CardInfo.CardTypes), parameters[0]);
+            this.CardType = (CardTypes)Enum.Parse(typeof(CardTypes), parameters[0]);
         }
 
         public override string ToString()

@@ -153,7 +153,7 @@ namespace DBMGameModel.Logic.Abilities
             return resList;
         }
 
-        public bool CheckCommandType<T>(Action<BaseCommand> commandFoundAction, bool firstOnly = true)
+        public bool CheckCommandType<T>(Action<BaseCommand> commandFoundAction = null, bool firstOnly = true)
         {
             var res = false;
             foreach (var effect in this.Effects)

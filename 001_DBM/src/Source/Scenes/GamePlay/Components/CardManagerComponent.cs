@@ -1,7 +1,7 @@
 using DBM.Common.Components;
 using DBM.Common.Entities;
 using DBM.Extensions;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Services;
 using DBMGameModel.Logic;
 using System;

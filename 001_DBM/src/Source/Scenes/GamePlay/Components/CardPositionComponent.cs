@@ -1,5 +1,5 @@
 using DBM.Common.Entities;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Services;
 using System;
 using System.Linq;

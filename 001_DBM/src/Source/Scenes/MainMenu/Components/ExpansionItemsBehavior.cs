@@ -1,6 +1,6 @@
 using DBM.Common.Components;
 using DBM.Extensions;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using DBM.Scenes.MainMenu;
 using DBM.Services.AppPurchase;
 using DBM.Storage;

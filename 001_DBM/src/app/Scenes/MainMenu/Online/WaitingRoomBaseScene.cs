@@ -1,8 +1,7 @@
 using System;
 using DBM.Common;
 using DBM.Factories;
-using DBM.Resources.Atlas;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Resources.Sprites;
 using DBM.Resources.Strings;
 using DBM.Scenes.GamePlay;
@@ -127,7 +126,7 @@ namespace DBM.Scenes.MainMenu.Online
 
         protected void SendGameInitialization()
         {
-            if (onlineService.ConnectionState != ConnectionStates.Disconnected && onlineService.CurrentRoom != null)
+            if (onlineService.ConnectionState != ConnectionStates.Offline && onlineService.CurrentRoom != null)
             {
                 onlineService.CloseRoom();
 

@@ -1,7 +1,6 @@
 namespace DBM.Scenes.GamePlay.Components
 {
     using System;
-    using WaveEngine.Common.Attributes;
     using WaveEngine.Common.Math;
     using WaveEngine.Components.Gestures;
     using WaveEngine.Framework;

@@ -1,7 +1,7 @@
 using System;
 using DBM.Common.Layers;
 using DBM.Factories;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using DBM.Resources;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 using DBMGameModel.Logic.Abilities.Targets;
 
 namespace DBMGameModel.Logic.Abilities.Commands

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 
 namespace DBMGameModel.Logic.Abilities.Commands
 {

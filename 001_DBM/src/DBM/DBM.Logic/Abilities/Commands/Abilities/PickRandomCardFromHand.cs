@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 
 namespace DBMGameModel.Logic.Abilities.Commands
 {

@@ -1,6 +1,5 @@
 using System;
 using WaveEngine.Common.Math;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Physics2D;
 using WaveEngine.Framework.Services;

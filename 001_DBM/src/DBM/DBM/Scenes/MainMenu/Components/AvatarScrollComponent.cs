@@ -1,8 +1,7 @@
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using DBMGameProject.Storage;
 using System;
 using System.Collections.Generic;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Math;
 using WaveEngine.Components;
 using WaveEngine.Components.Gestures;

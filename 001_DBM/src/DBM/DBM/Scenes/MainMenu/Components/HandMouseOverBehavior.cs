@@ -1,7 +1,7 @@
 using DBM.Common;
 using DBM.Common.Entities;
 using DBM.Common.Layers;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using WaveEngine.Adapter;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;

@@ -1,5 +1,5 @@
 using DBM.Common.Layers;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using System;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;

@@ -5,7 +5,7 @@ namespace DBMGameModel.Logic.Abilities.Conditions
     public class DuringPhase : BaseCondition
     {
         [RequiredParameter]
-        public GamingInfo.GamePhases Phase;
+        public GamePhases Phase;
 
         public DuringPhase(AbilityUnit ability) : base(ability)
         {
@@ -14,7 +14,7 @@ namespace DBMGameModel.Logic.Abilities.Conditions
         public override bool CheckCondition(GameBoard gameboard)
         {
             bool result;
-            if (this.Phase == GamingInfo.GamePhases.Build)
+            if (this.Phase == GamePhases.Build)
             {
                 result = (gameboard.CurrentGamePhase == GameBoard.GamePhases.BuildPhase_a);
             }
@@ -27,7 +27,7 @@ namespace DBMGameModel.Logic.Abilities.Conditions
 
         public override void Setup(string[] parameters)
         {
-            this.Phase = (GamingInfo.GamePhases)Enum.Parse(typeof(GamingInfo.GamePhases), parameters[0]);
+            this.Phase = (GamePhases)Enum.Parse(typeof(GamePhases), parameters[0]);
         }
 
         public override string ToString()

@@ -6,10 +6,10 @@ namespace DBMGameModel.Logic.Abilities.Conditions
     public class LastBuiltRoomIs : BaseCondition
     {
         [RequiredParameter]
-        public RoomInfo.RoomLevels RoomLevel;
+        public RoomLevels RoomLevel;
 
         [RequiredParameter]
-        public RoomInfo.RoomTypes RoomType;
+        public RoomTypes RoomType;
 
         public LastBuiltRoomIs(AbilityUnit ability) : base(ability)
         {
@@ -20,11 +20,11 @@ namespace DBMGameModel.Logic.Abilities.Conditions
             bool result = false;
             Room lastRoomBuilded = gameboard.GetOwnerPlayer(this.ability.AbilityOwner).LastRoomBuilded;
             result = (lastRoomBuilded != null);
-            if (result && this.RoomLevel != RoomInfo.RoomLevels.Any)
+            if (result && this.RoomLevel != RoomLevels.Any)
             {
-                result = (this.RoomLevel == RoomInfo.RoomLevels.Advanced == lastRoomBuilded.IsAdvanced);
+                result = (this.RoomLevel == RoomLevels.Advanced == lastRoomBuilded.IsAdvanced);
             }
-            if (result && this.RoomType != RoomInfo.RoomTypes.Any)
+            if (result && this.RoomType != RoomTypes.Any)
             {
                 result = (this.RoomType.ToString() == lastRoomBuilded.RoomType.ToString());
             }
@@ -33,8 +33,8 @@ namespace DBMGameModel.Logic.Abilities.Conditions
 
         public override void Setup(string[] parameters)
         {
-            this.RoomLevel = (RoomInfo.RoomLevels)Enum.Parse(typeof(RoomInfo.RoomLevels), parameters[0]);
-            this.RoomType = (RoomInfo.RoomTypes)Enum.Parse(typeof(RoomInfo.RoomTypes), parameters[1]);
+            this.RoomLevel = (RoomLevels)Enum.Parse(typeof(RoomLevels), parameters[0]);
+            this.RoomType = (RoomTypes)Enum.Parse(typeof(RoomTypes), parameters[1]);
         }
 
         public override string ToString()

@@ -4,7 +4,7 @@ using DBM.Common.Entities;
 using DBM.Common.Layers;
 using DBM.Extensions;
 using DBM.Factories;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Scenes.GamePlay.Components.Buttons;
 using DBM.Scenes.GamePlay.SceneBehaviors;
 using DBM.Services;

@@ -5,7 +5,7 @@ using WaveEngine.Extensions.Behaviors;
 using WaveEngine.Framework.Animation;
 
 using DBM.Services;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Extensions;
 using WaveEngine.Framework.Graphics;
 

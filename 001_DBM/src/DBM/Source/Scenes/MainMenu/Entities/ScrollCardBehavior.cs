@@ -22,7 +22,6 @@ using System.Collections;
 using WaveEngine.Extensions.Managers;
 using WaveEngine.Extensions.ITasks;
 using WaveEngine.Components.UI;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Extensions.Components;
 using WaveEngine.Framework.Physics2D;
 using DBMGameModel.Logic.Basics;

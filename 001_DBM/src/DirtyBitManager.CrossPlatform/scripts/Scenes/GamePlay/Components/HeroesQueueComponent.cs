@@ -15,7 +15,6 @@ using DBMGameProject.Storage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Math;
 using WaveEngine.Components;
 using WaveEngine.Extensions.ITasks;

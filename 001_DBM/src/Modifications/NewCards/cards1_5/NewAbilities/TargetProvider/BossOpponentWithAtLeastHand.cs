@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 
 namespace DBMGameModel.Logic.Abilities.Targets
 {
@@ -34,7 +34,7 @@ namespace DBMGameModel.Logic.Abilities.Targets
 			var opponents = gameBoard.GetOpponents(us);
 			foreach (var opponent in opponents)
 			{
-				if (CardType == CardTypes.None || CardType == CardTypes.Room)
+				if (CardType == CardTypes.Any || CardType == CardTypes.Room)
 				{
 					if (opponent.RoomsInHand.Count - us.RoomsInHand.Count > Difference)
 					{
@@ -44,7 +44,7 @@ namespace DBMGameModel.Logic.Abilities.Targets
 					}
 				}
 
-				if (CardType == CardTypes.None || CardType == CardTypes.Spell)
+				if (CardType == CardTypes.Any || CardType == CardTypes.Spell)
 				{
 					if (opponent.SpellsInHand.Count - us.SpellsInHand.Count > Difference)
 					{

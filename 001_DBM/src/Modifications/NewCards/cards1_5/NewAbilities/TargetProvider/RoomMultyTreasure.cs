@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 
 namespace DBMGameModel.Logic.Abilities.Targets
 {
@@ -45,11 +45,11 @@ namespace DBMGameModel.Logic.Abilities.Targets
 		public override IEnumerable<ILogicCard> GetAvailableTargets(GameBoard gameBoard)
 		{
 			IEnumerable<Room> availableTargets = new Room[] { };
-			if (DeckType == DeckTypes.Both || DeckType == DeckTypes.BoardDeck)
+			if (DeckType == DeckTypes.Any || DeckType == DeckTypes.BoardDeck)
 			{
 				availableTargets = availableTargets.Union(gameBoard.DeckRooms);
 			}
-			if (DeckType == DeckTypes.Both || DeckType == DeckTypes.DiscardPile)
+			if (DeckType == DeckTypes.Any || DeckType == DeckTypes.DiscardPile)
 			{
 				availableTargets = availableTargets.Union(gameBoard.DiscardPileRooms);
 			}

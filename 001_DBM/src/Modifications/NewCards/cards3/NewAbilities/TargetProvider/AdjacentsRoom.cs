@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 
 namespace DBMGameModel.Logic.Abilities.Targets
 {
@@ -40,7 +40,7 @@ namespace DBMGameModel.Logic.Abilities.Targets
 				var previousRoom = previousSlot.RoomStack.Peek();
 				if (previousSlot.IsActive)
 				{
-					if (RoomType == RoomTypes.None || previousRoom.RoomType.ToString() == RoomType.ToString())
+					if (RoomType == RoomTypes.Any || previousRoom.RoomType.ToString() == RoomType.ToString())
 					{
 						availableTargets.Add(previousRoom);
 
@@ -54,7 +54,7 @@ namespace DBMGameModel.Logic.Abilities.Targets
 				var nextRoom = nextSlot.RoomStack.Peek();
 				if (nextSlot.IsActive)
 				{
-					if (RoomType == RoomTypes.None || nextRoom.RoomType.ToString() == RoomType.ToString())
+					if (RoomType == RoomTypes.Any || nextRoom.RoomType.ToString() == RoomType.ToString())
 					{
 						availableTargets.Add(nextRoom);
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 using DBMGameModel.Logic;
 
 namespace DBMGameModel.Logic.Abilities.Targets

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 using DBMGameModel.Logic;
 
 namespace DBMGameModel.Logic.Abilities.Targets

@@ -44,12 +44,12 @@ namespace DBMGameModel.Logic.Abilities.Targets
 		public override IEnumerable<ILogicCard> GetAvailableTargets(GameBoard gameBoard)
 		{
 			IEnumerable<ILogicCard> availableTargets = new ILogicCard[] { };
-			if (DeckType == DeckTypes.Both || DeckType == DeckTypes.BoardDeck)
+			if (DeckType == DeckTypes.Any || DeckType == DeckTypes.BoardDeck)
 			{
 				availableTargets = availableTargets.Union(gameBoard.DeckRooms);
 				availableTargets = availableTargets.Union(gameBoard.DeckSpells);
 			}
-			if (DeckType == DeckTypes.Both || DeckType == DeckTypes.DiscardPile)
+			if (DeckType == DeckTypes.Any || DeckType == DeckTypes.DiscardPile)
 			{
 				availableTargets = availableTargets.Union(gameBoard.DiscardPileRooms);
 				availableTargets = availableTargets.Union(gameBoard.DiscardPileSpells);

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DBMGameModel.Info.CardInfo;
+using static DBMGameModel.Info.CardInfo;
 using DBMGameModel.Logic;
 
 namespace DBMGameModel.Logic.Abilities.Targets
@@ -44,8 +44,8 @@ namespace DBMGameModel.Logic.Abilities.Targets
 
 			if (room != null)
 			{
-				if ((RoomLevel == RoomLevels.None || (RoomLevel == RoomLevels.Advanced) == room.IsAdvanced) &&
-					(RoomType == RoomTypes.None || RoomType.ToString() == room.RoomType.ToString()))
+				if ((RoomLevel == RoomLevels.Any || (RoomLevel == RoomLevels.Advanced) == room.IsAdvanced) &&
+					(RoomType == RoomTypes.Any || RoomType.ToString() == room.RoomType.ToString()))
 				{
 					availableTargets.Add(room);
 				}

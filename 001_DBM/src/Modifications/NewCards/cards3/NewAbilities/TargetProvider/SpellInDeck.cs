@@ -31,11 +31,11 @@ namespace DBMGameModel.Logic.Abilities.Targets
 		public override IEnumerable<ILogicCard> GetAvailableTargets(GameBoard gameBoard)
 		{
 			IEnumerable<Spell> availableTargets = new Spell[]{};
-			if (DeckType == DeckTypes.Both || DeckType == DeckTypes.BoardDeck)
+			if (DeckType == DeckTypes.Any || DeckType == DeckTypes.BoardDeck)
 			{
 				availableTargets = availableTargets.Union(gameBoard.DeckSpells);
 			}
-			if (DeckType == DeckTypes.Both || DeckType == DeckTypes.DiscardPile)
+			if (DeckType == DeckTypes.Any || DeckType == DeckTypes.DiscardPile)
 			{
 				availableTargets = availableTargets.Union(gameBoard.DiscardPileSpells);
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DBMGameModel.Logic.Abilities.Parameters;
 
 namespace DBMGameModel.Logic.Abilities.Targets
 {

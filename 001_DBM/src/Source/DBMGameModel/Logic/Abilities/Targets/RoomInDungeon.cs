@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DBMGameModel.Logic.Abilities.Parameters;
 
 namespace DBMGameModel.Logic.Abilities.Targets
 {

@@ -12,7 +12,7 @@ using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Managers;
 using System;
 using DBM.Resources;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using WaveEngine.Components.Graphics2D;
 using DBM.Common.Components;
 

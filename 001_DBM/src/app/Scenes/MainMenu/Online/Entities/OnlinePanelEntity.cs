@@ -1,11 +1,10 @@
 using DBM.Extensions;
 using DBM.Factories;
 using DBM.Resources;
-using DBM.Resources.Atlas;
+using static DBM.Resources.Atlas;
 using DBM.Resources.NinePatchs;
 using DBM.Services.Online;
 using DBMGameProject.Storage;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Math;
 using WaveEngine.Components;
 using WaveEngine.Components.Graphics2D;

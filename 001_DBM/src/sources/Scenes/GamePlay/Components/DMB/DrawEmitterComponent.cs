@@ -12,7 +12,6 @@ namespace DBM.Scenes.GamePlay.Components
     using Framework.Animation;
     using Framework.Services;
     using Resources.Audio;
-    using WaveEngine.Common.Attributes;
     using WaveEngine.Common.Math;
     using WaveEngine.Extensions;
     using WaveEngine.Extensions.ITasks;

@@ -1,6 +1,5 @@
 using System;
 using DBM.Common.Layers;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.Graphics2D;

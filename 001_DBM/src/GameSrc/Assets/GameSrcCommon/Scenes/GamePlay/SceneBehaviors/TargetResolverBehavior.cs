@@ -9,7 +9,7 @@ using DBM.Scenes.GamePlay.Entities;
 using WaveEngine.Extensions;
 using WaveEngine.Extensions.ITasks;
 using DBM.Scenes.GamePlay.Components;
-using DBM.Resources.Audio;
+using static DBM.Resources.Audio;
 using DBM.Factories;
 using DBM.Services;
 using WaveEngine.Common.Math;

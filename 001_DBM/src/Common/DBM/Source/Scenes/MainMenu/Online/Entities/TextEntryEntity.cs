@@ -3,7 +3,6 @@ using DBM.Interfaces;
 using DBM.Resources;
 using System;
 using WaveEngine.Common;
-using WaveEngine.Common.Attributes;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.Gestures;
