@@ -67,11 +67,6 @@ namespace Java.IO
 		}
 
 		public string Path { get; private set; }
-
-		public string AbsolutePath
-		{
-			get { return System.IO.Path.GetFullPath(Path); }
-		}
 	}
 
 	public abstract class Writer : Java.Lang.Object
