@@ -10,6 +10,7 @@ namespace Servers
 		{
 			// One line per server stand-in.
 			InsightsCollector.Start();
+			PhotonServer.Start();
 
 			var stop = new ManualResetEvent(false);
 			Console.CancelKeyPress += (sender, e) => {
