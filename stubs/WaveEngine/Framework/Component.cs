@@ -126,15 +126,6 @@ namespace WaveEngine.Framework
     /// </summary>
     public abstract class Behavior : Component
     {
-        protected Behavior()
-        {
-        }
-
-        protected Behavior(string name)
-            : base(name)
-        {
-        }
-
         public float UpdateOrder { get; set; }
 
         protected abstract void Update(TimeSpan gameTime);

@@ -3,9 +3,10 @@
 // Hook for drawables (screen record): a Drawable2D's Draw(TimeSpan) is called in the draw pass while the
 // component is active, its entity and all the entity's parents are visible, and its scene is drawn. Nothing is
 // rendered: a drawable reports what it shows by calling RecordDrawn(content) from Draw (content = its text, or
-// its sprite/texture name); the entry gets the entity path and the owner's Transform2D rectangle on the virtual
-// screen (or RecordDrawn(content, rectangle) to give one). Graphics.ScreenRecord.LastFrame lists the entries of
-// the last DrawFrame, back to front.
+// its sprite/texture name); the entry gets the entity path, the drawable's type name and the owner's Transform2D
+// rectangle on the virtual screen (or RecordDrawn(content, rectangle) to give one). A drawable that records
+// nothing (e.g. one written in the game) gets one entry with no content. Graphics.ScreenRecord.LastFrame lists
+// the entries of the last DrawFrame, back to front.
 using System;
 using WaveEngine.Common.Math;
 using WaveEngine.Framework.Graphics;
@@ -47,7 +48,7 @@ namespace WaveEngine.Framework
         {
             Transform2D transform = this.Owner.FindComponent<Transform2D>(false);
             float opacity = transform != null ? transform.GlobalOpacity : 1;
-            ScreenRecord.Add(new ScreenRecordEntry(this.Owner.Path, content, rectangle, opacity));
+            ScreenRecord.Add(new ScreenRecordEntry(this.Owner.Path, this.GetType().Name, content, rectangle, opacity));
         }
     }
 }

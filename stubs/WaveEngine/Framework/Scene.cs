@@ -188,7 +188,12 @@ namespace WaveEngine.Framework
 
                 if (drawable.Owner != null && drawable.HasBeenInitialized)
                 {
+                    int recorded = ScreenRecord.Count;
                     drawable.Draw(gameTime);
+                    if (ScreenRecord.Count == recorded && drawable.Owner != null)
+                    {
+                        drawable.RecordDrawn(null);
+                    }
                 }
             }
         }

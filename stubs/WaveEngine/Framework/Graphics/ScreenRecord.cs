@@ -11,9 +11,10 @@ namespace WaveEngine.Framework.Graphics
 {
     public sealed class ScreenRecordEntry
     {
-        public ScreenRecordEntry(string entityPath, string content, RectangleF rectangle, float opacity)
+        public ScreenRecordEntry(string entityPath, string drawableType, string content, RectangleF rectangle, float opacity)
         {
             this.EntityPath = entityPath;
+            this.DrawableType = drawableType;
             this.Content = content;
             this.Rectangle = rectangle;
             this.Opacity = opacity;
@@ -22,7 +23,10 @@ namespace WaveEngine.Framework.Graphics
         /// <summary>Entity names from the root, joined by '.'.</summary>
         public string EntityPath { get; private set; }
 
-        /// <summary>The text shown, or the sprite/texture name.</summary>
+        /// <summary>The type name of the drawable component.</summary>
+        public string DrawableType { get; private set; }
+
+        /// <summary>The text shown, or the sprite/texture name (null when the drawable did not say).</summary>
         public string Content { get; private set; }
 
         /// <summary>Bounds on the virtual screen (1440x1080).</summary>
@@ -35,9 +39,10 @@ namespace WaveEngine.Framework.Graphics
         {
             return string.Format(
                 CultureInfo.InvariantCulture,
-                "{0} \"{1}\" [{2:0},{3:0} {4:0}x{5:0}]{6}",
+                "{0} {1}{2} [{3:0},{4:0} {5:0}x{6:0}]{7}",
                 this.EntityPath,
-                this.Content,
+                this.DrawableType,
+                this.Content == null ? string.Empty : " \"" + this.Content + "\"",
                 this.Rectangle.X,
                 this.Rectangle.Y,
                 this.Rectangle.Width,
@@ -77,6 +82,17 @@ namespace WaveEngine.Framework.Graphics
             lock (Sync)
             {
                 building.Add(entry);
+            }
+        }
+
+        internal static int Count
+        {
+            get
+            {
+                lock (Sync)
+                {
+                    return building.Count;
+                }
             }
         }
 
