@@ -35,7 +35,7 @@ namespace WaveEngine.Components.UI
 
         public bool RichTextEnabled { get; set; }
 
-        public int LineSpacing { get; set; }
+        public float LineSpacing { get; set; }
 
         public string FontPath { get; set; }
 
