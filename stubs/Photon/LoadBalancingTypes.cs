@@ -152,7 +152,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
         private readonly LoadBalancingClient client;
 
         public int ID { get; internal set; }
-        public string Name { get; set; }
+        public string Name { get; internal set; }
         public bool IsLocal { get; private set; }
         public Hashtable CustomProperties { get; private set; }
 
