@@ -191,7 +191,12 @@ namespace WaveEngine.Framework
 
             if (child.Parent != null)
             {
-                child.Parent.children.Remove(child);
+                child.Parent.DetachChildEntity(child);
+            }
+
+            if (child.Manager != null)
+            {
+                child.Manager.Detach(child);
             }
 
             child.Parent = this;
@@ -235,12 +240,19 @@ namespace WaveEngine.Framework
             Entity child = this.FindChild(name);
             if (child != null)
             {
-                this.children.Remove(child);
-                child.DeleteTree();
-                child.Parent = null;
+                this.DetachChildEntity(child);
             }
 
             return child;
+        }
+
+        internal void DetachChildEntity(Entity child)
+        {
+            if (this.children.Remove(child))
+            {
+                child.DeleteTree();
+                child.Parent = null;
+            }
         }
 
         internal Component FindRequired(Type type, bool isExactType)

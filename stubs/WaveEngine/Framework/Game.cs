@@ -15,8 +15,6 @@ namespace WaveEngine.Framework
     {
         private bool isActive = true;
 
-        public IApplication Application { get; private set; }
-
         public bool HasExited
         {
             get { return WaveServices.Platform != null && WaveServices.Platform.ExitRequested; }
@@ -25,7 +23,6 @@ namespace WaveEngine.Framework
         /// <summary>Starts the game with a fresh set of engine services.</summary>
         public virtual void Initialize(IApplication application)
         {
-            this.Application = application;
             WaveServices.Reset();
         }
 

@@ -39,7 +39,7 @@ namespace WaveEngine.Framework.Managers
 
             if (entity.Parent != null)
             {
-                entity.Parent.DetachChild(entity.Name);
+                entity.Parent.DetachChildEntity(entity);
             }
 
             if (entity.Manager != null && entity.Manager != this)
