@@ -224,7 +224,7 @@ namespace WaveEngine.Framework
             }
         }
 
-        public void RemoveChild(Entity child)
+        private void RemoveChild(Entity child)
         {
             if (this.children.Remove(child))
             {
