@@ -1,7 +1,6 @@
 namespace DBM.Scenes.GamePlay.Components
 {
     using DBM.Common.Entities;
-    using DBM.Services.SoundService;
     using WaveEngine.Framework.Services;
     using System.Linq;
     using DBMGameModel.Logic;

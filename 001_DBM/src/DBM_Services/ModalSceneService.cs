@@ -9,7 +9,6 @@ using WaveEngine.Components.Transitions;
 using DBM.Common;
 using DBM.Extensions;
 using WaveEngine.Extensions;
-using DBM.Common.Pools;
 
 namespace DBM.Services
 {

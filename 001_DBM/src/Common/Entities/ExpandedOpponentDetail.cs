@@ -11,8 +11,6 @@ namespace DBM.Scenes.GamePlay.Entities
     using WaveEngine.Framework.Graphics;
     using WaveEngine.Common.Math;
     using WaveEngine.Extensions.Components;
-    using WaveEngine.Common.Utilities;
-    using WaveEngine.Extensions.Animation;
     using WaveEngine.Extensions.ITasks;
     using WaveEngine.Framework.Services;
     using DBM.Services;

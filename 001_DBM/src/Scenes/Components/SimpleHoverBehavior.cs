@@ -7,7 +7,6 @@ namespace DBM.Scenes.GamePlay.Components
     using WaveEngine.Common.Math;
     using WaveEngine.Framework.Services;
     using DBM.Common.Layers;
-    using DBM.Services.SoundService;
     using WaveEngine.Framework.Physics2D;
 
     public class SimpleHoverBehavior : Behavior

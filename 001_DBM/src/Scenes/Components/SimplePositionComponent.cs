@@ -11,7 +11,6 @@ namespace DBM.Scenes.GamePlay.Components
     using WaveEngine.Common.Graphics;
     using DBM.Common.Layers;
     using WaveEngine.Components.Graphics2D;
-    using DBM.Services.SoundService;
     using DBM.Common;
 
     public class SimplePositionComponent : Component

@@ -122,17 +122,15 @@ namespace WaveEngine.Framework.Services
         }
     }
 
+    // A task in process is running; a completed one is finished.
     public enum TaskState
     {
-        None,
-        Waiting,
-        Running,
-        Process,
-        Paused,
         Stopped,
+        Running,
+        Process = Running,
+        Paused,
         Finished,
-        Completed,
-        Aborted,
+        Completed = Finished,
         Error,
     }
 }

@@ -4,8 +4,7 @@ using DBM.Common.Layers;
 using DBM.Factories;
 using DBM.Resources;
 using static DBM.Resources.Atlas;
-using DBM.Resources.Sprites;
-using DBM.Resources.Sounds.BS;
+using static DBM.Resources.Sprites;
 using DBM.Scenes.MainMenu.Components;
 using DBMGameModel.Info;
 using Newtonsoft.Json;
@@ -24,10 +23,8 @@ using WaveEngine.Framework.Animation;
 using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Physics2D;
 using WaveEngine.Framework.Services;
-using WaveEngine.Framework.Tasks;
 using WaveEngine.Framework.UI;
 using WaveEngine.Components.Graphics2D;
-using DBM.Scenes.Common;
 using DBM.Scenes.GamePlay;
 
 namespace DBM.Scenes.MainMenu

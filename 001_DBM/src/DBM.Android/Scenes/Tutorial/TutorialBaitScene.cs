@@ -4,7 +4,7 @@ using DBM.Common.Layers;
 using DBM.Extensions;
 using DBM.Factories;
 using static DBM.Resources.Atlas;
-using DBM.Resources.Sprites;
+using static DBM.Resources.Sprites;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Scenes.Tutorial;
 using DBM.Scenes.Tutorial.Behaviors;

@@ -1,7 +1,7 @@
 using System;
 using DBM.Common.Layers;
 using DBM.Factories;
-using DBM.Resources.Sprites;
+using static DBM.Resources.Sprites;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Scenes.Tutorial;
 using WaveEngine.Common.Math;

@@ -4,7 +4,7 @@ using DBM.Factories;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Scenes.Tutorial.Behaviors;
 using DBM.Scenes.Tutorial.Components;
-using DBM.Resources.Sprites;
+using static DBM.Resources.Sprites;
 using WaveEngine.Common.Math;
 using WaveEngine.Extensions.ITasks;
 using WaveEngine.Framework;

@@ -1,9 +1,7 @@
 using System.Linq;
 using DBM.Common.Entities;
 using DBM.Common.Layers;
-using DBM.Common.Managers;
 using DBM.Factories;
-using DBM.Scenes.BiomeSelector.Components;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Scenes.Tutorial.Behaviors;
 using WaveEngine.Common.Math;

@@ -4,7 +4,6 @@ namespace DBM.Common.Components
     using DBM.Common.Entities;
     using WaveEngine.Common.Math;
     using WaveEngine.Framework;
-    using WaveEngine.WaveExtensions.UI;
     using WaveEngine.Framework.UI;
 
     /// <summary>

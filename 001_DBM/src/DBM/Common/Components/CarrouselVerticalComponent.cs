@@ -6,7 +6,6 @@ namespace DBM.Common.Components
     using WaveEngine.Components.Graphics2D;
     using WaveEngine.Framework;
     using WaveEngine.Framework.Graphics;
-    using WaveEngine.WaveExtensions.UI;
     using WaveEngine.Framework.UI;
 
     /// <summary>

@@ -10,7 +10,6 @@ namespace DBM.Common.Components
     using WaveEngine.Framework.Graphics;
     using WaveEngine.Framework.Services;
     using WaveEngine.Framework.UI;
-    using WaveEngine.WaveExtensions.UI;
     using Template = Resources.Atlas;
 
     public class EdgeAlignmentComponent : Component, IDisposable

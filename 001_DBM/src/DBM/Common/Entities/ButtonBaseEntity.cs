@@ -15,11 +15,8 @@ using WaveEngine.Framework.Physics2D;
 using static DBM.Resources.Audio;
 using DBM.Resources;
 using DBM.Services;
-using DBM.ViewModels;
 using DBM.Scenes.MainMenu.Components;
-using DBM.EventArgs;
 using DBM.Factories;
-using WaveEngine.Extensions.ITasksArgs;
 using DBM.Common.Entities;
 
 namespace DBM.Common.Entities

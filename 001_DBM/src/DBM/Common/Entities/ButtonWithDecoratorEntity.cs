@@ -13,11 +13,8 @@ using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Physics2D;
 using DBM.Resources;
 using DBM.Services;
-using DBM.ViewModels;
 using DBM.Scenes.MainMenu.Components;
-using DBM.EventArgs;
 using DBM.Factories;
-using WaveEngine.Extensions.ITasksArgs;
 
 namespace DBM.Common.Entities
 {

@@ -1,7 +1,6 @@
 using DBM.Common;
 using DBM.Common.Entities;
 using DBM.Services;
-using DBMGameModel.Constants;
 using DBMGameModel.Info;
 using DBMGameModel.Logic;
 using System;

@@ -1,4 +1,3 @@
-using DBM.Common.ResolutionAlgorithm;
 using DBMGameModel.Logic;
 using DBMGameModel.Logic.Abilities.Targets;
 using System;

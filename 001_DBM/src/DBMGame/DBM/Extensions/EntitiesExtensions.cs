@@ -5,7 +5,6 @@ using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Physics2D;
 using WaveEngine.Framework.Services;
 using System.Linq;
-using WaveEngine.Components.Effects;
 
 namespace DBM.Extensions
 {

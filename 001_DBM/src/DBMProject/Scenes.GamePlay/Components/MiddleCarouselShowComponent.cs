@@ -1,5 +1,4 @@
 using DBM.Common;
-using DBM.Common.Component_Factories;
 using DBM.Common.Entities;
 using DBM.Factories;
 using DBMGameModel.Logic;

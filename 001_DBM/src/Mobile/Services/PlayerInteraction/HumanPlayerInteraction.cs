@@ -1,5 +1,4 @@
 using DBM.AI;
-using DBM.TourServer;
 using DBMGameModel;
 using DBMGameModel.Logic;
 using DBMGameModel.Logic.Abilities;

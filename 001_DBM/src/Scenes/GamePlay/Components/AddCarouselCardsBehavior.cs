@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using DBM.Common;
-using DBM.Common.Behaviors;
 using DBM.Common.Components;
 using DBM.Common.Entities;
 using DBM.Common.Layers;
-using DBM.Common.Scenes;
 using DBM.Factories;
 using DBM.Resources;
-using DBM.Scenes.DeckBuilding.Components;
 
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;
@@ -17,7 +14,6 @@ using WaveEngine.Components.Graphics2D;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Animation;
 using WaveEngine.Framework.Graphics;
-using WaveEngine.Framework.Resources;
 using WaveEngine.Framework.Services;
 using WaveEngine.Framework.Sound;
 using WaveEngine.Framework.UI;

@@ -3,7 +3,6 @@ using WaveEngine.Framework;
 using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Services;
 using DBM.Common.Components;
-using DBMGameModel.Logic.Monsters;
 
 namespace DBM.Scenes.GamePlay.Components
 {

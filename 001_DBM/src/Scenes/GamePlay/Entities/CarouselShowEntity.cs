@@ -12,7 +12,6 @@ namespace DBM.Scenes.GamePlay.Entities
     using WaveEngine.Framework.Services;
     using WaveEngine.Common;
     using WaveEngine.Common.Math;
-    using WaveEngine.Common.Utilities;
     using WaveEngine.Framework.Managers;
     using DBM.Common.Layers;
 

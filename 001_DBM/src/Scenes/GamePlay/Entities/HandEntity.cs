@@ -2,7 +2,6 @@ namespace DBM.Scenes.GamePlay.Entities
 {
     using System.Runtime.Serialization;
     using DBM.Scenes.GamePlay.Components;
-    using DBMGameModel.Helpers;
     using WaveEngine.Common;
     using WaveEngine.Common.Math;
     using WaveEngine.Extensions.Behaviors;

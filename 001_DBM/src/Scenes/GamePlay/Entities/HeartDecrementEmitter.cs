@@ -8,7 +8,6 @@ namespace DBM.Scenes.GamePlay.Entities
     using DBM.Services;
     using WaveEngine.Common;
     using WaveEngine.Common.Math;
-    using WaveEngine.Extensions.Animation;
     using WaveEngine.Extensions.Behaviors;
     using WaveEngine.Extensions.ITasks;
     using WaveEngine.Framework;

@@ -11,9 +11,7 @@ namespace DBM.Scenes.GamePlay.Entities
     using WaveEngine.Framework.Services;
     using WaveEngine.Common;
     using WaveEngine.Common.Math;
-    using DBMGameModel.Logic.GameAbilities;
     using DBM.Scenes.MainMenu.Online.Entities;
-    using DBMGameModel.Helpers;
     using DBM.Common.Components;
     using DBM.Common.Layers;
 

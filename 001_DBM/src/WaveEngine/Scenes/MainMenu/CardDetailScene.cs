@@ -3,7 +3,6 @@ using DBM.Common.Components;
 using DBM.Common.Entities;
 using DBM.Common.Layers;
 using DBM.Factories;
-using DBM.Resources.Resources;
 using DBM.Resources;
 using DBMGameModel.Logic;
 using System;
@@ -12,19 +11,13 @@ using WaveEngine.Common.Math;
 using WaveEngine.Components.Gestures;
 using WaveEngine.Components.UI;
 using WaveEngine.Extensions.ITasks;
-using WaveEngine.Extensions.Managers;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Physics2D;
 using WaveEngine.Framework.Services;
 using WaveEngine.Framework.UI;
 using DBMGameModel;
-using DBMGameModel.Logic.CardEffects;
 using WaveEngine.Framework.Graphics;
-using WaveEngine.Extensions.Scenes;
-using WaveEngine.Components.Models;
-using WaveEngine.Framework.Models;
 using DBM.Scenes.GamePlay;
-using DBM.Common.Utils;
 
 namespace DBM.Scenes.MainMenu
 {

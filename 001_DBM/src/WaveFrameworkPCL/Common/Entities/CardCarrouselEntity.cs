@@ -7,7 +7,6 @@ using WaveEngine.Framework.Physics2D;
 using WaveEngine.Framework.Services;
 using WaveEngine.Extensions.Behaviors;
 using WaveEngine.Extensions.Resources;
-using WaveEngine.Extensions.Extensions;
 using WaveEngine.Common.Math;
 using System.Linq;
 using DBM.Common.Components;

@@ -3,7 +3,6 @@ using WaveEngine.Common.Math;
 using WaveEngine.Components.UI;
 using WaveEngine.Extensions.Behaviors;
 using WaveEngine.Extensions.Resources;
-using WaveEngine.Extensions.Extensions;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Services;

@@ -1,6 +1,5 @@
 using System;
 using WaveEngine.Common.Math;
-using WaveEngine.Extensions.Managers;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Managers;
@@ -11,7 +10,6 @@ using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Physics2D;
 using WaveEngine.Extensions.Components;
 using WaveEngine.Extensions.Drawables;
-using WaveEngine.Extensions.Tweening;
 using WaveEngine.Components.Gestures;
 using WaveEngine.Components.UI;
 using DBM.Common;

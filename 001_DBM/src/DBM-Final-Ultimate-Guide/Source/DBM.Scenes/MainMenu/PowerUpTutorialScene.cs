@@ -14,7 +14,6 @@ using static DBM.Resources.Atlas;
 using DBM.Scenes.GamePlay;
 using WaveEngine.Common.Graphics;
 using WaveEngine.Common.Math;
-using DBM.Settings;
 using DBM.Resources;
 
 namespace DBM.Scenes.MainMenu

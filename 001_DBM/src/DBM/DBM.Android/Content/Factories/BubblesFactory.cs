@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DBM.Scenes.GamePlay.Entities;
-using WaveEngine.Feature.Text;
 using DBM.Factories;
 using WaveEngine.Components.Graphics2D;
 using WaveEngine.Common.Math;
@@ -9,7 +8,6 @@ using DBM.Common.Layers;
 using WaveEngine.Common.Graphics;
 using DBM.Scenes.GamePlay;
 using DBMGameModel.Logic;
-using DBM.Scenes.Navigation;
 using WaveEngine.Components.UI;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Graphics;

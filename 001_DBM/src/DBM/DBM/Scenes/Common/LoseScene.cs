@@ -1,18 +1,16 @@
 namespace DBM.Scenes.GamePlay
 {
     using System;
-    using DBM.Audio;
     using DBM.Common;
     using DBM.Common.Entities;
     using DBM.Common.Layers;
     using DBM.Factories;
     using DBM.Resources;
     using static DBM.Resources.Audio;
-    using DBM.Resources.Sprites;
+    using static DBM.Resources.Sprites;
     using DBM.Scenes.MainMenu;
     using DBM.Services;
     using DBM.Services.Log;
-    using DBM.Services.Net;
     using DBMGameModel.Logic;
     using DBMGameProject.Storage;
     using WaveEngine.Common.Graphics;

@@ -6,7 +6,6 @@ namespace DBM.Scenes.GamePlay
     using DBM.Common;
     using DBM.Extensions;
     using DBM.Factories;
-    using DBM.Scenes.GamePlay.Transitions;
     using DBM.Scenes.MainMenu;
     using DBM.Services;
     using DBM.Services.AppPurchase;
@@ -14,8 +13,6 @@ namespace DBM.Scenes.GamePlay
     using DBMGameModel;
     using DBMGameModel.Info;
     using DBMGameModel.Logic;
-    using DBMGameModel.Rules;
-    using DBMGameModel.Rules.Exceptions;
     using DBMGameProject.Storage;
     using WaveEngine.Components;
     using WaveEngine.Extensions.Behaviors;

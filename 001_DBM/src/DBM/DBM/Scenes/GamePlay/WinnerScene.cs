@@ -1,7 +1,7 @@
 using DBM.Common.Entities;
 using DBM.Common.Layers;
 using DBM.Factories;
-using DBM.Resources.Sprites;
+using static DBM.Resources.Sprites;
 using static DBM.Resources.Audio;
 using static DBM.Resources.Atlas;
 using DBM.Scenes.MainMenu;

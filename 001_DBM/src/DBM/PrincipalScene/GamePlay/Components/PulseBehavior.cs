@@ -13,7 +13,6 @@ namespace DBM.Scenes.GamePlay.Components
     using WaveEngine.Framework.Animation;
     using WaveEngine.Framework.Graphics;
     using WaveEngine.Framework.Physics2D;
-    using WaveEngine.Framework.Resources;
     using WaveEngine.Framework.Services;
 
     using ITasks = WaveEngine.Extensions.ITasks;

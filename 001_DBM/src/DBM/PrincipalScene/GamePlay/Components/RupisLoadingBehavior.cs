@@ -11,7 +11,6 @@ namespace DBM.Scenes.GamePlay.Components
     using WaveEngine.Extensions.Components;
     using WaveEngine.Framework;
     using WaveEngine.Framework.Graphics;
-    using WaveEngine.Framework.Resources;
     using WaveEngine.Framework.Services;
 
     using DBM.Common.Layers;

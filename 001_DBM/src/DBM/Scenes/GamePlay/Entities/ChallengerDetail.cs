@@ -11,7 +11,6 @@ using DBM.Resources;
 using static DBM.Resources.Atlas;
 using WaveEngine.Common.Math;
 using WaveEngine.Extensions.Behaviors;
-using DBMGameModel.Constants;
 using DBMGameModel.Info;
 using DBMGameModel.Logic;
 using WaveEngine.Extensions;
@@ -23,7 +22,6 @@ using WaveEngine.Components.Gestures;
 using DBM.Services;
 using DBM.Scenes.GamePlay.Components;
 using WaveEngine.Extensions.ITasks;
-using DBM.Settings;
 using WaveEngine.Framework.Services;
 
 namespace DBM.Scenes.GamePlay.Entities

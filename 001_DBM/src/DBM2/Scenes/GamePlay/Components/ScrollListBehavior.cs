@@ -10,14 +10,11 @@ using WaveEngine.Components.Gestures;
 using WaveEngine.Components.Graphics2D;
 using WaveEngine.Components.UI;
 using WaveEngine.Extensions.Behaviors;
-using WaveEngine.Extensions.Graphics2D;
 using WaveEngine.Extensions.ITasks;
-using WaveEngine.Extensions.Screens;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Animation;
 using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Physics2D;
-using WaveEngine.Framework.Physics2D.Graphics;
 using WaveEngine.Framework.Services;
 
 namespace DBM.Scenes.GamePlay.Components

@@ -3,7 +3,6 @@ using DBM.Common.Entities;
 using DBM.Factories;
 using DBM.Resources;
 using DBMGameModel.Info;
-using DBMGameProject.MainMenu;
 using DBMGameProject.Storage;
 using System;
 using System.Linq;
@@ -15,7 +14,6 @@ using WaveEngine.Framework;
 using WaveEngine.Framework.Services;
 using WaveEngine.Components;
 using DBM.Services.AppPurchase;
-using DBM.Scenes.MainMenu.Players;
 using DBM.Scenes.MainMenu.Components;
 using DBM.Scenes.MainMenu.Online;
 

@@ -17,7 +17,6 @@ using WaveEngine.Extensions.ITasks;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Services;
 using WaveEngine.Components.Transitions;
-using DBM.Scenes.GamePlay.Behaviors;
 
 namespace DBM.Scenes.GamePlay
 {

@@ -1,6 +1,6 @@
 using DBM.Factories;
 using DBM.Resources;
-using DBM.Resources.NinePatchs;
+using static DBM.Resources.NinePatchs;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.UI;
 using WaveEngine.Extensions.Components;

@@ -6,7 +6,6 @@ using DBM.Factories;
 using DBM.Scenes.GamePlay.Components;
 
 using DBMGameModel.Logic;
-using DBMGameModel.Logic.SummonableOwners.CardOwners;
 
 using WaveEngine.Common.Math;
 using WaveEngine.Framework;

@@ -14,7 +14,6 @@ namespace DBM.Scenes.GamePlay.Components
     using DBM.Scenes.Tutorial;
 
     using DBMGameModel.Logic;
-    using DBMGameModel.Logic.Serializable;
 
     using WaveEngine.Common.Math;
     using WaveEngine.Extensions.Behaviors;

@@ -9,9 +9,7 @@ using System;
 using System.Collections.Generic;
 using WaveEngine.Common.Math;
 using WaveEngine.Extensions;
-using WaveEngine.Extensions.GameActions;
 using WaveEngine.Extensions.ITasks;
-using WaveEngine.Extensions.Scheduler;
 using WaveEngine.Framework.Services;
 
 namespace DBM.Scenes.MainMenu.Online

@@ -1,7 +1,7 @@
 using DBM.Common;
 using DBM.Common.Layers;
 using DBM.Resources;
-using DBM.Resources.NinePatchs;
+using static DBM.Resources.NinePatchs;
 using DBM.Services.Online;
 using System;
 using WaveEngine.Adapter;
@@ -12,7 +12,7 @@ using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Services;
 using DBM.Factories;
 using DBM.Scenes.MainMenu.Online.Entities;
-using DBM.Resources.Fonts;
+using static DBM.Resources.Fonts;
 using DBM.Common.Components;
 using WaveEngine.Framework.Animation;
 using WaveEngine.Extensions.Components;
@@ -22,7 +22,7 @@ using WaveEngine.Framework.Managers;
 using WaveEngine.Components.Graphics2D;
 using DBM.Common.Entities;
 using WaveEngine.Framework.Sound;
-using DBM.Resources.Sprites;
+using static DBM.Resources.Sprites;
 using DBMGameModel.Logic.OnlineModels;
 using WaveEngine.Materials;
 using WaveEngine.Framework.Physics2D;
@@ -32,7 +32,6 @@ using DBMGameModel;
 using DBMGameModel.Info;
 using DBMGameProject.Storage;
 using WaveEngine.Common.Math;
-using DBM.Resources.Strings;
 using WaveEngine.Extensions.ITasks;
 
 namespace DBM.Scenes.MainMenu.Online

@@ -12,7 +12,6 @@ using WaveEngine.Extensions.Resources;
 using WaveEngine.Materials;
 using WaveEngine.Framework.Animation;
 using WaveEngine.Components.Gestures;
-using WaveEngine.Framework.Particles;
 using WaveEngine.Components.Graphics3D;
 using DBM.Common.Entities;
 using DBM.Common.Layers;
@@ -26,7 +25,6 @@ using static DBM.Resources.Audio;
 using static DBM.Resources.Atlas;
 using WaveEngine.Extensions.ITasks;
 using DBM.AI;
-using DBM.Common.System2d;
 using WaveEngine.Extensions.Components;
 
 namespace DBM.Scenes.GamePlay.Entities

@@ -5,7 +5,6 @@ namespace DBM.Scenes.GamePlay.Components
     using WaveEngine.Components.Gestures;
     using WaveEngine.Framework;
     using WaveEngine.Framework.Graphics;
-    using WaveEngine.Framework.Threading;
 
     public class HorizontalScrollBheavior : Behavior
     {

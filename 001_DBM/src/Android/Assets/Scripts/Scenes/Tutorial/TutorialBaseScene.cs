@@ -1,10 +1,10 @@
-namespace ZALRIRO.Scenes.Tutorial
+namespace DBM.Scenes.Tutorial
 {
-    using ZALRIRO.Common;
-    using ZALRIRO.Common.Layers;
-    using ZALRIRO.Extensions;
-    using ZALRIRO.Factories;
-    using ZALRIRO.Services.StopWatchService;
+    using DBM.Common;
+    using DBM.Common.Layers;
+    using DBM.Extensions;
+    using DBM.Factories;
+    using DBM.Services.StopWatchService;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -22,7 +22,7 @@ namespace ZALRIRO.Scenes.Tutorial
     using WaveEngine.Framework.Services;
     using WaveEngine.Materials;
 
-    public abstract class TutorialBaseScene : ZALRIROBaseScene
+    public abstract class TutorialBaseScene : DBMBaseScene
     {
         private CommonStopWatchService stopWatchService;
         private Entity blackPanel;
@@ -39,7 +39,7 @@ namespace ZALRIRO.Scenes.Tutorial
         protected bool hand1Vertical;
         protected bool hand2Flip;
         protected bool hand2Vertical;
-        protected ZALRIRO.Resources.Sprites.BackgroundMask backgroundMask;
+        protected DBM.Resources.Sprites.BackgroundMask backgroundMask;
         protected ITask flowTask;
         protected Dictionary<Entity, Scene> detachedEntitiesByScene;
         protected Dictionary<Entity, Entity> detachedEntitiesByEntity;
@@ -59,7 +59,7 @@ namespace ZALRIRO.Scenes.Tutorial
 
             this.stopWatchService = WaveServices.GetService<CommonStopWatchService>();
 
-            string materialPath = WaveEngine.Extensions.Resources.ResourceManager.GetResourcePath(ZALRIRO.Resources.Sprites.BackgroundMask.mascara_black);
+            string materialPath = WaveEngine.Extensions.Resources.ResourceManager.GetResourcePath(DBM.Resources.Sprites.BackgroundMask.mascara_black);
             Texture2D texture2d = this.Assets.LoadAsset<Texture2D>(materialPath);
             this.blackPanel = new Entity()
                                 .AddComponent(new Transform2D
@@ -149,7 +149,7 @@ namespace ZALRIRO.Scenes.Tutorial
         {
             this.hand1Position = Vector2.Zero;
             this.hand2Position = Vector2.Zero;
-            this.backgroundMask = ZALRIRO.Resources.Sprites.BackgroundMask.mascara_black;
+            this.backgroundMask = DBM.Resources.Sprites.BackgroundMask.mascara_black;
 
             this.hand1Flip = false;
             this.hand1Vertical = false;

@@ -1,7 +1,7 @@
-namespace ZALRIRO.Scenes.Tutorial
+namespace DBM.Scenes.Tutorial
 {
-    using ZALRIRO.Factories;
-    using ZALRIRO.Scenes.GamePlay.Entities;
+    using DBM.Factories;
+    using DBM.Scenes.GamePlay.Entities;
     using System;
     using System.Linq;
     using WaveEngine.Common.Math;

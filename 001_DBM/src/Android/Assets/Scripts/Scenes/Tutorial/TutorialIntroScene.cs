@@ -1,12 +1,12 @@
-namespace ZALRIRO.Scenes.Tutorial
+namespace DBM.Scenes.Tutorial
 {
-    using ZALRIRO.Common.Layers;
-    using ZALRIRO.Extensions;
-    using ZALRIRO.Factories;
-    using ZALRIRO.Resources;
-    using ZALRIRO.Resources.Sprites;
-    using ZALRIRO.Scenes.GamePlay.Components;
-    using ZALRIRO.Scenes.GamePlay.Entities;
+    using DBM.Common.Layers;
+    using DBM.Extensions;
+    using DBM.Factories;
+    using DBM.Resources;
+    using static DBM.Resources.Sprites;
+    using DBM.Scenes.GamePlay.Components;
+    using DBM.Scenes.GamePlay.Entities;
     using System;
     using WaveEngine.Common.Graphics;
     using WaveEngine.Common.Math;
@@ -187,7 +187,7 @@ namespace ZALRIRO.Scenes.Tutorial
                     Scale = new Vector2(8.7f),
                     Effect = SpriteEffects.FlipHorizontally
                 })
-                .AddComponent(new SpriteAtlasEnum(ZALRIRO.Resources.Atlas.KingcroakAnim.frame_01));
+                .AddComponent(new SpriteAtlasEnum(DBM.Resources.Atlas.KingcroakAnim.frame_01));
 
             var king_animation = new Animation2D();
             king_animation.CurrentAnimation = "Idle";

@@ -1,8 +1,8 @@
-namespace ZALRIRO.Scenes.Tutorial
+namespace DBM.Scenes.Tutorial
 {
-    using ZALRIRO.Extensions;
-    using ZALRIRO.Factories;
-    using ZALRIRO.Scenes.GamePlay.Entities;
+    using DBM.Extensions;
+    using DBM.Factories;
+    using DBM.Scenes.GamePlay.Entities;
     using System;
     using WaveEngine.Common.Math;
     using WaveEngine.Extensions;
@@ -38,7 +38,7 @@ namespace ZALRIRO.Scenes.Tutorial
             Vector2 nextHand1Position = Vector2.Zero;
             Vector2 nextHand2Position = Vector2.Zero;
             Vector2 nextBackgroundMaskPosition = Vector2.Zero;
-            ZALRIRO.Resources.Sprites.BackgroundMask nextBackgroundMask = ZALRIRO.Resources.Sprites.BackgroundMask.mascara_black;
+            DBM.Resources.Sprites.BackgroundMask nextBackgroundMask = DBM.Resources.Sprites.BackgroundMask.mascara_black;
 
             var texts = TutorialStringFactory.Message(pageEnum);
             string firstText = texts[0];

@@ -2,8 +2,6 @@ using DBM.Common;
 using DBM.Common.Components;
 using DBM.Common.Entities;
 using DBM.Common.Layers;
-using DBM.Entities;
-using DBM.Entities.Labels;
 using DBM.Factories;
 using DBM.Resources;
 using DBM.Scenes.MainMenu.Components;

@@ -1,8 +1,7 @@
 using DBM.Common.Layers;
-using DBM.Entities.Buttons;
 using DBM.Resources;
 using static DBM.Resources.Audio;
-using DBM.Resources.NinePatchs;
+using static DBM.Resources.NinePatchs;
 using DBM.Services;
 using System;
 using System.Collections.Generic;

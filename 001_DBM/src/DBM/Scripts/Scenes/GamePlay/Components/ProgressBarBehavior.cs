@@ -1,5 +1,4 @@
 using System;
-using WaveEngine.Utilities;
 
 using DBM.Services;
 
@@ -7,7 +6,6 @@ using WaveEngine.Framework;
 using WaveEngine.Framework.Services;
 
 using WaveEngine.Framework.Graphics;
-using WaveEngine.Framework.Serialization;
 using WaveEngine.Extensions.Behaviors;
 
 namespace DBM.Scenes.GamePlay.Components{

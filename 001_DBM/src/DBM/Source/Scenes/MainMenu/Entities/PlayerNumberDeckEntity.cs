@@ -10,7 +10,6 @@ using WaveEngine.Extensions;
 using WaveEngine.Extensions.Behaviors;
 using WaveEngine.Extensions.Drawables;
 using WaveEngine.Extensions.ITasks;
-using WaveEngine.Extensions.Managers;
 using WaveEngine.Framework;
 using WaveEngine.Framework.Graphics;
 

@@ -19,14 +19,11 @@ using WaveEngine.Framework.Animation;
 using DBMGameModel.Logic;
 using WaveEngine.Framework.Managers;
 using System.Collections;
-using WaveEngine.Extensions.Managers;
 using WaveEngine.Extensions.ITasks;
 using WaveEngine.Components.UI;
 using WaveEngine.Extensions.Components;
 using WaveEngine.Framework.Physics2D;
-using DBMGameModel.Logic.Basics;
 using WaveEngine.Extensions.Drawables;
-using WaveEngine.Components.Fonts;
 using DBMGameModel.Info;
 using DBM.Common.Components;
 

@@ -1,5 +1,4 @@
 using DBM.Common.Components;
-using DBM.Components;
 using DBM.Factories;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Scenes.MainMenu.Entities;

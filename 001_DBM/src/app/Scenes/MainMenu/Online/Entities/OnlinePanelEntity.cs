@@ -2,7 +2,7 @@ using DBM.Extensions;
 using DBM.Factories;
 using DBM.Resources;
 using static DBM.Resources.Atlas;
-using DBM.Resources.NinePatchs;
+using static DBM.Resources.NinePatchs;
 using DBM.Services.Online;
 using DBMGameProject.Storage;
 using WaveEngine.Common.Math;

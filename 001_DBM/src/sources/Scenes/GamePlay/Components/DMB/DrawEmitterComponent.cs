@@ -9,9 +9,7 @@ namespace DBM.Scenes.GamePlay.Components
     using DBMGameModel.Logic;
     using Extensions;
     using Factories;
-    using Framework.Animation;
-    using Framework.Services;
-    using Resources.Audio;
+    using static Resources.Audio;
     using WaveEngine.Common.Math;
     using WaveEngine.Extensions;
     using WaveEngine.Extensions.ITasks;
@@ -19,11 +17,9 @@ namespace DBM.Scenes.GamePlay.Components
     using WaveEngine.Framework.Animation;
     using WaveEngine.Framework.Graphics;
     using WaveEngine.Framework.Managers;
-    using WaveEngine.Framework.Particles;
     using WaveEngine.Framework.Physics2D;
     using WaveEngine.Framework.Services;
     using WaveEngine.Framework.Sound;
-    using WaveEngine.Framework.Threading;
     using WaveEngine.Framework.UI;
     using Entities;
     using SceneBehaviors;

@@ -8,7 +8,6 @@ using WaveEngine.Extensions;
 using WaveEngine.Extensions.Components;
 using WaveEngine.Extensions.Drawables;
 using WaveEngine.Framework;
-using WaveEngine.Framework.Content;
 using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Managers;
 using WaveEngine.Framework.Physics2D;
