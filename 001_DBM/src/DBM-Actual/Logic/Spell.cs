@@ -1,3 +1,4 @@
+using DBMGameModel.Logic.Abilities;
 using DBMGameModel.Info;
 
 namespace DBMGameModel.Logic
