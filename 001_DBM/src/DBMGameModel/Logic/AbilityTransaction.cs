@@ -128,6 +128,30 @@ namespace DBMGameModel.Logic.Abilities
 
         #endregion
 
+        /// <summary>
+        /// Copy of this transaction for a cloned gameboard: the cards are the clones already made.
+        /// </summary>
+        public AbilityTransaction ShallowCopy(GameBoard gameboard, ref Dictionary<ILogicCard, ILogicCard> visited)
+        {
+            var copy = (AbilityTransaction)this.MemberwiseClone();
+            copy.gameboard = gameboard;
+            copy.AbilityOwner = CloneOf(this.AbilityOwner, visited);
+            copy.VisibleAbilityOwner = CloneOf(this.VisibleAbilityOwner, visited);
+            copy.FromPlayer = (Boss)CloneOf(this.FromPlayer, visited);
+
+            var ownUnits = this.AbilityOwner.Ability.AbilityUnits;
+            copy.AbilityUnits = this.AbilityUnits
+                .Select(unit => ownUnits.Contains(unit) ? copy.AbilityOwner.Ability.AbilityUnits[ownUnits.IndexOf(unit)] : unit)
+                .ToList();
+            return copy;
+        }
+
+        private static LogicCardBase CloneOf(LogicCardBase card, Dictionary<ILogicCard, ILogicCard> visited)
+        {
+            ILogicCard clone;
+            return card != null && visited.TryGetValue(card, out clone) ? (LogicCardBase)clone : card;
+        }
+
         #region Hash Functions
 
         internal byte[] GetHashBytes()
