@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DBM.AI;
+using DBM.Extensions;
+using DBM.Services;
+using DBM.Services.PlayerInteraction;
+using DBMGameModel;
+using DBMGameModel.Info;
+using DBMGameModel.Logic;
+using WaveEngine.Framework.Services;
+using Xunit;
+
+namespace DBM.Tests.Rules
+{
+    public class RulesTests
+    {
+        private static readonly GameDecks[] Decks = { GameDecks.BaseDeck, GameDecks.PowerUp, GameDecks.PlayerChoice, GameDecks.ToolsHeroKind };
+
+        private static CardInfoService Cards
+        {
+            get
+            {
+                if (WaveServices.GetService<CardInfoService>() == null)
+                {
+                    WaveServices.RegisterService(new CardInfoService());
+                }
+
+                return WaveServices.GetService<CardInfoService>();
+            }
+        }
+
+        [Theory]
+        [InlineData(2)]
+        [InlineData(4)]
+        public void ComputerPlayersPlayAWholeGameToItsWinner(int numberOfPlayers)
+        {
+            RandomProvider.Seed = 7 + numberOfPlayers;
+            var gameBoard = new GameBoard();
+            gameBoard.InititalizeGameBoard(numberOfPlayers, new List<BossInfo>(), Cards.GetCardInfoFromDeck(Decks));
+
+            while (gameBoard.CurrentGamePhase != GameBoard.GamePhases.EndOfGame && gameBoard.NumberOfTurns < 100)
+            {
+                gameBoard.NextStep();
+                foreach (var boss in gameBoard.Players)
+                {
+                    boss.PlayerInteraction.DoPlayerActions();
+                }
+            }
+
+            Assert.Equal(GameBoard.GamePhases.EndOfGame, gameBoard.CurrentGamePhase);
+            var winner = gameBoard.Winner;
+            Assert.NotNull(winner);
+            Assert.True(winner.Souls >= GameBoard.SOULS_TO_WIN || gameBoard.Players.Count(p => p.IsAlive) <= 1);
+        }
+
+        [Fact]
+        public void TheSameSeedDealsTheSameDecks()
+        {
+            Func<string> deal = () =>
+            {
+                RandomProvider.Seed = 42;
+                var gameBoard = new GameBoard();
+                gameBoard.InititalizeGameBoard(2, new List<BossInfo>(), Cards.GetCardInfoFromDeck(Decks));
+                return string.Join(",", gameBoard.DeckRooms.Select(r => r.UniqueID).Concat(gameBoard.DeckHeroes.Select(h => h.UniqueID)));
+            };
+
+            Assert.Equal(deal(), deal());
+        }
+
+        [Fact]
+        public void RoomsAreBuiltOnlyWhereTheRulesAllow()
+        {
+            Boss owner, opponent;
+            var gameBoard = NewBoard(out owner, out opponent);
+            var ordinary = InHand(owner, "BMA016");
+            var advanced = InHand(owner, "BMA024");
+
+            Assert.Throws<InvalidOperationException>(() => owner.PlayerInteraction.BuildRoom(ordinary, owner.Dungeon[1]));
+            Assert.Throws<InvalidOperationException>(() => owner.PlayerInteraction.BuildRoom(advanced, owner.Dungeon[0]));
+
+            owner.PlayerInteraction.BuildRoom(ordinary, owner.Dungeon[0]);
+
+            Assert.Same(ordinary, owner.Dungeon[0].TopRoom);
+            Assert.True(owner.Dungeon[0].PendingToBeBuilt);
+            Assert.DoesNotContain(ordinary, owner.RoomsInHand);
+
+            owner.PlayerInteraction.UndoBuildRoom(ordinary);
+            Assert.True(owner.Dungeon[0].IsEmpty);
+            Assert.Contains(ordinary, owner.RoomsInHand);
+        }
+
+        [Fact]
+        public void BuildingTheFifthRoomLevelsUpAndFiresTheBossTrigger()
+        {
+            Boss owner, opponent;
+            var gameBoard = NewBoard(out owner, out opponent);
+            foreach (var number in new[] { "BMA016", "BMA022", "BMA020", "BMA032" })
+            {
+                owner.Dungeon[owner.DungeonSize].RoomStack.Push(NewRoom(number));
+            }
+
+            var fifth = InHand(owner, "BMA026");
+            owner.PlayerInteraction.BuildRoom(fifth, owner.Dungeon[4]);
+            gameBoard.NextGamePhase = GameBoard.GamePhases.BuildPhase_b;
+
+            gameBoard.NextStep();
+            Assert.True(owner.IsLevelUpUnlocked);
+            Assert.False(opponent.IsLevelUpUnlocked);
+
+            // The Lich's level up draws two spells when the pending transactions run.
+            gameBoard.NextStep();
+            Assert.Equal(2, owner.SpellsInHand.Count);
+        }
+
+        [Fact]
+        public void AHeroDiesInADungeonStrongEnoughAndBecomesASoul()
+        {
+            Boss owner, opponent;
+            var gameBoard = NewBoard(out owner, out opponent);
+            foreach (var number in new[] { "BMA016", "BMA022", "BMA020", "BMA032", "BMA026" })
+            {
+                owner.Dungeon[owner.DungeonSize].RoomStack.Push(NewRoom(number));
+            }
+
+            var hero = SendHero(gameBoard, owner, "BMA059");
+
+            Assert.Contains(hero, owner.SoulsHeroes);
+            Assert.Equal(hero.Souls, owner.Souls);
+            Assert.Equal(0, owner.Wounds);
+        }
+
+        [Fact]
+        public void AHeroThatSurvivesTheDungeonWoundsTheBoss()
+        {
+            Boss owner, opponent;
+            var gameBoard = NewBoard(out owner, out opponent);
+            owner.Dungeon[0].RoomStack.Push(NewRoom("BMA015"));
+
+            var hero = SendHero(gameBoard, owner, "BMA059");
+
+            Assert.Contains(hero, owner.WoundsHeroes);
+            Assert.Equal(hero.Wounds, owner.Wounds);
+            Assert.Equal(0, owner.Souls);
+        }
+
+        [Fact]
+        public void ASpellTakesEffectWhenTheSpellBattleEnds()
+        {
+            Boss owner, opponent;
+            var gameBoard = NewBoard(out owner, out opponent);
+            var windfall = new Spell(Cards.GetCardInfo<SpellInfo>("BMA048"), 90);
+            owner.SpellsInHand.Add(windfall);
+
+            owner.PlayerInteraction.PlaySpell(windfall);
+
+            Assert.True(gameBoard.IsSpellBattleActive);
+            Assert.Empty(owner.RoomsInHand);
+
+            owner.PlayerInteraction.SetSpellBattleReady();
+            opponent.PlayerInteraction.SetSpellBattleReady();
+
+            Assert.False(gameBoard.IsSpellBattleActive);
+            Assert.Equal(2, owner.RoomsInHand.Count);
+            Assert.Equal(2, opponent.RoomsInHand.Count);
+            Assert.Contains(windfall, gameBoard.DiscardPileSpells);
+        }
+
+        /// <summary>
+        /// A two player board of computer players (the Lich and the Vampire Lord) with rooms and spells in the decks.
+        /// </summary>
+        private static GameBoard NewBoard(out Boss owner, out Boss opponent)
+        {
+            RandomProvider.Seed = 1;
+            var gameBoard = new GameBoard();
+            owner = new Boss(Cards.GetCardInfo<BossInfo>("BMA001"), 1, gameboard: gameBoard) { PlayerId = 1 };
+            opponent = new Boss(Cards.GetCardInfo<BossInfo>("BMA002"), 2, gameboard: gameBoard) { PlayerId = 2 };
+            gameBoard.Players = new List<Boss> { owner, opponent };
+            foreach (var boss in gameBoard.Players)
+            {
+                boss.PlayerType = Boss.PlayerTypes.AI;
+                boss.PlayerInteraction = new AIPlayerInteraction(gameBoard, boss, new FixedAI());
+            }
+
+            int uniqueID = 100;
+            foreach (var number in new[] { "BMA015", "BMA017", "BMA018", "BMA023" })
+            {
+                gameBoard.DeckRooms.Enqueue(new Room(Cards.GetCardInfo<RoomInfo>(number), uniqueID++));
+            }
+
+            foreach (var number in new[] { "BMA044", "BMA045", "BMA046" })
+            {
+                gameBoard.DeckSpells.Enqueue(new Spell(Cards.GetCardInfo<SpellInfo>(number), uniqueID++));
+            }
+
+            return gameBoard;
+        }
+
+        private static int nextRoomID = 200;
+
+        private static Room NewRoom(string number)
+        {
+            return new Room(Cards.GetCardInfo<RoomInfo>(number), nextRoomID++);
+        }
+
+        private static Room InHand(Boss boss, string number)
+        {
+            var room = NewRoom(number);
+            boss.RoomsInHand.Add(room);
+            return room;
+        }
+
+        /// <summary>
+        /// The hero goes through the boss's dungeon in the adventure phase, until it leaves the entrance queue.
+        /// </summary>
+        private static Hero SendHero(GameBoard gameBoard, Boss boss, string number)
+        {
+            var hero = new Hero(Cards.GetCardInfo<HeroInfo>(number), 300);
+            boss.EntranceQueue.Enqueue(hero);
+            boss.IsActivePlayer = true;
+            gameBoard.NextGamePhase = GameBoard.GamePhases.AdventurePhase_b;
+
+            for (int step = 0; step < 20 && boss.EntranceQueue.Contains(hero); step++)
+            {
+                gameBoard.NextStep();
+            }
+
+            Assert.DoesNotContain(hero, boss.EntranceQueue);
+            return hero;
+        }
+    }
+}
