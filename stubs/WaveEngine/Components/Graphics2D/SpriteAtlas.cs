@@ -34,10 +34,8 @@ namespace WaveEngine.Components.Graphics2D
             }
         }
 
-        public RectangleF SourceRectangle
-        {
-            get { return new RectangleF(0, 0, PlaceholderSize, PlaceholderSize); }
-        }
+        /// <summary>The part of the sprite drawn; a field, as the game crops its Width in place.</summary>
+        public RectangleF SourceRectangle = new RectangleF(0, 0, PlaceholderSize, PlaceholderSize);
 
         public bool IsGlobalAsset { get; set; }
 

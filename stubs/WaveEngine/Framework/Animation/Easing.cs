@@ -73,7 +73,7 @@ namespace WaveEngine.Framework.Animation
             this.Amplitude = 1;
         }
 
-        public float Amplitude { get; set; }
+        public double Amplitude { get; set; }
 
         protected override double EaseInCore(double t)
         {

@@ -73,7 +73,8 @@ namespace WaveEngine.Framework.Graphics
 
         public Vector2 Origin { get; set; }
 
-        public RectangleF Rectangle { get; set; }
+        /// <summary>A field, as the game changes its Width/Height in place.</summary>
+        public RectangleF Rectangle;
 
         public SpriteEffects Effect { get; set; }
 

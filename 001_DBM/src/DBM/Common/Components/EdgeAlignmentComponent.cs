@@ -162,7 +162,7 @@ namespace DBM.Common.Components
             float textureWidth = 0;
             float textureHeight = 0;
 
-            float proportion = WaveEngine.Common.Math.MathHelper.Max(0, WaveServices.ViewportManager.LimitedVirtualWidth() / Game.VIEWPORT_WIDTH) - 1;
+            float proportion = WaveEngine.Common.Math.MathHelper.Max(0, WaveServices.ViewportManager.LimitedVirtualWidth() / DBM.Game.VIEWPORT_WIDTH) - 1;
 
             float offsetX = this.proportionalMarginOffset * proportion;
             float offsetY = this.proportionalMarginOffset * proportion;

@@ -2,6 +2,7 @@ using WaveEngine.Framework.Managers;
 using WaveEngine.Framework.Services;
 using WaveEngine.Common.Math;
 using WaveEngine.Framework.Graphics;
+using WaveEngine.Extensions.Layers;
 using DBM.Extensions;
 
 namespace DBM.Common.Layers

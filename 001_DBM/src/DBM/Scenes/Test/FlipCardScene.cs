@@ -40,7 +40,7 @@ namespace DBM.Scenes.Test
             RoomInfo spellInfo = (RoomInfo)cardInfoService.GetCardInfo("BMA011");
 
             // Create Boss
-            Boss logicBoss = new Boss(bossInfo, -1, player: null);
+            Boss logicBoss = new Boss(bossInfo, -1, gameboard: null);
 
             Hero logicCard2 = new Hero(heroInfo, -1);
             var logicCard3 = new Room(spellInfo, -1, 0);

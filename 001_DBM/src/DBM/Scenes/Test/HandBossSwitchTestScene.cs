@@ -38,8 +38,8 @@ namespace DBM.Scenes.Test
             BossInfo bossInfo1 = (BossInfo)this.cardInfoService.GetCardInfo("BMA003");
             BossInfo bossInfo2 = (BossInfo)this.cardInfoService.GetCardInfo("BMA006");
 
-            this.logicBoss1 = new Boss(bossInfo1, -1, player: null);
-            this.logicBoss2 = new Boss(bossInfo2, -1, player: null);
+            this.logicBoss1 = new Boss(bossInfo1, -1, gameboard: null);
+            this.logicBoss2 = new Boss(bossInfo2, -1, gameboard: null);
 
             // Hand
             this.hand = new HandEntity(new Vector2(WaveServices.ViewportManager.VirtualWidth * 0.5f, 1000));

@@ -28,6 +28,7 @@ using static DBM.Resources.Atlas;
 using DBMGameProject.Storage;
 using System.Xml.Serialization;
 using DBM;
+using StopWatchService = DBM.Services.StopWatchService;
 using DBM.Scenes.GamePlay.Entities;
 using DBMGameModel.Logic;
 using DBMGameModel.Info;
@@ -399,9 +400,9 @@ namespace DBM.Factories
 
         public static ButtonBaseEntity CreateInGameOptionsButton()
         {
-            var pauseButton = new ButtonBaseEntity(offsetPos: new Vector2(0, 43), layerType: CustomLayers.SidePanelLayer,
-                releasedAtlas: InGameGUI.bt_options, pressedAtlas: InGameGUI.bt_options_pressed,
-                    localDrawOrder: -0.0007f, pressedSfxVolume: 0.3f, hideAtStartup: false)
+            var pauseButton = new ButtonBaseEntity(new Vector2(0, 43), CustomLayers.SidePanelLayer,
+                InGameGUI.bt_options, InGameGUI.bt_options_pressed,
+                    localDrawOrder: -0.0007f, hideAtStartaup: false)
             {
                 StayPressed = false
             };
@@ -477,9 +478,9 @@ namespace DBM.Factories
         private static ButtonBaseEntity CreatePressedButton(Type layerType, System.Enum released, System.Enum pressed, Audio.Sfx sound,
             bool hideAtStartup = false)
         {
-            var pressedButton = new ButtonBaseEntity(offsetPos: new Vector2(0, 0), layerType: layerType,
-                    releasedAtlas: released, pressedAtlas: pressed, localDrawOrder: -0.01f,
-                            pressedSfxVolume: 0.3f, hideAtStartup: hideAtStartup)
+            var pressedButton = new ButtonBaseEntity(new Vector2(0, 0), layerType,
+                    released, pressed, localDrawOrder: -0.01f,
+                            hideAtStartaup: hideAtStartup)
             {
                 PressedSfx = sound,
                 StayPressed = false
@@ -681,10 +682,10 @@ namespace DBM.Factories
 
         public static ProgressBarEntity CreateSpellBattleProgressBar(bool activateTimeOuts)
         {
-            var timer = StopWatchService.TimerId.SpellBattleTimer;
+            var timer = StopWatchService.TimerId.SpellBattleTimerSP;
             if (activateTimeOuts)
             {
-                timer = StopWatchService.TimerId.SpellBattleTimerWithTimeout;
+                timer = StopWatchService.TimerId.SpellBattleTimerMO;
             }
          
             var progressBarEntity = new ProgressBarEntity(Vector2.Zero, 141, timer,

@@ -98,9 +98,7 @@ namespace DBM.Factories
                 layerType,
                 TextAlignment.Left,
                 false,
-                1.2f,
-                xDisplacement:-.1f, 
-                yDisplacement:13.5f);
+                1.2f);
 
             //add behavior
             bubble.Entity.AddComponent(new HideWhenTouchBehavior());
@@ -118,8 +116,7 @@ namespace DBM.Factories
                 new RectangleF(position.X, position.Y, 806, 130),
                 InGameGUI.bg_player_turn_panel,
                 layerType,
-                align:TextAlignment.Left,
-                globe: false);
+                TextAlignment.Left);
 
             //add behavior
             bubble.Entity.AddComponent(new HideWhenTouchBehavior());

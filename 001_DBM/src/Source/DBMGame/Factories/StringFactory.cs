@@ -88,7 +88,7 @@ namespace DBM.Factories
         /// <param name="numberOfLines"></param>
         /// <param name="scale"></param>
         /// <returns></returns>
-        public static Vector2 GetSize(string longestLine, int numberOfLines, float scale)
+        public static Vector2 GetSize(string longestLine, int numberOfLines, float scale = 1f)
         {
             int whiteSpaces = 0, upperCase = 0, lowerCase = 0;
 

@@ -55,7 +55,7 @@ namespace DBM.Common.Entities
             this.originScale = card.Transform2D.Scale;
             this.originPosition = card.Transform2D.Position;
 
-            this.isSelected = card.Attributes.BorderStyle != BorderStyles.NONE;
+            this.isSelected = card.Attributes.BorderStyle != BorderStyles.None;
 
             this.card = CardsFactory.CreateInGameCard(card.Attributes.LogicCard, card.Transform2D.Position,
                 Common.Layers.CustomLayers.TopCardsLayer,

@@ -41,7 +41,7 @@ namespace DBM.Scenes.Test
             Entity panelEntity = ninepatchEntity.AddComponent(new TouchGestures() { EnabledGestures = SupportedGesture.Translation | SupportedGesture.Scale });
             this.EntityManager.Add(panelEntity);
 
-            Transform2D panelTransform = panelEntity.FindComponent<Transform2D>(cache: true);
+            Transform2D panelTransform = panelEntity.FindComponent<Transform2D>();
             Slider horizontalSlider = this.CreateSlider("Width", (int newValue) => panelTransform.Rectangle.Width = newValue);
             Slider verticalSlider = this.CreateSlider("Height", (int newValue) => panelTransform.Rectangle.Height = newValue);
             Slider rotationSlider = this.CreateSlider("Rotation", (int newValue) => panelTransform.Rotation = MathHelper.ToRadians(newValue), -90, 90);

@@ -73,7 +73,9 @@ namespace DBM.Resources
             settings_slider_bar,
             settings_slider_button,
             settings_slider_separator,
-            wave_logo_creditos
+            wave_logo_creditos,
+            logo,
+            logo_legendary
         }
 
         [AtlasAsset(Path = DECKEXPANSION)]
@@ -119,7 +121,9 @@ namespace DBM.Resources
             torch,
             winner_bg,
             winner_boss_shine,
-            winner_soul_shine
+            winner_soul_shine,
+            MenuLogo,
+            MenuLogoLegendary
         }
 
         [AtlasAsset(Path = COMMON_INGAME, IsGlobalAsset = true)]
@@ -238,6 +242,13 @@ namespace DBM.Resources
             winner_txt,
             wound_icon,
             wound_icon_empty,
+            legendary_bar,
+            _87_0,
+            heroes_atown_top,
+            card_top_type_monster,
+            card_top_type_monster_advanced,
+            card_top_type_hero,
+            card_top_type_hero_advanced,
         }
         
         [AtlasAsset(Path = KINGCROAK_TUTORIAL)]

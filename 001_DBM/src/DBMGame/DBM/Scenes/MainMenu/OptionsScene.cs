@@ -1,5 +1,6 @@
 using DBM.Common;
 using DBM.Common.Entities;
+using DBM.Common.Layers;
 using DBM.Factories;
 using DBM.Resources;
 using DBM.Scenes.MainMenu;
@@ -69,7 +70,7 @@ namespace DBM.Scenes.MainMenu
             int positionOffset = 0;
             var tutorialYPos = yOrigin + offsetFromLogo * positionOffset++;
 
-            this.tutorial = new ButtonWithLabelEntity(new Vector2(centerH, tutorialYPos), CustomLayers.BackAlphaLayer, Common.options_bt, Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, -0.01f, 0.3f) { Label = "TUTORIAL" };
+            this.tutorial = new ButtonWithLabelEntity(new Vector2(centerH, tutorialYPos), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, -0.01f, 0.3f) { Label = "TUTORIAL" };
             this.tutorial.ButtonTap += (o, e) =>
             {
                 var tutorialsScreenContext = new ScreenContext(new TutorialSelectionScene());
@@ -78,7 +79,7 @@ namespace DBM.Scenes.MainMenu
             sceneContainer.AddChild(this.tutorial.Entity);
 
             var settingsYPos = yOrigin + offsetFromLogo * positionOffset++;
-            this.settings = new ButtonWithLabelEntity(new Vector2(centerH, settingsYPos), CustomLayers.BackAlphaLayer, Common.options_bt, Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, -0.01f, 0.3f) { Label = "SETTINGS" };
+            this.settings = new ButtonWithLabelEntity(new Vector2(centerH, settingsYPos), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, -0.01f, 0.3f) { Label = "SETTINGS" };
             this.settings.ButtonTap += (o, e) =>
             {
                 var settingsScreenContext = new ScreenContext("SettingsScene", new SettingsScene(false) { NoBlackPannel = true });
@@ -87,7 +88,7 @@ namespace DBM.Scenes.MainMenu
             sceneContainer.AddChild(this.settings.Entity);
 
             var cardGalleryYPos = yOrigin + offsetFromLogo * positionOffset++;
-            this.cardGallery = new ButtonWithLabelEntity(new Vector2(centerH, cardGalleryYPos), CustomLayers.BackAlphaLayer, Common.options_bt, Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, -0.01f, 0.3f) { Label = "CARD GALLERY" };
+            this.cardGallery = new ButtonWithLabelEntity(new Vector2(centerH, cardGalleryYPos), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, -0.01f, 0.3f) { Label = "CARD GALLERY" };
             this.cardGallery.ButtonTap += (o, e) =>
             {
                 // Change screen context to card gallery
@@ -97,7 +98,7 @@ namespace DBM.Scenes.MainMenu
             sceneContainer.AddChild(this.cardGallery.Entity);
 
             var creditsYPos = yOrigin + offsetFromLogo * positionOffset++;
-            this.creditsButton = new ButtonWithLabelEntity(new Vector2(centerH, creditsYPos), CustomLayers.BackAlphaLayer, Common.options_bt, Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, -0.01f, 0.3f) { Label = "CREDITS" };
+            this.creditsButton = new ButtonWithLabelEntity(new Vector2(centerH, creditsYPos), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, -0.01f, 0.3f) { Label = "CREDITS" };
             this.creditsButton.ButtonTap += (o, e) =>
             {
                 var contextManager = WaveServices.ScreenContextManager;

@@ -412,7 +412,7 @@ namespace DBM.Common.Components
 				Type layerType = this.Owner.FindComponent<Material2D>(false).Material.LayerType;
 
 				InGameGUI textureEnum;
-				if(room.RoomType == RoomTypes.Monster)
+				if(room.RoomType == DBMGameModel.Info.RoomInfo.RoomTypes.Monster)
 				{
 					textureEnum = (room.IsAdvanced) ? InGameGUI.card_top_type_monster_advanced : InGameGUI.card_top_type_monster;
 				}

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using DBM.Common;
 using DBM.Common.Layers;
 using DBM.Factories;
