@@ -50,7 +50,7 @@ namespace DBM.Scenes.GamePlay
                 // In trial mode only a few bosses can be chosen
                 var trialModeBosses = allInfoCards.Where(info => info is BossInfo)
                                                     .Where(boss => boss.CardNumber == "BMA001" || boss.CardNumber == "BMA005" || boss.CardNumber == "BMA007");
-                this.userSelectedBosses = trialModeBosses.Shuffle(random: true).Take(1).Cast<BossInfo>().ToList();
+                this.userSelectedBosses = RandomProvider.Shuffle(trialModeBosses, true).Take(1).Cast<BossInfo>().ToList();
 
                 allInfoCards = allInfoCards.Where(
                     info =>
@@ -65,15 +65,14 @@ namespace DBM.Scenes.GamePlay
             }
             else
             {
-                this.userSelectedBosses = allInfoCards.Where(info => info is BossInfo)
-                                                        .Shuffle(random: true).Take(1).Cast<BossInfo>().ToList();
+                this.userSelectedBosses = RandomProvider.Shuffle(allInfoCards.Where(info => info is BossInfo), true).Take(1).Cast<BossInfo>().ToList();
             }
 
             RandomProvider.Seed = RandomProvider.Seed;
             this.gameboard.InititalizeGameBoard(
-                    numberOfPlayers: this.numberOfPlayers,
-                    userBossSelection: this.userSelectedBosses,
-                    allCards: allInfoCards);
+                    this.numberOfPlayers,
+                    this.userSelectedBosses,
+                    allInfoCards);
         }
 
         protected override ITask CreateInitialiceStartTask()

@@ -13,6 +13,7 @@ using WaveEngine.Materials;
 using WaveEngine.Framework.Animation;
 using WaveEngine.Components.Gestures;
 using WaveEngine.Components.Graphics3D;
+using DBM.Common;
 using DBM.Common.Entities;
 using DBM.Common.Layers;
 using DBM.Factories;
