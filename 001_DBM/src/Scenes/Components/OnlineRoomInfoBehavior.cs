@@ -36,7 +36,7 @@ namespace DBM.Scenes.GamePlay.Components
                 this.currentTime = TimeSpan.Zero;
                 
                 IEnumerable<GameDecks> decks = this.expansionScrollComponent.ExpansionList.Where(i => i.IsSelected == true).Select(i => i.ItemInfo.Deck);
-                Tuple<int, IEnumerable<RoomInfo>> info = this.onlineService.CurrentOnlineRooms(decks);
+                var info = this.onlineService.CurrentOnlineRooms(decks);
                 if (info != null)
                 {
                     this.labelAndBackground.Entity.IsVisible = true;

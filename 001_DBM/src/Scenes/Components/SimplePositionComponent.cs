@@ -75,7 +75,7 @@ namespace DBM.Scenes.GamePlay.Components
         protected float CalculateScreenWidth()
         {
             float localWidth = WaveServices.ViewportManager.RightEdge - WaveServices.ViewportManager.LeftEdge;
-            localWidth = Math.Min(Game.MAX_SCREEN_WIDTH, localWidth);
+            localWidth = Math.Min(DBM.Game.MAX_SCREEN_WIDTH, localWidth);
             float virtualRationX = localWidth / WaveServices.ViewportManager.VirtualWidth;
 
             return this.ApplyRatio(virtualRationX);

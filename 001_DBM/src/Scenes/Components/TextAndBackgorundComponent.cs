@@ -94,7 +94,7 @@ namespace DBM.Scenes.GamePlay.Components
                         {
                             textEntity.LocalY = -55f;
                         }
-                    }).ContinueWith(this.fadeBehavior.CreateFadeInTask(), this.textBox.CreateUpdateTask(newName, doFadeAnimation: true)).WaitAll();
+                    }).ContinueWith(this.fadeBehavior.CreateFadeInTask(), this.textBox.CreateUpdateTask(newName, fadeEffect: true)).WaitAll();
             }
             else
             {

@@ -1,4 +1,5 @@
 using System;
+using WaveEngine.Common.Graphics;
 using WaveEngine.Components.Graphics2D;
 using WaveEngine.Extensions.Resources;
 
@@ -18,6 +19,9 @@ namespace WaveEngine.Extensions.Components
             var attribute = ResourceManager.GetResourceFileEnumMetaInfo(textureValue) as LoadableFilesAttribute;
             this.IsGlobalAsset = attribute != null && attribute.IsGlobalAsset;
         }
+
+        /// <summary>The colour the sprite is tinted with.</summary>
+        public Color TintColor { get; set; }
 
         /// <summary>The sprite shown; another value of the same atlas enum changes the texture name.</summary>
         public Enum TextureValue

@@ -11,6 +11,7 @@ using WaveEngine.Framework.Physics2D;
 using DBM.Resources;
 using DBM.Scenes.GamePlay.Components;
 using DBM.Services;
+using StopWatchService = DBM.Services.StopWatchService;
 
 namespace DBM.Scenes.GamePlay.Entities
 {

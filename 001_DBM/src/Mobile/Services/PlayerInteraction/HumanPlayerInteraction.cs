@@ -3,6 +3,7 @@ using DBMGameModel;
 using DBMGameModel.Logic;
 using DBMGameModel.Logic.Abilities;
 using DBMGameModel.Logic.Abilities.Targets;
+using DBM.Services.Online;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -99,7 +99,7 @@ namespace DBM.Scenes.GamePlay.Components
                      TimeSpan.FromSeconds(0.5f), true,
                                                       new CubicEase() { EasingMode = EasingMode.EaseIn }),
 
-                this.attachedCard.MovementBehavior.CreateScaleMovementTask(parentScale, TimeSpan.FromSeconds(0.3f), false,
+                this.attachedCard.MovementBehavior.CreateScaleMovementTask(parentScale.X, TimeSpan.FromSeconds(0.3f), false,
                                                       new CubicEase() { EasingMode = EasingMode.EaseIn})).WaitAny();
         }
 

@@ -207,7 +207,7 @@ namespace DBM.Scenes.GamePlay.Entities
             var fxPath = ResourceManager.GetResourcePath(DBM.Resources.Sprites.Common.particle_01);
             var particlesEntity = new Entity()
                 .AddComponent(new Transform2D() { LocalX = -1 * initialBounds.Width * 0.5f, LocalDrawOrder = 5e-05f })
-                .AddComponent(ParticlesFactory.CreateBackParticles(new Vector3(initialBounds.Width, initialBounds.Height, 0), numEmits: 0.9f));
+                .AddComponent(ParticlesFactory.CreateBackParticles(new Vector3(initialBounds.Width, initialBounds.Height, 0), scale: 0.9f));
 
             var fxParticles = particlesEntity.AddComponent(new MaterialsMap(new StandardMaterial()
                 {
@@ -249,7 +249,7 @@ namespace DBM.Scenes.GamePlay.Entities
             this.bossIconDeadFadeBehavior = bossIconDeadEntity.FindComponent<FadeBehavior>(isExactType: true);
             this.entity.AddChild(bossIconDeadEntity);
 
-            this.bossNameTB = new UpdatableTextBlock(-140, -60, layerType: CustomLayers.SidePanelLayer, drawOrder: -3.9f / 100000, size: 0.8f, wrap: false, font: Fonts.arcadepix);
+            this.bossNameTB = new UpdatableTextBlock(-140, -60, layerType: CustomLayers.SidePanelLayer, localDrawOrder: -3.9f / 100000, scale: 0.8f, fontType: Fonts.arcadepix);
             this.entity.AddChild(this.bossNameTB.Entity);
 
             this.CreateSoulWoundCounters();
@@ -272,7 +272,7 @@ namespace DBM.Scenes.GamePlay.Entities
 
         private void CreateSoulWoundCounters()
         {
-            this.soulIcon = new IconCounterControlEntity(InGameGUI.souls_icon, drawOrder: -0.039f / 1000)
+            this.soulIcon = new IconCounterControlEntity(InGameGUI.souls_icon, maximum: 0, localDrawOrder: -0.039f / 1000)
             {
                 Value = 0,
             };
@@ -280,7 +280,7 @@ namespace DBM.Scenes.GamePlay.Entities
             this.soulIcon.Transform2D.LocalY = -39;
             this.entity.AddChild(this.soulIcon.Entity);
 
-            this.woundIcon = new IconCounterControlEntity(InGameGUI.wound_icon, drawOrder: -0.039f / 1000)
+            this.woundIcon = new IconCounterControlEntity(InGameGUI.wound_icon, maximum: 0, localDrawOrder: -0.039f / 1000)
             {
                 Value = 0
             };
@@ -293,11 +293,11 @@ namespace DBM.Scenes.GamePlay.Entities
         private void CreateTreasuresCounters()
         {
             this.thiefTreasureCounter = new IconCounterControlEntity(
-                iconResourceEnum: InGameGUI.icon_treasure_thief,
-                iconClickedResourceEnum: null,
-                backResourceEnum: InGameGUI.icon_treasure_thief_empty,
-                initialElements: 4,
-                drawOrder: -0.039f / 1000)
+                fillIconValue: InGameGUI.icon_treasure_thief,
+                zeroIconValue: null,
+                emptyIconValue: InGameGUI.icon_treasure_thief_empty,
+                maximum: 4,
+                localDrawOrder: -0.039f / 1000)
                 {
                     Value = 0,
                     ElementsMargin = 2
@@ -307,11 +307,11 @@ namespace DBM.Scenes.GamePlay.Entities
             this.entity.AddChild(this.thiefTreasureCounter.Entity);
 
             this.mageTreasureCounter = new IconCounterControlEntity(
-                iconResourceEnum: InGameGUI.icon_treasure_mage,
-                iconClickedResourceEnum: null,
-                backResourceEnum: InGameGUI.icon_treasure_mage_empty,
-                initialElements: 4,
-                drawOrder: -0.039f / 1000)
+                fillIconValue: InGameGUI.icon_treasure_mage,
+                zeroIconValue: null,
+                emptyIconValue: InGameGUI.icon_treasure_mage_empty,
+                maximum: 4,
+                localDrawOrder: -0.039f / 1000)
                 {
                     Value = 0,
                     ElementsMargin = 2
@@ -321,11 +321,11 @@ namespace DBM.Scenes.GamePlay.Entities
             this.entity.AddChild(this.mageTreasureCounter.Entity);
 
             this.fighterTreasureCounter = new IconCounterControlEntity(
-                iconResourceEnum: InGameGUI.icon_treasure_fighter,
-                iconClickedResourceEnum: null,
-                backResourceEnum: InGameGUI.icon_treasure_fighter_empty,
-                initialElements: 4,
-                drawOrder: -0.039f / 1000)
+                fillIconValue: InGameGUI.icon_treasure_fighter,
+                zeroIconValue: null,
+                emptyIconValue: InGameGUI.icon_treasure_fighter_empty,
+                maximum: 4,
+                localDrawOrder: -0.039f / 1000)
                 {
                     Value = 0,
                     ElementsMargin = 6
@@ -335,11 +335,11 @@ namespace DBM.Scenes.GamePlay.Entities
             this.entity.AddChild(this.fighterTreasureCounter.Entity);
 
             this.clericTreasureCounter = new IconCounterControlEntity(
-                iconResourceEnum: InGameGUI.icon_treasure_cleric,
-                iconClickedResourceEnum: null,
-                backResourceEnum: InGameGUI.icon_treasure_cleric_empty,
-                initialElements: 4,
-                drawOrder: -0.039f / 1000)
+                fillIconValue: InGameGUI.icon_treasure_cleric,
+                zeroIconValue: null,
+                emptyIconValue: InGameGUI.icon_treasure_cleric_empty,
+                maximum: 4,
+                localDrawOrder: -0.039f / 1000)
                 {
                     Value = 0,
                     ElementsMargin = 2
@@ -365,8 +365,8 @@ namespace DBM.Scenes.GamePlay.Entities
             {
                 var dungeonTreasures = this.boss.DungeonTreasures(null, null);
 
-                this.bossNameTB.CreateUpdateTask(text: this.boss.UIName.ToUpperInvariant()
-                                                    .Truncate(maxSize: 10, truncateIndicator: "...")).Run();
+                this.bossNameTB.CreateUpdateTask(newText: this.boss.UIName.ToUpperInvariant()
+                                                    .Truncate(10, "...")).Run();
                 this.soulIcon.Value = this.boss.Souls;
                 this.woundIcon.Value = this.boss.Wounds;
 

@@ -118,7 +118,7 @@ namespace DBM.Scenes.GamePlay.Entities
         void CollapsedOpponentDetail_TouchTap(object sender, GestureEventArgs e)
         {
             var sentinel = sender as CollapsedOpponentDetail;
-            if (sentinel.GlowBorderBehavior.BorderStyle == Behaviors.BorderStyles.Visible)
+            if (sentinel.GlowBorderBehavior.BorderStyle == BorderStyles.None)
             {
                 if (sentinel.IsSelected == false)
                 {

@@ -75,6 +75,12 @@ namespace WaveEngine.Extensions.ITasks
         {
             return new ParallelTaskSet(scene, tasks);
         }
+
+        /// <summary>The tasks made by the given functions run together.</summary>
+        public static ITaskSet CreateParallelTasks(this Scene scene, params Func<ITask>[] createTasks)
+        {
+            return new ParallelTaskSet(scene, createTasks.Select(create => scene.CreateTask(create)));
+        }
         #endregion
 
         #region Chaining

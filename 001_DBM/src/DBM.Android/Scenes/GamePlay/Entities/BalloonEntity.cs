@@ -21,7 +21,7 @@ namespace DBM.Scenes.GamePlay.Entities
 
         public AnimatedWritingBehavior AnimatedWritingBehavior
         {
-            get { return entity.FindComponent<AnimatedWritingBehavior>(recursive: true); }
+            get { return entity.FindComponent<AnimatedWritingBehavior>(true); }
         }
 
         public BalloonEntity(RectangleF rectangle, Enum gloveAtlas, Type layerType, TextAlignment alignment, bool isHidden = false, float textScale = 1f, float drawOrder = -1, float horizontalMargin = 0)
@@ -45,8 +45,8 @@ namespace DBM.Scenes.GamePlay.Entities
             tbData.LineSpacing = 6;
             tbData.TextWrapping = true;
 
-            tbData.Entity.FindComponent<Transform2D>(recursive: true).LocalX += horizontalMargin;
-            tbData.Entity.FindComponent<Transform2D>(recursive: true).LocalY -= rectangle.Height * TextUpPosition;
+            tbData.Entity.FindComponent<Transform2D>(true).LocalX += horizontalMargin;
+            tbData.Entity.FindComponent<Transform2D>(true).LocalY -= rectangle.Height * TextUpPosition;
 
             this.Transform2D = new Transform2D
             {

@@ -43,7 +43,7 @@ namespace DBM.Scenes.GamePlay.Entities
                     newPosition = damageTextPosition + new Vector2(-5, 0);
                 }
                 
-                this.totalDamage.CreateUpdateTask(value, updateAsync: false, updatedAction: (r) =>
+                this.totalDamage.CreateUpdateTask(value, fadeEffect: false, aditionalAction: (r) =>
                 {
                     transform.LocalPosition = newPosition;
                 }).Run();
@@ -114,9 +114,9 @@ namespace DBM.Scenes.GamePlay.Entities
             var treasureAsset = string.Format("mp_icon_treasure_{0}", boss.Treasures[0].ToString().ToLowerInvariant());
             treasure.FindComponent<SpriteAtlasEnum>(true).TextureName = treasureAsset;
 
-            xpValue.CreateUpdateTask(string.Format("{0}{1}", boss.XP.ToString(), CustomColors.GetRTFColorString("XP", CustomColors.GoldColor)), updateAsync: false).Run();
+            xpValue.CreateUpdateTask(string.Format("{0}{1}", boss.XP.ToString(), CustomColors.GetRTFColorString("XP", CustomColors.GoldColor)), fadeEffect: false).Run();
 
-            order.CreateUpdateTask(boss.PlayerId.ToString(), updateAsync: false).Run();
+            order.CreateUpdateTask(boss.PlayerId.ToString(), fadeEffect: false).Run();
         }
     }
 }

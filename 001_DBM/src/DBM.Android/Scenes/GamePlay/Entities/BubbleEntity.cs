@@ -31,22 +31,22 @@ namespace DBM.Scenes.GamePlay.Entities
 
         public Transform2D Transform2D
         {
-            get { return this.entity.FindComponent<Transform2D>(recursive: true); }
+            get { return this.entity.FindComponent<Transform2D>(true); }
         }
 
         public TouchGestures TouchGestures
         {
-            get { return this.entity.FindComponent<TouchGestures>(recursive: true); }
+            get { return this.entity.FindComponent<TouchGestures>(true); }
         }
 
         public FadeBehavior FadeBehavior
         {
-            get { return this.entity.FindComponent<FadeBehavior>(recursive: true); }
+            get { return this.entity.FindComponent<FadeBehavior>(true); }
         }
 
         public PulseBehavior Pulse
         {
-            get { return this.entity.FindComponent<PulseBehavior>(recursive: true); }
+            get { return this.entity.FindComponent<PulseBehavior>(true); }
         }
 
         public BubbleEntity(string name, BubbleTypes bubbleType, bool addPulse)

@@ -18,7 +18,7 @@ namespace DBM.Scenes.GamePlay.Entities
     {
         public CarouselSelectorShowComponent CarouselSelectorShowComponent
         {
-            get { return entity.FindComponent<CarouselSelectorShowComponent>(recursive: true); }
+            get { return entity.FindComponent<CarouselSelectorShowComponent>(true); }
         }
 
         public CarouselSelectorEntity(float leftOffset = -90)
@@ -28,17 +28,16 @@ namespace DBM.Scenes.GamePlay.Entities
                 name: "ContinueCarouselButton",
                 position: Vector2.Zero,
                 layerType: CustomLayers.CarouselLayer,
-                asset: InGameGUI.continue_button,
-                pressedAsset: InGameGUI.continue_button_pressed,
-                drawOrder: 0.00001f,
-                mask: true)
+                backgroundEnum: InGameGUI.continue_button,
+                buttonAtlasPressed: InGameGUI.continue_button_pressed,
+                localDrawOrder: 0.00001f)
             {
                 StayPressed = false,
             };
             continueButton.Transform2D.Rectangle = new RectangleF(0, 0, 131, 0);
             continueButton.FadeBehavior.Duration = TimeSpan.FromSeconds(0.2f);
             
-            continueButton.Entity.AddComponent(new Common.Components.EdgeAlignmentComponent
+            continueButton.Entity.AddComponent(new EdgeAlignmentComponent
             {
                 IsGlobalPosition = true,
                 HorizontalAlignment = HorizontalAlignment.Right,
@@ -73,11 +72,9 @@ namespace DBM.Scenes.GamePlay.Entities
                 .AddComponent(new CardSelectorComponent(continueButton))
                 .AddComponent(new TextAndBackgorundComponent(
                     position: new Vector2(100, -280),
-                    asset: InGameGUI.top_globe,
+                    backgroundSprite: InGameGUI.top_globe,
                     layerType: CustomLayers.CarouselLayer,
-                    rectangle: new RectangleF(-920 * 0.5f, -70, 920, 110),
-                    textScale: 1f,
-                    backgroundOpacity: 0.5f))
+                    margin: new RectangleF(-920 * 0.5f, -70, 920, 110)))
                 .AddChild(continueButton.Entity);
         }
     }

@@ -15,31 +15,28 @@ namespace DBM.Scenes.GamePlay.Entities
     {
         public DoneButtonBehavior DoneButtonBehavior
         {
-            get { return this.entity.FindComponent<DoneButtonBehavior>(recursive: true); }
+            get { return this.entity.FindComponent<DoneButtonBehavior>(true); }
         }
 
         public DoneButtonEntity(Vector2 position)
             : base(position: position, 
-                    layer: CustomLayers.BackAlphaLayer, 
-                    asset: InGameGUI.pass_button,
-                    pressedAsset: InGameGUI.pass_button_pressed,
-                    fadeSpeed: 1f,
-                    drawOrder: -0.01f,
-                    mask: true,
-                    isToggle: false,
-                    initialOpacity: 0.3f,
-                    usePublicTaskTimer: false)
+                    layerType: CustomLayers.BackAlphaLayer, 
+                    backgroundEnum: InGameGUI.pass_button,
+                    buttonAtlasPressed: InGameGUI.pass_button_pressed,
+                    fadeTime: 1f,
+                    localDrawOrder: -0.01f,
+                    stayPressed: false)
         {
             this.entity.Name = "DoneButtonEntity";
 
             var progressBarEntity = new ProgressBarEntity(new Vector2(0, 13),
-                                            progressBarSize: 177,
+                                            length: 177,
                                             timerId: Services.StopWatchService.TimerId.BuildPhaseTimer, 
-                                            maskLayerType: layerType,
-                                            itemLayerType: CustomLayers.AdventureTimeBarLayer,
-                                            monitorVariables: null,
-                                            progressBarBackground: NinePatchs.InGame.progress_yellow,
-                                            backGroundDrawOrder: -1.1f);
+                                            backgroundLayerType: layerType,
+                                            foregroundLayerType: CustomLayers.AdventureTimeBarLayer,
+                                            background: null,
+                                            progress: NinePatchs.InGame.progress_yellow,
+                                            localDraworder: -1.1f);
             progressBarEntity.ProgressBarBehavior.ShowSlowDownClock = false;
 
             this.entity.AddChild(progressBarEntity.Entity)

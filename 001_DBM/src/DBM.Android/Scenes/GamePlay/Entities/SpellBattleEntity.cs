@@ -18,22 +18,22 @@ namespace DBM.Scenes.GamePlay.Entities
 
         public CardManagerComponent CardManagerComponent
         {
-            get { return entity.FindComponent<CardManagerComponent>(recursive: true); }
+            get { return entity.FindComponent<CardManagerComponent>(true); }
         }
 
         public SpellBattleShowComponent SpellBattleShowComponent
         {
-            get { return entity.FindComponent<SpellBattleShowComponent>(recursive: true); }
+            get { return entity.FindComponent<SpellBattleShowComponent>(true); }
         }
 
         public SpellBattleComponent SpellBattleComponent
         {
-            get { return entity.FindComponent<SpellBattleComponent>(recursive: true); }
+            get { return entity.FindComponent<SpellBattleComponent>(true); }
         }
 
         public SpellBattleHighLightsComponent SpellBattleHighLightsComponent
         {
-            get { return entity.FindComponent<SpellBattleHighLightsComponent>(recursive: true); }
+            get { return entity.FindComponent<SpellBattleHighLightsComponent>(true); }
         }
 
         public ProgressBarBehavior ProgressBarBehavior

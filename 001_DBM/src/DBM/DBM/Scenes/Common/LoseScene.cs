@@ -87,7 +87,7 @@ namespace DBM.Scenes.GamePlay
             }
 
             // Label
-            var mainText = new LabelAndBackground(new Vector2(WaveServices.ViewportManager.VirtualWidth * 0.5f, WaveServices.ViewportManager.VirtualHeight * 0.445f), CustomLayers.BackAlphaLayer, labelZOffset: -0.01f, fontScale: 1.8f)
+            var mainText = new LabelAndBackground(new Vector2(WaveServices.ViewportManager.VirtualWidth * 0.5f, WaveServices.ViewportManager.VirtualHeight * 0.445f), CustomLayers.BackAlphaLayer, localDrawOrder: -0.01f, scale: 1.8f)
             {
                 Label = "...YOU LOSE!"
             };

@@ -60,7 +60,7 @@ namespace DBM.Scenes.GamePlay
             selectedCenterX = WaveServices.ViewportManager.VirtualWidth * 0.5f;
             baseSelectedCenterYSPDeltaSize = WaveServices.ViewportManager.VirtualHeight * 0.18f;
             buttonsSelectedCenterYSPDeltaSize = WaveServices.ViewportManager.VirtualHeight * 0.18f;
-            this.resume = new ButtonWithLabelEntity(new Vector2(selectedCenterX, buttonsSelectedCenterYSPDeltaSize + baseSelectedCenterYSPDeltaSize * orderYSPOffset++), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, fontZOffset: 0.3f)
+            this.resume = new ButtonWithLabelEntity(new Vector2(selectedCenterX, buttonsSelectedCenterYSPDeltaSize + baseSelectedCenterYSPDeltaSize * orderYSPOffset++), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f)
             {
                 Label = "RESUME"
             };
@@ -74,7 +74,7 @@ namespace DBM.Scenes.GamePlay
             if (!this.isOnlineModeActive)
             {
                 // Card Gallery Button
-                this.cardGallery = new ButtonWithLabelEntity(new Vector2(selectedCenterX, buttonsSelectedCenterYSPDeltaSize + baseSelectedCenterYSPDeltaSize * orderYSPOffset++), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, fontZOffset: 0.3f)
+                this.cardGallery = new ButtonWithLabelEntity(new Vector2(selectedCenterX, buttonsSelectedCenterYSPDeltaSize + baseSelectedCenterYSPDeltaSize * orderYSPOffset++), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f)
                 {
                     Label = "CARD GALLERY"
                 };
@@ -88,7 +88,7 @@ namespace DBM.Scenes.GamePlay
             }
 
             // Settings
-            this.settings = new ButtonWithLabelEntity(new Vector2(selectedCenterX, buttonsSelectedCenterYSPDeltaSize + baseSelectedCenterYSPDeltaSize * orderYSPOffset++), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, fontZOffset: 0.3f)
+            this.settings = new ButtonWithLabelEntity(new Vector2(selectedCenterX, buttonsSelectedCenterYSPDeltaSize + baseSelectedCenterYSPDeltaSize * orderYSPOffset++), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f)
             {
                 Label = "SETTINGS"
             };
@@ -102,7 +102,7 @@ namespace DBM.Scenes.GamePlay
             this.EntityManager.Add(this.settings);
 
             // Quit Game
-            this.quitgame = new ButtonWithLabelEntity(new Vector2(selectedCenterX, buttonsSelectedCenterYSPDeltaSize + baseSelectedCenterYSPDeltaSize * orderYSPOffset++), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f, fontZOffset: 0.3f)
+            this.quitgame = new ButtonWithLabelEntity(new Vector2(selectedCenterX, buttonsSelectedCenterYSPDeltaSize + baseSelectedCenterYSPDeltaSize * orderYSPOffset++), CustomLayers.BackAlphaLayer, Atlas.Common.options_bt, Atlas.Common.options_bt_pressed, CustomColors.GoldColor, 1.3f)
             {
                 Label = "QUIT GAME"
             };

@@ -4,6 +4,7 @@ namespace DBM.Scenes.GamePlay.Components
 {
     using System.Collections.Generic;
 
+    using WaveEngine.Common.Graphics;
     using WaveEngine.Common.Math;
     using WaveEngine.Components.Graphics2D;
     using WaveEngine.Extensions;

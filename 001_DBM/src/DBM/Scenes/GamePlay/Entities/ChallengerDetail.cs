@@ -78,18 +78,18 @@ namespace DBM.Scenes.GamePlay.Entities
 
             //Horizontal separator
             var separator = ControlsFactory.CreateInGameHorizontalLine(
-            VerticalAlignment: WaveEngine.Framework.UI.VerticalAlignment.Stretch,
+            alignment: WaveEngine.Framework.UI.VerticalAlignment.Stretch,
             layerType: CustomLayers.SidePanelLayer,
-            X: 0f,
-            Y: -.00007f,
-            XScale: 1.000f);
+            margin: 0f,
+            localDrawOrder: -.00007f,
+            lineThickness: 1.000f);
 
             Transform2D separatorTr = separator.FindComponent<Transform2D>();
             separatorTr.LocalY = 15f;
             separatorTr.YScale = 0.195f;
             this.entity.AddChild(separator);
 
-            this.bossHeader = new BossDetailHeaderControl(x: LEFT_MARGIN, y: 26, isInversed: true, drawOrder: -0.000001f);
+            this.bossHeader = new BossDetailHeaderControl(localX: LEFT_MARGIN, localY: 26, localDrawOrder: -0.000001f);
             this.entity.AddChild(this.bossHeader.Entity);
 
             this.CreateSoulWoundCounters();
@@ -115,10 +115,10 @@ namespace DBM.Scenes.GamePlay.Entities
 
         private void CreateSoulWoundCounters()
         {
-            var soulLabelTB = ControlsFactory.CreateArcadepixTB(8, 98, CustomLayers.SidePanelLayer, 0.8f, drawOrder: -0.00001f);
+            var soulLabelTB = ControlsFactory.CreateArcadepixTB(8, 98, CustomLayers.SidePanelLayer, 0.8f, localDrawOrder: -0.00001f);
             soulLabelTB.Text = "WOUNDS";
             this.entity.AddChild(soulLabelTB.Entity);
-            this.woundCounter = new IconCounterControlEntity(InGameGUI.wound_icon, InGameGUI.wound_icon_empty, initialElements: 5, drawOrder: -0.00001f)
+            this.woundCounter = new IconCounterControlEntity(InGameGUI.wound_icon, InGameGUI.wound_icon_empty, maximum: 5, localDrawOrder: -0.00001f)
             {
                 Value = 0,
                 ElementsMargin = -3,
@@ -127,11 +127,11 @@ namespace DBM.Scenes.GamePlay.Entities
             this.woundCounter.Transform2D.LocalY = 120;
             this.entity.AddChild(this.woundCounter.Entity);
 
-            var woundLabelTB = ControlsFactory.CreateArcadepixTB(8, 162, CustomLayers.SidePanelLayer, 0.8f, drawOrder: -0.00001f);
+            var woundLabelTB = ControlsFactory.CreateArcadepixTB(8, 162, CustomLayers.SidePanelLayer, 0.8f, localDrawOrder: -0.00001f);
             woundLabelTB.Text = "SOULS";
             this.entity.AddChild(woundLabelTB.Entity);
 
-            this.soulCounter = new IconCounterControlEntity(InGameGUI.souls_icon, InGameGUI.souls_icon_empty, initialElements: 10, drawOrder: -0.00001f)
+            this.soulCounter = new IconCounterControlEntity(InGameGUI.souls_icon, InGameGUI.souls_icon_empty, maximum: 10, localDrawOrder: -0.00001f)
             {
                 Value = 0,
                 ElementsMargin = -6
@@ -144,17 +144,17 @@ namespace DBM.Scenes.GamePlay.Entities
 
         private void CreateTreasuresCounters()
         {
-            var treasureLabelTB = ControlsFactory.CreateArcadepixTB(8, 224, CustomLayers.SidePanelLayer, 0.8f, drawOrder: -0.00001f);
+            var treasureLabelTB = ControlsFactory.CreateArcadepixTB(8, 224, CustomLayers.SidePanelLayer, 0.8f, localDrawOrder: -0.00001f);
             treasureLabelTB.Text = "TREASURES";
             var treasureTR = treasureLabelTB.Entity.FindComponent<Transform2D>();
             this.entity.AddChild(treasureLabelTB.Entity);
 
             this.mageTreasureCounter = new IconCounterControlEntity(
-                iconResourceEnum: InGameGUI.mp_icon_treasure_mage,
-                iconClickedResourceEnum: null,
-                backResourceEnum: InGameGUI.mp_icon_treasure_mage_empty,
-                initialElements: 5,
-                drawOrder: -0.00001f)
+                fillIconValue: InGameGUI.mp_icon_treasure_mage,
+                zeroIconValue: null,
+                emptyIconValue: InGameGUI.mp_icon_treasure_mage_empty,
+                maximum: 5,
+                localDrawOrder: -0.00001f)
                 {
                     Value = 0,
                     ElementsMargin = 3
@@ -164,11 +164,11 @@ namespace DBM.Scenes.GamePlay.Entities
             this.entity.AddChild(this.mageTreasureCounter.Entity);
 
             this.thiefTreasureCounter = new IconCounterControlEntity(
-                iconResourceEnum: InGameGUI.mp_icon_treasure_thief,
-                iconClickedResourceEnum: null,
-                backResourceEnum: InGameGUI.mp_icon_treasure_thief_empty,
-                initialElements: 5,
-                drawOrder: -0.00001f)
+                fillIconValue: InGameGUI.mp_icon_treasure_thief,
+                zeroIconValue: null,
+                emptyIconValue: InGameGUI.mp_icon_treasure_thief_empty,
+                maximum: 5,
+                localDrawOrder: -0.00001f)
                 {
                     Value = 0,
                     ElementsMargin = 3
@@ -178,11 +178,11 @@ namespace DBM.Scenes.GamePlay.Entities
             this.entity.AddChild(this.thiefTreasureCounter.Entity);
 
             this.fighterTreasureCounter = new IconCounterControlEntity(
-                iconResourceEnum: InGameGUI.mp_icon_treasure_fighter,
-                iconClickedResourceEnum: null,
-                backResourceEnum: InGameGUI.mp_icon_treasure_fighter_empty,
-                initialElements: 5,
-                drawOrder: -0.00001f)
+                fillIconValue: InGameGUI.mp_icon_treasure_fighter,
+                zeroIconValue: null,
+                emptyIconValue: InGameGUI.mp_icon_treasure_fighter_empty,
+                maximum: 5,
+                localDrawOrder: -0.00001f)
                 {
                     Value = 0,
                     ElementsMargin = 3
@@ -192,11 +192,11 @@ namespace DBM.Scenes.GamePlay.Entities
             this.entity.AddChild(this.fighterTreasureCounter.Entity);
 
             this.clericTreasureCounter = new IconCounterControlEntity(
-                iconResourceEnum: InGameGUI.mp_icon_treasure_cleric,
-                iconClickedResourceEnum: null,
-                backResourceEnum: InGameGUI.mp_icon_treasure_cleric_empty,
-                initialElements: 5,
-                drawOrder: -0.00001f)
+                fillIconValue: InGameGUI.mp_icon_treasure_cleric,
+                zeroIconValue: null,
+                emptyIconValue: InGameGUI.mp_icon_treasure_cleric_empty,
+                maximum: 5,
+                localDrawOrder: -0.00001f)
                 {
                     Value = 0,
                     ElementsMargin = 3

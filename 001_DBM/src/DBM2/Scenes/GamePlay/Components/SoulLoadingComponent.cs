@@ -97,7 +97,7 @@ namespace DBM.Scenes.GamePlay.Components
                 task = TaskFactory.ContinueWith(task, listTask).WaitAll();
                 return TaskFactory.ContinueWith(
                     TaskFactory.AsSkippableTask(
-                        TaskFactory.CreateTask(this.Owner.Scene, task)),
+                        TaskFactory.CreateTask(this.Owner.Scene, () => task)),
                         () =>
                         {
                             this.FinishState();

@@ -88,7 +88,7 @@ namespace DBM.Scenes.GamePlay.Components
                 task = TaskFactory.ContinueWith(task, this.lastIcon.FindComponent<FadeBehavior>().CreateFadeInTask());
                 return TaskFactory.ContinueWith(
                     TaskFactory.AsSkippableTask(
-                        TaskFactory.CreateTask(this.Owner.Scene, task)),
+                        TaskFactory.CreateTask(this.Owner.Scene, () => task)),
                         () =>
                         {
                             this.FinishState();

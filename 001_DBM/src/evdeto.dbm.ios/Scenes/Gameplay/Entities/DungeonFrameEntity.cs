@@ -264,7 +264,7 @@ namespace DBM.Scenes.GamePlay.Entities
 
             // Initialize the slot container
             this.Slots = new List<CardStackSlotComponent>();
-            var onuberiumPath = ResourceManager.GetResourcePath(Sprites.Common.particle_01);
+            var onuberiumPath = ResourceManager.GetResourcePath(DBM.Resources.Sprites.Common.particle_01);
 
             for (int i = 0; i < SLOT_COUNT; i++)
             {

@@ -90,7 +90,7 @@ namespace DBM.Scenes.GamePlay.UITargetResolution
 
 			foreach (BaseTargetProvider targetProvider in targetProviders)
 			{
-				if (targetProvider.GetResolutionType(this.gameboard) != ResolutionType.Auto)
+				if (targetProvider.GetResolutionType(this.gameboard) != ResolutionTypes.None)
 				{
 					if (!targetProvider.HasPickingResolution(this.gameboard))
 					{

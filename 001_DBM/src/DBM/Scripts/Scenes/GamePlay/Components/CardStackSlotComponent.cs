@@ -128,7 +128,7 @@ namespace DBM.Scenes.GamePlay.Components {
 					}
 
 					entity = CardsFactory.CreateSlotRoomInGameCard(logicRoom, (i == 0) ? positionToBuild : Vector2.Zero, frameLayer,
-					                                               scaleXRotation: 0.37f);
+					                                               localScale: 0.37f);
 
 					entity.TouchGestures.TouchPressed += CardStackSlotComponent_TouchTap;
 					isNew = true;

@@ -1,6 +1,8 @@
 using System;
+using WaveEngine.Common.Math;
 
 using DBM.Services;
+using StopWatchService = DBM.Services.StopWatchService;
 
 using WaveEngine.Framework;
 using WaveEngine.Framework.Services;
@@ -70,7 +72,7 @@ namespace DBM.Scenes.GamePlay.Components{
 			if (!this.slowDownFlag && this.stopWatchService.Speed == StopWatchService.TimerSpeedDivisor.SlowDown) {
 				this.slowDownFlag = true;
 				this.clockFadeBehavior.CreateFadeInTask().Run();
-			} else if (this.slowDownFlag && this.stopWatchService.Speed == StopWatchService.TimerSpeedDivisor.RealTime) {
+			} else if (this.slowDownFlag && this.stopWatchService.Speed == StopWatchService.TimerSpeedDivisor.Normal) {
 				this.slowDownFlag = false;
 				this.clockFadeBehavior.CreateFadeOutTask().Run();
 			}
@@ -98,10 +100,10 @@ namespace DBM.Scenes.GamePlay.Components{
             var scaledWidth = length * ammount;
             
             if (scaledWidth < minBarWidth) { 
-                transform2D.Rectangle.Width = minBarWidth;
+                transform2D.Rectangle = new RectangleF(transform2D.Rectangle.X, transform2D.Rectangle.Y, minBarWidth, transform2D.Rectangle.Height);
                 transform2D.LocalXScale = scaledWidth / minBarWidth;
             }else {
-                transform2D.Rectangle.Width = scaledWidth;
+                transform2D.Rectangle = new RectangleF(transform2D.Rectangle.X, transform2D.Rectangle.Y, scaledWidth, transform2D.Rectangle.Height);
                 transform2D.LocalXScale = 1;
             }
 

@@ -5,7 +5,7 @@ using DBM.Scenes.MainMenu.Entities;
 using DBM.Services;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
+using TaskFactory = WaveEngine.Extensions.ITasks.TaskFactory;
 using WaveEngine.Framework.Services;
 using WaveEngine.Extensions.Components;
 using WaveEngine.Framework;
@@ -180,7 +180,8 @@ namespace DBM.Scenes.GamePlay
                         this.isPlayingBubble.FadeBehavior.CreateFadeOutTask());
                 }
 
-                this.updateTask = TaskFactory.CreateTask(this.baseScene, this.updateTask);
+                var bubbleTask = this.updateTask;
+                this.updateTask = TaskFactory.CreateTask(this.baseScene, () => bubbleTask);
                 this.updateTask.Run();
             }
         }

@@ -3,7 +3,7 @@ namespace DBM.Scenes.GamePlay.Components
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using System.Threading.Tasks;
+    using TaskFactory = WaveEngine.Extensions.ITasks.TaskFactory;
     using Common.Entities;
     using DBM.Extensions;
     using DBMGameModel.Logic;
@@ -232,7 +232,7 @@ namespace DBM.Scenes.GamePlay.Components
             return TaskFactory.CreateTask(this.scene, () =>
             {
                 CardEntity newCardEntity = CardsFactory.CreateInGameCard(
-                        cardToDraw, this.DrawInitialPosition, CustomLayers.TopCardsLayer, drawOrder, scale, drawFaceup: true);
+                        cardToDraw, this.DrawInitialPosition, CustomLayers.TopCardsLayer, drawOrder, scale);
                 newCardEntity.FlipBehavior.IsFaceUp = false;
                 newCardEntity.Attributes.EmitParticles = true;
 
