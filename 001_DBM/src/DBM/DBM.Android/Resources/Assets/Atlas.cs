@@ -125,7 +125,6 @@ namespace DBM.Resources
         [AtlasAsset(Path = COMMON_INGAME, IsGlobalAsset = true)]
         public enum InGameGUI
         {
-            _87_0,
             action_bubble,
             action_bubble_effect,
             adventure_phase,
@@ -186,7 +185,6 @@ namespace DBM.Resources
             health_hero_trans_icon,
             health_room_icon,
             counter_icon,
-            heroes_atown_top,
             heroes_in_town_top,
             icon_death_profile,
             icon_treasure_cleric,
@@ -201,7 +199,6 @@ namespace DBM.Resources
             is_playing_bubble_effect,
             levelup_bt,
             levelup_bt_pressed,
-            legendary_bar,
             mp_icon_treasure_cleric,
             mp_icon_treasure_cleric_empty,
             mp_icon_treasure_fighter,

@@ -229,7 +229,7 @@ namespace DBM.Scenes.GamePlay.Components
             var count = this.cardManagerComponent.Count;
             var virtualWidth = Math.Min(Game.MAX_SCREEN_WIDTH * this.RelativeWidth - CARD_WIDTH, (count) * CARD_WIDTH) * virtualRationX;
 
-            this.transform2D.Rectangle = new RectangleF(this.transform2D.Rectangle.X, this.transform2D.Rectangle.Y, virtualWidth, this.transform2D.Rectangle.Height);
+            this.transform2D.Rectangle.Width = virtualWidth;
             return virtualWidth;
         }
 

@@ -1,5 +1,4 @@
 using System;
-using WaveEngine.Common.Math;
 
 using DBM.Services;
 using StopWatchService = DBM.Services.StopWatchService;
@@ -100,10 +99,10 @@ namespace DBM.Scenes.GamePlay.Components{
             var scaledWidth = length * ammount;
             
             if (scaledWidth < minBarWidth) { 
-                transform2D.Rectangle = new RectangleF(transform2D.Rectangle.X, transform2D.Rectangle.Y, minBarWidth, transform2D.Rectangle.Height);
+                transform2D.Rectangle.Width = minBarWidth;
                 transform2D.LocalXScale = scaledWidth / minBarWidth;
             }else {
-                transform2D.Rectangle = new RectangleF(transform2D.Rectangle.X, transform2D.Rectangle.Y, scaledWidth, transform2D.Rectangle.Height);
+                transform2D.Rectangle.Width = scaledWidth;
                 transform2D.LocalXScale = 1;
             }
 
