@@ -13,6 +13,7 @@ using WaveEngine.Materials;
 using WaveEngine.Framework.Animation;
 using WaveEngine.Components.Gestures;
 using WaveEngine.Components.Graphics3D;
+using DBM.Common;
 using DBM.Common.Entities;
 using DBM.Common.Layers;
 using DBM.Factories;
@@ -263,7 +264,7 @@ namespace DBM.Scenes.GamePlay.Entities
 
             // Initialize the slot container
             this.Slots = new List<CardStackSlotComponent>();
-            var onuberiumPath = ResourceManager.GetResourcePath(Sprites.Common.particle_01);
+            var onuberiumPath = ResourceManager.GetResourcePath(DBM.Resources.Sprites.Common.particle_01);
 
             for (int i = 0; i < SLOT_COUNT; i++)
             {

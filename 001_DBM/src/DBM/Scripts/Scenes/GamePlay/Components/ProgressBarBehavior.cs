@@ -1,6 +1,7 @@
 using System;
 
 using DBM.Services;
+using StopWatchService = DBM.Services.StopWatchService;
 
 using WaveEngine.Framework;
 using WaveEngine.Framework.Services;
@@ -70,7 +71,7 @@ namespace DBM.Scenes.GamePlay.Components{
 			if (!this.slowDownFlag && this.stopWatchService.Speed == StopWatchService.TimerSpeedDivisor.SlowDown) {
 				this.slowDownFlag = true;
 				this.clockFadeBehavior.CreateFadeInTask().Run();
-			} else if (this.slowDownFlag && this.stopWatchService.Speed == StopWatchService.TimerSpeedDivisor.RealTime) {
+			} else if (this.slowDownFlag && this.stopWatchService.Speed == StopWatchService.TimerSpeedDivisor.Normal) {
 				this.slowDownFlag = false;
 				this.clockFadeBehavior.CreateFadeOutTask().Run();
 			}
