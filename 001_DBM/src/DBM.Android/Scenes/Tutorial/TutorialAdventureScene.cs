@@ -30,9 +30,9 @@ namespace DBM.Scenes.Tutorial
 
         public TutorialAdventureScene(TutorialEnum pageEnum,
                                       Entity entity1 = null, Entity entity2 = null,
-                                      SlotRoomCardEntity room = null,
+                                      SlotRoomCardEntity thirdRoom = null,
                                       Boolean isReinforcement = true,
-                                      ProgressBarEntity adventureBar=null)
+                                      ProgressBarEntity adventureTimeBar=null)
             : base()
         {
             this.pageEnum = pageEnum;
@@ -49,14 +49,14 @@ namespace DBM.Scenes.Tutorial
                 this.AttachEntity(entity2);
             }
 
-            if (room != null)
+            if (thirdRoom != null)
             {
-                this.roomCard = room;
-                this.AttachEntity(room.Entity);
+                this.roomCard = thirdRoom;
+                this.AttachEntity(thirdRoom.Entity);
             }
-            if (adventureBar != null)
+            if (adventureTimeBar != null)
             {
-                this.AttachEntity(adventureBar.Entity);
+                this.AttachEntity(adventureTimeBar.Entity);
             }
         }
 

@@ -18,6 +18,7 @@ namespace DBM.Scenes.Tutorial
         page21,
         page22,
         page23,
+        page15 = page23,
         page24,
         page25,
         page26,

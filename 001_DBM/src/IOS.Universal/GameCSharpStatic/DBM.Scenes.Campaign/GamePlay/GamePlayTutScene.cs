@@ -1,4 +1,5 @@
 using DBM.Services.Log;
+using StopWatchService = DBM.Services.StopWatchService;
 using System;
 using System.Collections.Generic;
 using System.Linq;
