@@ -54,7 +54,7 @@ namespace DBM.Services.Online
             try
             {
                 System.Net.NetworkInformation.Ping myPing = new System.Net.NetworkInformation.Ping();
-                String host = "www.google.com";
+                String host = Environment.GetEnvironmentVariable("DBM_PING_HOST") ?? "www.google.com";
                 System.Net.NetworkInformation.PingReply reply = myPing.Send(host);
                 return (reply.Status == System.Net.NetworkInformation.IPStatus.Success);
             }

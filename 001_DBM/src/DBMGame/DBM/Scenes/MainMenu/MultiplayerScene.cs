@@ -36,11 +36,11 @@ namespace DBM.Scenes.MainMenu
             Vector2 offset = new Vector2(300, 0);
             Vector2 sceneCenter = new Vector2(WaveServices.ViewportManager.VirtualWidth * 0.5f, WaveServices.ViewportManager.VirtualHeight * 0.5f);
 
-            this.deckOnline = ControlsFactory.BossCardsDeck(maxDecks: 4);
+            this.deckOnline = ControlsFactory.BossCardsDeck(4);
             var o = this.deckOnline.FindComponent<OpponentsExpandBehavior>();
             o.Duration = TimeSpan.FromSeconds(1.0f);
 
-            this.deckPAssAndPlay = ControlsFactory.BossCardsDeck(maxDecks: 2);
+            this.deckPAssAndPlay = ControlsFactory.BossCardsDeck(2);
             var o2 = this.deckPAssAndPlay.FindComponent<OpponentsExpandBehavior>();
             o2.Duration = TimeSpan.FromSeconds(1.0f);
 
@@ -53,13 +53,13 @@ namespace DBM.Scenes.MainMenu
                     GameStats gameStats = Catalog.GetItem<GameStats>();
                     if (gameStats != null && gameStats.UserName != null && gameStats.UserName != string.Empty)
                     {
-                        WaveServices.ScreenContextManager.Push(screenContext, new ColorFadeTransition(Color.Black, time: DBMBaseScene.NormalTransitionsTime));
+                        WaveServices.ScreenContextManager.Push(screenContext, new ColorFadeTransition(Color.Black, DBMBaseScene.NormalTransitionsTime));
                     }
                     else
                     {
-                        var namescreenContext = new ScreenContext("ChangeNameAvatarScene", new ChangeNameAvatarScene(registerOnlyMode: false, goToMenu: true));
+                        var namescreenContext = new ScreenContext("ChangeNameAvatarScene", new ChangeNameAvatarScene(false, true));
                         WaveServices.ScreenContextManager.Push(screenContext);
-                        WaveServices.ScreenContextManager.Push(namescreenContext, new ColorFadeTransition(Color.Black, time: DBMBaseScene.NormalTransitionsTime));
+                        WaveServices.ScreenContextManager.Push(namescreenContext, new ColorFadeTransition(Color.Black, DBMBaseScene.NormalTransitionsTime));
                     }
                 }
                 else
@@ -76,7 +76,7 @@ namespace DBM.Scenes.MainMenu
                     if (Enum.GetValues(typeof(GameDecks)).Length > 1)
                     {
                         var newScreenContext = new ScreenContext("ExpansionScene", new ExpansionScene(2, NextSceneType.PassAndPlay));
-                        WaveServices.ScreenContextManager.Push(newScreenContext, new ColorFadeTransition(Color.Black, time: DBMBaseScene.NormalTransitionsTime));
+                        WaveServices.ScreenContextManager.Push(newScreenContext, new ColorFadeTransition(Color.Black, DBMBaseScene.NormalTransitionsTime));
                     }
                     else
                     {

@@ -3,6 +3,7 @@ using DBM.Common;
 using DBM.Factories;
 using static DBM.Resources.Audio;
 using static DBM.Resources.Sprites;
+using Sprites = DBM.Resources.Sprites;
 using DBM.Scenes.GamePlay;
 using DBM.Scenes.MainMenu.Online.Entities;
 using DBM.Services;
@@ -75,7 +76,7 @@ namespace DBM.Scenes.MainMenu.Online
         {
             base.Resume();
             EntityManager.Remove(smallLogo);
-            smallLogo = ControlsFactory.CreateLogo();
+            smallLogo = ControlsFactory.CreateLogo(false);
             EntityManager.Add(smallLogo);
         }
 
@@ -86,11 +87,11 @@ namespace DBM.Scenes.MainMenu.Online
             Entity bg = ControlsFactory.CreateBackground(Sprites.Common.multiplayer_bg);
             EntityManager.Add(bg);
 
-            smallLogo = ControlsFactory.CreateLogo();
+            smallLogo = ControlsFactory.CreateLogo(false);
             EntityManager.Add(smallLogo);
 
             //Buttons
-            var backButton = ControlsFactory.CreateEmptyBackButton(zOffset: -0.1f);
+            var backButton = ControlsFactory.CreateEmptyBackButton(localDrawOrder: -0.1f);
             backButton.ButtonTap += (s, e) =>
             {
                 NavigatedBack();
@@ -145,7 +146,7 @@ namespace DBM.Scenes.MainMenu.Online
                 gameInitialization.Expansions = onlineService.CurrentRoom.Expansions.ToList();
                 gameInitialization.Expansions.Add(GameDecks.BaseDeck);
 
-                List<BossInfo> bossInfoList = cardService.GetCardInfoFromDeck<BossInfo>(gameInitialization.Expansions).Shuffle(true).ToList();
+                List<BossInfo> bossInfoList = RandomProvider.Shuffle(cardService.GetCardInfoFromDeck<BossInfo>(gameInitialization.Expansions), true).ToList();
                 if (forcedBoss != null)
                 {
                     bossInfoList = bossInfoList.Where(boss => !ReferenceEquals(boss, forcedBoss)).ToList();

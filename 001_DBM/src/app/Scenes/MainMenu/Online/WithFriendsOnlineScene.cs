@@ -92,7 +92,7 @@ namespace DBM.Scenes.MainMenu.Online
 
             //Buttons
             newGameButton = new ButtonWithLabelEntity(new Vector2(posX, posY0 + distY * i++), CustomLayers.BackAlphaLayer,
-                Atlas.Common.bg_bt_multi, Atlas.Common.bg_bt_multi_pressed, labelScale: 1.3f, labelZOffset: -0.01f) { Label = "NEW GAME" };
+                Atlas.Common.bg_bt_multi, Atlas.Common.bg_bt_multi_pressed, scale: 1.3f, localDrawOrder: -0.01f) { Label = "NEW GAME" };
             newGameButton.ButtonTap += (o, e) =>
             {
                 if (internetChecker.IsConnected())
@@ -121,7 +121,7 @@ namespace DBM.Scenes.MainMenu.Online
             EntityManager.Add(roomCodeEntry);
 
             roomCodeButton = new ButtonWithLabelEntity(new Vector2(posX, posY0 + distY * i++), CustomLayers.BackAlphaLayer,
-                Atlas.Common.bg_bt_multi, Atlas.Common.bg_bt_multi_pressed, labelScale: 1.3f, labelZOffset: -0.01f) { Label = "ROOM CODE" };
+                Atlas.Common.bg_bt_multi, Atlas.Common.bg_bt_multi_pressed, scale: 1.3f, localDrawOrder: -0.01f) { Label = "ROOM CODE" };
             EntityManager.Add(roomCodeButton);
             roomCodeButton.ButtonTap += (o, e) =>
             {
@@ -192,10 +192,10 @@ namespace DBM.Scenes.MainMenu.Online
                 roomCodeEntry.IsFocus = false;
             };
 
-            smallLogo = ControlsFactory.CreateLogo();
+            smallLogo = ControlsFactory.CreateLogo(false);
             EntityManager.Add(smallLogo);
 
-            backButton = ControlsFactory.CreateEmptyBackButton(zOffset: -0.1f);
+            backButton = ControlsFactory.CreateEmptyBackButton(localDrawOrder: -0.1f);
             backButton.ButtonTap += (s, e) =>
             {
                 WaveServices.ScreenContextManager.Pop(true);
@@ -212,7 +212,7 @@ namespace DBM.Scenes.MainMenu.Online
             okkButton.IsPressed = false;
             backButton.IsPressed = false;
             EntityManager.Remove(smallLogo);
-            smallLogo = ControlsFactory.CreateLogo();
+            smallLogo = ControlsFactory.CreateLogo(false);
             EntityManager.Add(smallLogo);
         }
     }

@@ -1,4 +1,5 @@
 using DBM.Common;
+using DBM.Common.Layers;
 using DBM.Extensions;
 using DBM.Factories;
 using DBM.Resources;
@@ -9,6 +10,7 @@ using DBMGameProject;
 using DBMGameProject.Storage;
 using System;
 using WaveEngine.Common.Graphics;
+using WaveEngine.Components;
 using WaveEngine.Common.Math;
 using WaveEngine.Components.Gestures;
 using WaveEngine.Components.Graphics2D;

@@ -23,8 +23,8 @@ namespace DBM.Scenes.MainMenu.Online.Entities
         public CountDownEntity(Vector2 position, Type layerType, TimeSpan? minimumTimeVisibility = null)
         {
             float textScale = 3;
-            var numberTB = ControlsFactory.CreateArcadepixTB(125, 0, layerType, textScale, zOffset:0.1f, andTextShadow:true);
-            var numberTBS = ControlsFactory.CreateArcadepixTB(125, 3, CustomColors.TextShadow, layerType, textScale, zOffset: 0.2f);
+            var numberTB = ControlsFactory.CreateArcadepixTB(125, 0, layerType, textScale, localDrawOrder: 0.1f);
+            var numberTBS = ControlsFactory.CreateArcadepixTB(125, 3, CustomColors.TextShadow, layerType, textScale, localDrawOrder: 0.2f);
             var tsmin = minimumTimeVisibility.HasValue ? minimumTimeVisibility.Value : TimeSpan.MaxValue;
             entity = new Entity()
                 .AddComponent(new Transform2D() { Position = position, Opacity = 0, })

@@ -16,6 +16,7 @@ using WaveEngine.Framework.Graphics;
 using WaveEngine.Framework.Managers;
 using DBM.Common.Layers;
 using WaveEngine.Framework.Services;
+using System;
 using System.Collections.Generic;
 
 namespace DBM.Scenes.MainMenu.Online.Entities
@@ -82,7 +83,7 @@ namespace DBM.Scenes.MainMenu.Online.Entities
                 {
                     var onlineUser = userInfoList[i];
                     string userName = (onlineUser.UserName ?? "Unknonw").Truncate(25);
-                    var userEntity = (AVATAR_GUI)(onlineUser.Avatar ?? AVATAR_GUI.avatar_none);
+                    Enum userEntity = (Enum)onlineUser.Avatar ?? AVATAR_GUI.avatar_none;
                     int wins = onlineUser.Wins ?? 0;
                     int defeats = onlineUser.Defeats ?? 0;
                     bool isBacker = onlineUser.IsBacker ?? false;
