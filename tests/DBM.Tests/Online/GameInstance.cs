@@ -1,0 +1,186 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using AndroidHost;
+using DBM.Scenes.GamePlay;
+using DBM.Scenes.MainMenu;
+using DBM.Services.AppPurchase;
+using DBMGameModel.Logic;
+using DBMGameProject.Storage;
+using WaveEngine.Framework;
+using WaveEngine.Framework.Graphics;
+using WaveEngine.Framework.Services;
+
+namespace DBM.Tests.Online
+{
+    /// <summary>
+    /// One game on the device stand-in, driven as a user drives it: it finds what the screen shows and taps it.
+    /// Run as its own process (`dotnet DBM.Tests.dll online ROLE [CODE]`) it plays one online game and prints
+    /// what the tests read: CODE, MESSAGE, END.
+    /// </summary>
+    public class GameInstance
+    {
+        public readonly Device Device;
+
+        public GameInstance()
+        {
+            this.Device = new Device(typeof(AndroidActivity).Assembly);
+            this.Tap("TAP TO START");
+            this.WaitFor("MULTIPLAYER");
+        }
+
+        public static int Main(string[] args)
+        {
+            var game = new GameInstance();
+            try
+            {
+                game.Tap("MULTIPLAYER");
+                game.WaitFor("FULL GAME NEEDED!");
+                Console.WriteLine("UNPAID FULL GAME NEEDED!");
+                game.MarkFullGameBought();
+                game.Run("key back", "wait 1");
+                game.Tap("MULTIPLAYER");
+                game.Tap("ok_bt"); // the first time: name and avatar
+                if (args[1] == "public")
+                {
+                    game.Tap("WORLDWIDE");
+                    game.Tap("ok_bt");
+                }
+                else if (args[1] == "host")
+                {
+                    game.Tap("WITH FRIENDS");
+                    game.Tap("NEW GAME");
+                    game.Tap("ok_bt");
+                    game.WaitFor("ROOM CODE:");
+                    Console.WriteLine("CODE " + WaveServices.GetService<DBM.Services.Online.OnlineService>().CurrentRoom.Name);
+                    game.WaitUntil(() => game.Current<GamePlayMOScene>() != null || game.Find("ok_bt") != null, 120);
+                    if (game.Current<GamePlayMOScene>() == null)
+                    {
+                        game.Tap("ok_bt");
+                    }
+                }
+                else
+                {
+                    game.Tap("WITH FRIENDS");
+                    game.Tap("ROOM CODE");
+                    game.Run("text " + args[2]);
+                    game.Tap("ok_bt");
+                }
+
+                game.WaitUntil(() => game.Current<GamePlayMOScene>() != null, 120);
+                Console.WriteLine("PLAYING");
+                game.Speed = 8;
+                int leaveAtTurn = args.Length > 3 ? int.Parse(args[3], CultureInfo.InvariantCulture) : int.MaxValue;
+                Console.WriteLine("END " + game.PlayToTheEnd(leaveAtTurn));
+                return 0;
+            }
+            finally
+            {
+                game.Device.Close();
+            }
+        }
+
+        public T Current<T>() where T : Scene
+        {
+            ScreenContext context = WaveServices.ScreenContextManager.CurrentContext;
+            return context == null ? null : context.FindScene<T>();
+        }
+
+        public GameBoard Board
+        {
+            get { return (GameBoard)Field(this.Current<GamePlayBaseScene>(), "gameboard"); }
+        }
+
+        public void MarkFullGameBought()
+        {
+            WaveServices.InAppPurchase.TestOnlyMarkPurchased(PurchaseId.MARKETFG);
+            WaveServices.GetService<AppPurchaseService>().ReloadProducsAndUpdate().Wait();
+        }
+
+        /// <summary>Frames until the game shows its winner (the text printed) or leaves the gameplay.</summary>
+        public string PlayToTheEnd(int leaveAtTurn, int maxSeconds = 1200)
+        {
+            string result = null;
+            this.WaitUntil(() =>
+            {
+                var gameplay = this.Current<GamePlayBaseScene>();
+                var board = gameplay == null ? null : this.Board;
+                if (board != null && board.NumberOfTurns >= leaveAtTurn)
+                {
+                    Environment.Exit(0); // the user closes the app mid-game
+                }
+
+                var message = this.Current<MessageBoxScene>();
+                if (message != null)
+                {
+                    Console.WriteLine("MESSAGE " + Field(message, "message"));
+                    this.Tap("ok_bt");
+                }
+
+                var winner = (object)this.Current<WinnerScene>() ?? this.Current<LoseScene>();
+                result = winner == null ? (gameplay == null ? "left the game" : null) : ((Boss)Field(winner, winner is WinnerScene ? "boss" : "winner")).UIName;
+                return result != null;
+            }, maxSeconds);
+            return result;
+        }
+
+        public void Run(params string[] commands)
+        {
+            foreach (string command in commands)
+            {
+                this.Device.Execute(command, Console.Error);
+            }
+        }
+
+        public ScreenRecordEntry Find(string content)
+        {
+            return ScreenRecord.LastFrame.LastOrDefault(e => e.Opacity > 0.5f && e.Content == content);
+        }
+
+        public ScreenRecordEntry WaitFor(string content, int maxSeconds = 30)
+        {
+            this.WaitUntil(() => this.Find(content) != null, maxSeconds);
+            return this.Find(content);
+        }
+
+        public void Tap(string content)
+        {
+            var entry = this.WaitFor(content);
+            this.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", entry.Rectangle.X + (entry.Rectangle.Width / 2), entry.Rectangle.Y + (entry.Rectangle.Height / 2)), "wait 1.5");
+        }
+
+        /// <summary>Game time runs at most this many times faster than real time (1: the menus and rooms meet in real time).</summary>
+        public double Speed = 1;
+
+        public void WaitUntil(Func<bool> condition, int maxSeconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; i < maxSeconds * 10 && !condition(); i++)
+            {
+                this.Run("wait 0.1");
+                System.Threading.Thread.Sleep(Math.Max(1, (int)((i * 100 / this.Speed) - clock.ElapsedMilliseconds)));
+            }
+
+            if (!condition())
+            {
+                throw new TimeoutException("not seen in time; the screen:\n" + string.Join("\n", ScreenRecord.LastFrame));
+            }
+        }
+
+        private static object Field(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                {
+                    return field.GetValue(owner);
+                }
+            }
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Linq;
+using DBM.Scenes.GamePlay;
+using DBM.Scenes.MainMenu;
+using DBM.Services.PlayerInteraction;
+using DBMGameModel.Logic;
+using WaveEngine.Framework.Services;
+using Xunit;
+
+namespace DBM.Tests.Online
+{
+    [Collection("Engine")]
+    public class PassAndPlayTests
+    {
+        [Fact]
+        public void TwoHumansOnOneDevicePlayFromMultiplayerSceneToTheEnd()
+        {
+            Environment.SetEnvironmentVariable("DBM_STORAGE_DIR", Path.Combine(Path.GetTempPath(), "dbm-pap-" + Guid.NewGuid().ToString("N")));
+            var game = new GameInstance();
+            try
+            {
+                WaveServices.ScreenContextManager.Push(new ScreenContext(new MultiplayerScene()));
+                game.Tap("PASS AND PLAY");
+                game.WaitFor("FULL GAME NEEDED!");
+                game.MarkFullGameBought();
+                game.Run("key back", "wait 1");
+                game.Tap("PASS AND PLAY");
+                game.Tap("ok_bt");
+                game.WaitUntil(() => game.Current<GamePlayPaPScene>() != null, 30);
+                var board = game.Board;
+                Assert.Equal(2, board.GetPlayerInteractions<HumanPlayerInteraction>().Count());
+                foreach (var human in board.GetPlayerInteractions<HumanPlayerInteraction>())
+                {
+                    human.AutoPlayMode = true; // both users play the game's own random moves
+                }
+
+                game.Speed = 1000;
+                string winner = game.PlayToTheEnd(int.MaxValue, 3600);
+                Assert.Equal(GameBoard.GamePhases.EndOfGame, board.CurrentGamePhase);
+                Assert.Equal(board.Winner.UIName, winner);
+            }
+            finally
+            {
+                game.Device.Close();
+            }
+        }
+    }
+}
