@@ -3,6 +3,7 @@ using DBM.Common.Entities;
 using DBM.Common.Layers;
 using DBM.Factories;
 using DBM.Resources;
+using DBM.Scenes.GamePlay;
 using DBM.Scenes.GamePlay.Components;
 using DBM.Scenes.MainMenu.Online.Entities;
 using DBM.Services.AppPurchase;
@@ -41,7 +42,7 @@ namespace DBM.Scenes.MainMenu
             this.RenderManager.RegisterLayer(new GUILayer(this.RenderManager));
             this.bgFade = new FadeBehavior(TimeSpan.FromSeconds(0.5));
             this.blackPanel.AddComponent(this.bgFade);
-            this.blackPanel.FindComponent<Transform2D>(cache: true).Opacity = 0;
+            this.blackPanel.FindComponent<Transform2D>(true).Opacity = 0;
 
             this.backFade = new FadeBehavior(TimeSpan.FromSeconds(0.5));
             Entity backgroundEntity = new Entity()
@@ -69,7 +70,7 @@ namespace DBM.Scenes.MainMenu
             TextEntryEntity codeEntity = new TextEntryEntity(string.Empty, "REDEEM CODE", new Vector2(210, 445), CustomColors.GoldColor);
             backgroundEntity.AddChild(codeEntity.Entity);
 
-            backgroundEntity.FindComponent<TouchGestures>(cache: true).TouchPressed += (o, e) =>
+            backgroundEntity.FindComponent<TouchGestures>(true).TouchPressed += (o, e) =>
             {
                 codeEntity.IsFocus = false;
             };

@@ -119,7 +119,7 @@ namespace DBM.Scenes.MainMenu
                 backButton.ButtonTap += this.OkOrBackButton_ButtonTap;
                 this.EntityManager.Add(backButton);
 
-                ButtonWithLabelEntity buyNowButton = new ButtonWithLabelEntity(new Vector2(WaveServices.ViewportManager.VirtualWidth * 0.5f, WaveServices.ViewportManager.VirtualHeight * 0.56f), CustomLayers.BackAlphaLayer, InGameGUI.bt_apply_effects, InGameGUI.bt_apply_effects_pressed, scale: 1.5f, autoWidth: true) { Label = CustomColors.GetRTFColorString("BUY NOW!", CustomColors.White) };
+                ButtonWithLabelEntity buyNowButton = new ButtonWithLabelEntity(new Vector2(WaveServices.ViewportManager.VirtualWidth * 0.5f, WaveServices.ViewportManager.VirtualHeight * 0.56f), CustomLayers.BackAlphaLayer, InGameGUI.bt_apply_effects, InGameGUI.bt_apply_effects_pressed, scale: 1.5f) { Label = CustomColors.GetRTFColorString("BUY NOW!", CustomColors.White) };
                
                 buyNowButton.ButtonTap += this.BuyButton_ButtonTap;
                 this.EntityManager.Add(buyNowButton);

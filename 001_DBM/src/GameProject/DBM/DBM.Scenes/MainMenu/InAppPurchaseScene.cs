@@ -57,7 +57,7 @@ namespace DBM.Scenes.MainMenu
 
         private void InitBaseAssets()
         {
-            var background = DBM.Resources.Sprites.Common.background_colored;
+            var background = DBM.Resources.Sprites.Common.menu_bg;
 
             // Create Background and bla bla
             var torch1Entity = ControlsFactory.CreateTorch(true);

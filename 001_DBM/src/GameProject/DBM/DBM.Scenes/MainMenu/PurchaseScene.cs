@@ -121,7 +121,7 @@ namespace DBM.Scenes.MainMenu
 
             var position = new Vector2(550, 240);
             var titleTextBlock = ControlsFactory
-                .CreateArcadepixTB(position.X, position.Y, CustomColors.GoldColor, null, drawOrder: -0.1f, fromBottom: false);
+                .CreateArcadepixTB(position.X, position.Y, CustomColors.GoldColor, null, localDrawOrder: -0.1f);
             titleTextBlock.Text = purchaseInfo.Name.ToUpperInvariant();
 
             this.EntityManager.Add(titleTextBlock);
@@ -187,7 +187,7 @@ namespace DBM.Scenes.MainMenu
                 if (purchaseInfo.WinsToUnlock > 0)
                 {
                     var winsRequired = ControlsFactory
-                    .CreateArcadepixTB(780, 740, CustomColors.GoldColor, null, drawOrder: -0.1f, fromBottom: false);
+                    .CreateArcadepixTB(780, 740, CustomColors.GoldColor, null, localDrawOrder: -0.1f);
                     winsRequired.Text = string.Format("{0} WINS TO UNLOCK!", purchaseInfo.WinsToUnlock - stats.TotalWins());
 
                     this.EntityManager.Add(winsRequired);
@@ -200,8 +200,7 @@ namespace DBM.Scenes.MainMenu
                         new Vector2(WaveServices.ViewportManager.VirtualWidth * 0.73f, WaveServices.ViewportManager.VirtualHeight * .74f),
                         CustomLayers.BackAlphaLayer,
                         Atlas.InGameGUI.bt_apply_effects,
-                        Atlas.InGameGUI.bt_apply_effects_pressed,
-                        fromBottom: false)
+                        Atlas.InGameGUI.bt_apply_effects_pressed)
                     {
                         Label = CustomColors.GetRTFColorString("PURCHASE", CustomColors.GoldColor, true)
                     };
