@@ -11,6 +11,7 @@ namespace Servers
 			// One line per server stand-in.
 			InsightsCollector.Start();
 			PhotonServer.Start();
+			ActivationServer.Start();
 
 			var stop = new ManualResetEvent(false);
 			Console.CancelKeyPress += (sender, e) => {

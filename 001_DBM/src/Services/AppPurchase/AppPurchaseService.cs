@@ -20,7 +20,7 @@ namespace DBM.Services.AppPurchase
     {
         public bool Connected { get; private set; }
 
-        private const string ValidationURL = "https://activation-server.example/DBM/ValidateCodeWithPlatform/";
+        private static readonly string ValidationURL = Environment.GetEnvironmentVariable("DBM_ACTIVATION_URL") ?? "https://activation-server.example/DBM/ValidateCodeWithPlatform/";
         protected const string pathToMarketIntems = "Content/Assets/Common/marketItems.json";
 
         private const string ANDROID_PUBLICKEY = "Android.PublicKey";
