@@ -20,7 +20,7 @@ namespace DBM.Services.AppPurchase
     {
         public bool Connected { get; private set; }
 
-        private static readonly string ValidationURL = Environment.GetEnvironmentVariable("DBM_ACTIVATION_URL") ?? "https://activation-server.example/DBM/ValidateCodeWithPlatform/";
+        private const string ValidationURL = "https://activation-server.example/DBM/ValidateCodeWithPlatform/";
         protected const string pathToMarketIntems = "Content/Assets/Common/marketItems.json";
 
         private const string ANDROID_PUBLICKEY = "Android.PublicKey";
@@ -259,7 +259,7 @@ namespace DBM.Services.AppPurchase
 
             currentPlatform = PlatformType.ANDROID;
 
-            var webResponse = await WebUtils.MakeRequest(ValidationURL + code + "/" + currentPlatform, TimeSpan.FromSeconds(20), TimeSpan.FromSeconds(20));
+            var webResponse = await WebUtils.MakeRequest((Environment.GetEnvironmentVariable("DBM_ACTIVATION_URL") ?? ValidationURL) + code + "/" + currentPlatform, TimeSpan.FromSeconds(20), TimeSpan.FromSeconds(20));
 
             string resultText = webResponse.Item1;
             bool hasError = webResponse.Item2;
