@@ -259,7 +259,7 @@ namespace DBM.Services.AppPurchase
 
             currentPlatform = PlatformType.ANDROID;
 
-            var webResponse = await WebUtils.MakeRequest(ValidationURL + code + "/" + currentPlatform, TimeSpan.FromSeconds(20), TimeSpan.FromSeconds(20));
+            var webResponse = await WebUtils.MakeRequest((Environment.GetEnvironmentVariable("DBM_ACTIVATION_URL") ?? ValidationURL) + code + "/" + currentPlatform, TimeSpan.FromSeconds(20), TimeSpan.FromSeconds(20));
 
             string resultText = webResponse.Item1;
             bool hasError = webResponse.Item2;
