@@ -9,7 +9,7 @@ namespace WaveEngine.Framework
     /// <summary>
     /// A node of a scene: components and child entities. Components are resolved and initialized when the
     /// entity joins an initialized scene (EntityManager.Add, or AddChild to an entity already in one), or at once
-    /// when added to such an entity. IsActive stops the updates of the subtree, IsVisible its drawing and touches.
+    /// when added to such an entity. IsActive stops the updates of the subtree; IsVisible, set on an entity, hides it and its present children.
     /// </summary>
     public class Entity
     {
@@ -17,6 +17,7 @@ namespace WaveEngine.Framework
 
         private readonly List<Component> components = new List<Component>();
         private readonly List<Entity> children = new List<Entity>();
+        private bool isVisible;
 
         public Entity()
             : this(null)
@@ -44,7 +45,23 @@ namespace WaveEngine.Framework
             set { this.IsActive = value; }
         }
 
-        public bool IsVisible { get; set; }
+        /// <summary>Setting it sets it on the present children too (children added later keep their own).</summary>
+        public bool IsVisible
+        {
+            get
+            {
+                return this.isVisible;
+            }
+
+            set
+            {
+                this.isVisible = value;
+                foreach (Entity child in this.children)
+                {
+                    child.IsVisible = value;
+                }
+            }
+        }
 
         public bool IsInitialized { get; private set; }
 
@@ -85,10 +102,10 @@ namespace WaveEngine.Framework
             get { return this.IsActive && (this.Parent == null || this.Parent.IsActiveInHierarchy); }
         }
 
-        /// <summary>Visible here and in every parent.</summary>
+        /// <summary>Drawn and touched: its own IsVisible (a parent's setting reaches it when set, see IsVisible).</summary>
         internal bool IsVisibleInHierarchy
         {
-            get { return this.IsVisible && (this.Parent == null || this.Parent.IsVisibleInHierarchy); }
+            get { return this.IsVisible; }
         }
 
         /// <summary>Names from the root down, joined by '.'.</summary>
