@@ -9,7 +9,8 @@ namespace WaveEngine.Components.UI
 {
     /// <summary>
     /// A text in a given layer, placed by its entity's Transform2D (the game sets LocalX/LocalY, scale...).
-    /// Its entity: Transform2D and the text drawable, which records Text on the screen.
+    /// Its entity: Transform2D and the text drawable, which records Text on the screen; its child "TextEntity"
+    /// holds the text's own Transform2D (the game sets its Origin).
     /// </summary>
     public class TextDrawableBlock : UIBase, ITextControl
     {
@@ -21,6 +22,7 @@ namespace WaveEngine.Components.UI
             this.entity = new Entity(name)
                 .AddComponent(this.transform)
                 .AddComponent(new TextDrawable(this, layerType));
+            this.entity.AddChild(new Entity("TextEntity").AddComponent(new Transform2D()));
             this.Text = string.Empty;
             this.Foreground = Color.White;
         }
