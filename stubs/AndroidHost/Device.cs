@@ -11,7 +11,7 @@
 //   text WORDS              WORDS into the focused text box (as the keyboard's input dialog gives them)
 //   key back                the Back key, through the activity's OnKeyDown
 //   wait SECONDS            frames for that much game time
-//   pause / resume          the activity's OnPause / OnResume
+//   pause / resume          the activity's OnPause / OnResume (a paused activity gets no frames, touches or keys)
 //   quit                    closes the activity
 // Frames run only as the commands say. When the game exits (the activity finishes) or the input ends, the
 // activity is paused and destroyed, as Android does, and the program ends.
@@ -77,6 +77,12 @@ namespace AndroidHost
             string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || this.HasEnded)
             {
+                return;
+            }
+
+            if (this.paused && words[0] != "screen" && words[0] != "wait" && words[0] != "resume" && words[0] != "quit")
+            {
+                output.WriteLine("the activity is paused: resume first");
                 return;
             }
 
