@@ -68,7 +68,7 @@ namespace DBM.Scenes.GamePlay
 
                             () =>
                             {
-                                this.RefreshGUI(this.gameboard.Players.Reverse());
+                                this.RefreshGUI(this.gameboard.Players.AsEnumerable().Reverse());
                                 this.IsUserInteractionActive = true;
                             }),
                         this.VisibleTopDungeon.FadeBehavior.CreateFadeInTask()),

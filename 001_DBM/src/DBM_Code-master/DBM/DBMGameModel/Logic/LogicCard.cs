@@ -18,7 +18,10 @@ namespace DBMGameModel.Logic
         string GetDescription(GameBoard gameboard);
     }
 
-    public abstract class LogicCardBase : ILogicCard
+    /// <summary>
+    /// A card of the game. Cards are ordered by their unique id, so piles sort the same way on every client.
+    /// </summary>
+    public abstract class LogicCardBase : ILogicCard, IComparable
     {
         public int UniqueID { get; private set; }
 
@@ -51,6 +54,11 @@ namespace DBMGameModel.Logic
         public virtual string GetDescription(GameBoard gameboard)
         {
             return this.Description;
+        }
+
+        public int CompareTo(object other)
+        {
+            return this.UniqueID.CompareTo(((LogicCardBase)other).UniqueID);
         }
 
         internal virtual byte[] GetHashBytes()
