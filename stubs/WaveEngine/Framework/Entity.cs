@@ -9,7 +9,7 @@ namespace WaveEngine.Framework
     /// <summary>
     /// A node of a scene: components and child entities. Components are resolved and initialized when the
     /// entity joins an initialized scene (EntityManager.Add, or AddChild to an entity already in one), or at once
-    /// when added to such an entity. IsActive stops the updates of the subtree; IsVisible, set on an entity, hides it and its present children.
+    /// when added to such an entity. IsActive stops the updates of the subtree, IsVisible its drawing and touches.
     /// </summary>
     public class Entity
     {
@@ -17,7 +17,6 @@ namespace WaveEngine.Framework
 
         private readonly List<Component> components = new List<Component>();
         private readonly List<Entity> children = new List<Entity>();
-        private bool isVisible;
 
         public Entity()
             : this(null)
@@ -45,23 +44,7 @@ namespace WaveEngine.Framework
             set { this.IsActive = value; }
         }
 
-        /// <summary>Setting it sets it on the present children too (children added later keep their own).</summary>
-        public bool IsVisible
-        {
-            get
-            {
-                return this.isVisible;
-            }
-
-            set
-            {
-                this.isVisible = value;
-                foreach (Entity child in this.children)
-                {
-                    child.IsVisible = value;
-                }
-            }
-        }
+        public bool IsVisible { get; set; }
 
         public bool IsInitialized { get; private set; }
 
@@ -102,10 +85,10 @@ namespace WaveEngine.Framework
             get { return this.IsActive && (this.Parent == null || this.Parent.IsActiveInHierarchy); }
         }
 
-        /// <summary>Drawn and touched: its own IsVisible (a parent's setting reaches it when set, see IsVisible).</summary>
+        /// <summary>Visible here and in every parent.</summary>
         internal bool IsVisibleInHierarchy
         {
-            get { return this.IsVisible; }
+            get { return this.IsVisible && (this.Parent == null || this.Parent.IsVisibleInHierarchy); }
         }
 
         /// <summary>Names from the root down, joined by '.'.</summary>
