@@ -142,18 +142,11 @@ namespace DBM.Scenes.GamePlay
             this.InitializeGameboard();
 
             this.CreateBoardEntities();
-            this.DoDungeonFramesBinding();
-            this.BindPanels();
 
             foreach (var human in this.gameboard.GetPlayerInteractions<HumanPlayerInteraction>())
             {
                 human.ExternalInteractionResolver = this;
                 human.ExternalTargetResolver = this.targetResolverManager;
-            }
-
-            foreach (var opponent in this.gameboard.Players.Where(p => p != this.PlayerBoss))
-            {
-                this.bubbleEmitters[opponent] = new BubblesPlayerEmitter(opponent, this);
             }
 
             this.gameboard.AbilityApplyRequest += this.Gameboard_AbilityApplyRequest;
@@ -168,6 +161,14 @@ namespace DBM.Scenes.GamePlay
         protected override void Start()
         {
             base.Start();
+
+            // The board's entities are initialized now: bind them to the players
+            this.DoDungeonFramesBinding();
+            this.BindPanels();
+            foreach (var opponent in this.gameboard.Players.Where(p => p != this.PlayerBoss))
+            {
+                this.bubbleEmitters[opponent] = new BubblesPlayerEmitter(opponent, this);
+            }
 
             this.CreateInitialiceStartTask()
                 .ContinueWith(this.CreateShowBossSelectionTask(0, this.userSelectedBosses))
