@@ -401,7 +401,7 @@ namespace DBM.Scenes.GamePlay
             // Step 6-> the first
             if (this.gameboard.CurrentGamePhase == GameBoard.GamePhases.BeginningOfTurn && this.gameboard.NumberOfTurns == 0)
             {
-                refreshTask.ContinueWith(() => this.CreateShowTurorialOverSceneTask(new TutorialFirstDrawedCardScene(this.myHand)));
+                refreshTask = refreshTask.ContinueWith(() => this.CreateShowTurorialOverSceneTask(new TutorialFirstDrawedCardScene(this.myHand)));
             }
 
             return refreshTask.ContinueWith(() => { this.myHand.CardManagerComponent.RefreshCardsStatus(this.PlayerBoss, this.gameboard, this.IsUserInteractionActive); });

@@ -78,7 +78,7 @@ namespace DBM.Scenes.GamePlay.Components
                     showCards.Delay(TimeSpan.FromSeconds(.9))
                         .ContinueWith(
                         () => tutorialGameplayScene.CreateShowTurorialOverSceneTask(
-                            new TutorialDiscardTwoCardsScene(this.Owner)));
+                            new TutorialDiscardTwoCardsScene(this.Owner))).Run();
                 }
 
                 return showCardSelector;
