@@ -68,7 +68,7 @@ namespace DBM.Scenes.GamePlay
 
                             () =>
                             {
-                                this.RefreshGUI(this.gameboard.Players.Reverse());
+                                this.RefreshGUI(Enumerable.Reverse(this.gameboard.Players));
                                 this.IsUserInteractionActive = true;
                             }),
                         this.VisibleTopDungeon.FadeBehavior.CreateFadeInTask()),
