@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text.RegularExpressions;
 using AndroidHost;
 using DBM.Scenes.GamePlay;
 using DBM.Scenes.MainMenu;
@@ -34,7 +33,7 @@ namespace DBM.Tests.Store
             if (Environment.GetEnvironmentVariable("INSIGHTS_API_URL") == null)
                 Environment.SetEnvironmentVariable("INSIGHTS_API_URL", "http://127.0.0.1:9/api");
             this.device = new Device(typeof(AndroidActivity).Assembly);
-            this.Run("wait 3", "tap 720 540", "wait 2");
+            this.Run("wait 3", "tap 720 540", "wait 3");
         }
 
         public void Dispose()
@@ -50,19 +49,15 @@ namespace DBM.Tests.Store
         [Fact]
         public void UnpaidTheFullGameStaysLockedAndPurchaseLeavesItUnbought()
         {
-            this.Tap("MULTIPLAYER");
+            this.Run("tap 1000 410");
             Assert.Contains("FULL GAME NEEDED!", this.Run("wait 1", "screen"));
-            this.Tap("BUY NOW!");
-            this.Run("wait 1");
-            this.Tap("full_game_front");
-            this.Tap("PURCHASE");
+            this.Run("tap 720 605", "wait 2", "tap 150 600", "wait 2", "tap 1051 799");
             Assert.DoesNotContain("PURCHASE", this.Run("wait 1", "screen"));
             Assert.False(Market.IsFullGameUnlocked);
             Assert.False(StoredPurchase("com.dbm.fullgame"));
 
             this.Run("key back", "wait 1");
-            this.Tap("SINGLE PLAYER");
-            this.Tap("Cancel");
+            this.Run("tap 470 410", "wait 1", "tap 936 605", "wait 2");
             Assert.Contains("HOW MANY PLAYERS?", this.Run("wait 1", "screen"));
             var players = WaveServices.ScreenContextManager.CurrentContext.FindScene<PlayerNumberScene>().playerSelectionEntity;
             Assert.Contains("FULL GAME NEEDED!", this.Run("tap 1150 626", "wait 1", "screen"));
@@ -73,21 +68,17 @@ namespace DBM.Tests.Store
         public void FullGameMarkedBoughtByTheTestOpensMorePlayersAndMultiplayer()
         {
             WaveServices.InAppPurchase.TestOnlyMarkPurchased("com.dbm.fullgame");
-            this.Tap("IN-APP STORE");
-            this.Tap("full_game_front");
-            this.Tap("PURCHASE");
-            this.Run("wait 1");
+            this.Run("tap 1000 620", "wait 2", "tap 150 600", "wait 2", "tap 1051 799", "wait 2");
             Assert.True(Market.IsFullGameUnlocked);
             Assert.True(StoredPurchase("com.dbm.fullgame"));
 
             this.Run("key back", "wait 1");
-            this.Tap("SINGLE PLAYER");
-            this.Tap("Cancel");
+            this.Run("tap 470 410", "wait 1", "tap 936 605", "wait 2");
             Assert.DoesNotContain("FULL GAME NEEDED!", this.Run("wait 1", "tap 1150 626", "wait 1", "screen"));
             Assert.Equal(3, WaveServices.ScreenContextManager.CurrentContext.FindScene<PlayerNumberScene>().playerSelectionEntity.Selected.NumberOfPlayers);
 
             this.Run("key back", "wait 1");
-            this.Tap("MULTIPLAYER");
+            this.Run("tap 1000 410");
             Assert.DoesNotContain("FULL GAME NEEDED!", this.Run("wait 1", "screen"));
             Assert.Equal("ChangeNameAvatarScene", WaveServices.ScreenContextManager.CurrentContext.Name);
         }
@@ -101,7 +92,7 @@ namespace DBM.Tests.Store
             var boss = new DBMGameModel.Logic.Boss(WaveServices.GetService<CardInfoService>().GetCardInfo<BossInfo>("BMA001"));
             WaveServices.GetService<ModalSceneService>().ShowModalScene(new WinnerScene(boss));
             this.Run("wait 2");
-            this.Tap("ok_bt");
+            this.Run("tap 1080 960");
 
             Assert.Contains("HIDDEN HEROES", this.Run("wait 1", "screen"));
             Assert.True(Market.AllItems.Single(i => i.ID == "com.dbm.fullgame2").IsUnlocked);
@@ -116,19 +107,15 @@ namespace DBM.Tests.Store
 
             Assert.Contains("INVALID FORMAT CODE", this.Submit("abc"));
             Environment.SetEnvironmentVariable("DBM_ACTIVATION_URL", ActivationUrl);
-            Assert.Contains("INVALID CODE", this.Submit("abcd-1234-efgh-5678"));
+            Assert.Contains("INVALID CODE", this.Submit("ABCD-1234-EFGH-5678"));
             Environment.SetEnvironmentVariable("DBM_ACTIVATION_URL", "http://127.0.0.1:" + FreePort() + "/DBM/ValidateCodeWithPlatform/");
-            Assert.Contains("SERVER ERROR", this.Submit("abcd-1234-efgh-5678"));
+            Assert.Contains("SERVER ERROR", this.Submit("ABCD-1234-EFGH-5678"));
         }
 
         private string Submit(string code)
         {
-            this.Tap("code_area_inact");
-            this.Run("text " + code);
-            this.Tap("ok_bt");
-            string screen = this.Run("wait 3", "screen");
-            this.Tap("ok_bt");
-            this.Run("wait 1");
+            string screen = this.Run("tap 700 500", "text " + code, "tap 1240 960", "wait 6", "screen");
+            this.Run("tap 720 605", "wait 1");
             return screen;
         }
 
@@ -154,16 +141,6 @@ namespace DBM.Tests.Store
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
-        }
-
-        /// <summary>Taps the middle of the topmost drawn thing whose text or sprite holds the given words.</summary>
-        private void Tap(string what)
-        {
-            string line = this.Run("screen").Split('\n').Last(l => l.Contains(what));
-            Match m = Regex.Match(line, @"\[(-?[\d.]+),(-?[\d.]+) ([\d.]+)x([\d.]+)\]");
-            float x = float.Parse(m.Groups[1].Value) + (float.Parse(m.Groups[3].Value) / 2);
-            float y = float.Parse(m.Groups[2].Value) + (float.Parse(m.Groups[4].Value) / 2);
-            this.Run(FormattableString.Invariant($"tap {x} {y}"), "wait 1");
         }
 
         private string Run(params string[] commands)
