@@ -74,7 +74,7 @@ namespace DBM.Common.Entities
             {
                 this.entity = new WaveEngine.Framework.Entity(name);
             }
-            this.entity.IsVisible = hideAtStartaup;
+            this.entity.IsVisible = true;
             this.entity.AddComponent(
                 new Transform2D
                     {

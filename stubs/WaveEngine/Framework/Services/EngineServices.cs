@@ -83,12 +83,14 @@ namespace WaveEngine.Framework.Services
     }
 
     /// <summary>
-    /// Runs work for the game. CreateTask queues the action and runs it on the game loop at the next frame
-    /// (the game only uses it to build a scene ahead of time).
+    /// Runs work for the game. CreateTask queues the action and runs it on the game loop a frame later, once
+    /// the frame that queued it is drawn (the game only uses it to build a scene ahead of time, while the
+    /// current one shows).
     /// </summary>
     public class TaskScheduler : Service
     {
         private readonly Queue<System.Threading.Tasks.Task> queued = new Queue<System.Threading.Tasks.Task>();
+        private int ready;
 
         public System.Threading.Tasks.Task CreateTask(Action action)
         {
@@ -101,23 +103,26 @@ namespace WaveEngine.Framework.Services
             return task;
         }
 
-        /// <summary>Runs the queued tasks (once a frame, by Game.UpdateFrame); their exceptions stay in the task.</summary>
+        /// <summary>
+        /// Runs the tasks queued before the last call (once a frame, by Game.UpdateFrame); their exceptions stay
+        /// in the task.
+        /// </summary>
         internal void RunQueued()
         {
-            while (true)
+            for (; this.ready > 0; this.ready--)
             {
                 System.Threading.Tasks.Task task;
                 lock (this.queued)
                 {
-                    if (this.queued.Count == 0)
-                    {
-                        return;
-                    }
-
                     task = this.queued.Dequeue();
                 }
 
                 task.RunSynchronously();
+            }
+
+            lock (this.queued)
+            {
+                this.ready = this.queued.Count;
             }
         }
     }
