@@ -10,7 +10,7 @@ namespace DBM.Tests.Host
     public class HostStartTests
     {
         [Fact]
-        public void StartGoesThroughIntroToMainMenuAndCreatesStorage()
+        public void StartGoesThroughIntroToMainMenuAndTheNextStartReadsTheStatsBack()
         {
             string storage = Path.Combine(Path.GetTempPath(), "dbm-host-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("DBM_STORAGE_DIR", storage);
@@ -25,12 +25,17 @@ namespace DBM.Tests.Host
                 Assert.Contains("SINGLE PLAYER", menu);
                 Assert.Contains("OPTIONS", menu);
                 Assert.True(File.Exists(Path.Combine(storage, "DBMGameProject.Storage.GameSettings.json")));
-                Assert.True(File.Exists(Path.Combine(storage, "DBMGameProject.Storage.GameStats.json")));
+                Assert.Contains("DO YOU WANT TO PLAY A TUTORIAL GAME?", Run(device, "tap 470 410", "wait 1", "screen"));
             }
             finally
             {
                 device.Close();
             }
+
+            // The next start reads the stats back: the first SINGLE PLAYER tap is remembered.
+            device = new Device(typeof(AndroidActivity).Assembly);
+            device.Close();
+            Assert.False(WaveEngine.Components.Catalog.GetItem<DBMGameProject.Storage.GameStats>().IsFirstGameplay);
         }
 
         private static string Run(Device device, params string[] commands)
