@@ -4,7 +4,8 @@
 // game's activity marked [Activity(MainLauncher = true)], runs OnCreate and OnResume, drives its frames at 60 per
 // second of game time (the first frame initializes the game), gives it the window focus, then reads commands
 // from standard input, one a line (see PLAN.md):
-//   screen                  each visible thing of the last frame: entity path, drawable, text or sprite, rectangle
+//   screen                  each visible thing of the last frame (not empty texts, not fully transparent ones):
+//                           entity path, drawable, text or sprite, rectangle
 //   tap X Y                 a finger down and up at X Y (screen = virtual screen, 1440x1080)
 //   drag X1 Y1 X2 Y2        a finger down at X1 Y1, moved to X2 Y2, up
 //   down ID X Y / move ID X Y / up ID    one finger at a time
@@ -125,7 +126,7 @@ namespace AndroidHost
             switch (words[0])
             {
                 case "screen":
-                    foreach (ScreenRecordEntry entry in ScreenRecord.LastFrame.Where(e => e.Opacity > 0))
+                    foreach (ScreenRecordEntry entry in ScreenRecord.LastFrame.Where(e => e.Opacity > 0 && e.Content != string.Empty))
                     {
                         output.WriteLine(entry);
                     }
