@@ -47,6 +47,9 @@ namespace DBM.Scenes.GamePlay.Components
                 var newCard = CardsFactory.CreateInGameCard(newLogicCard, position,
                                                    CustomLayers.CarouselLayer, 0.1f, 0.4f);
 
+                // The carousel takes the touches on its cards
+                newCard.TouchGestures.IsActive = false;
+
                 this.InTutorialModeAddHandsToDiscardCards(newCard);
 
                 if (decoratorDic != null && decoratorDic.ContainsKey(newLogicCard))

@@ -25,7 +25,8 @@ namespace DBM.Scenes.GamePlay.Entities
                     buttonAtlasPressed: InGameGUI.pass_button_pressed,
                     fadeTime: 1f,
                     localDrawOrder: -0.01f,
-                    stayPressed: false)
+                    stayPressed: false,
+                    isScaled: false)
         {
             this.entity.Name = "DoneButtonEntity";
 

@@ -29,6 +29,7 @@ namespace DBM.Scenes.GamePlay
     using WaveEngine.Extensions.ITasks;
     using WaveEngine.Framework;
     using WaveEngine.Framework.Graphics;
+    using WaveEngine.Framework.Physics2D;
     using WaveEngine.Framework.Services;
     using WaveEngine.Framework.UI;
 
@@ -172,7 +173,8 @@ namespace DBM.Scenes.GamePlay
 
             this.CreateInitialiceStartTask()
                 .ContinueWith(this.CreateShowBossSelectionTask(0, this.userSelectedBosses))
-                .ContinueWith(this.CreateInitialiceEndTask())
+                .ContinueWith(() => this.BottomDungeon.FadeBehavior.CreateFadeInTask())
+                .ContinueWith(() => this.CreateInitialiceEndTask())
                 .Run();
         }
 
@@ -229,7 +231,8 @@ namespace DBM.Scenes.GamePlay
             this.CardDetailBehavior = new CardZoomComponent();
             var zoomEntity = new Entity("CardDetailZoom")
                 .AddComponent(new Transform2D() { DrawOrder = -0.5f })
-                .AddComponent(new TouchOutBehavior())
+                .AddComponent(new RectangleCollider2D())
+                .AddComponent(new TouchOutBehavior() { IsActive = false })
                 .AddComponent(new AppearBehavior())
                 .AddComponent(new EdgeAlignmentComponent())
                 .AddComponent(this.CardDetailBehavior);
