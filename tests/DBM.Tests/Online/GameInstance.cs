@@ -27,8 +27,8 @@ namespace DBM.Tests.Online
         public GameInstance()
         {
             this.Device = new Device(typeof(AndroidActivity).Assembly);
+            this.Run("wait 3");
             this.Tap("TAP TO START");
-            this.WaitFor("MULTIPLAYER");
         }
 
         public static int Main(string[] args)
@@ -36,11 +36,7 @@ namespace DBM.Tests.Online
             var game = new GameInstance();
             try
             {
-                game.Tap("MULTIPLAYER");
-                game.WaitFor("FULL GAME NEEDED!");
-                Console.WriteLine("UNPAID FULL GAME NEEDED!");
                 game.MarkFullGameBought();
-                game.Run("key back", "wait 1");
                 game.Tap("MULTIPLAYER");
                 game.Tap("ok_bt"); // the first time: name and avatar
                 if (args[1] == "public")
@@ -136,7 +132,8 @@ namespace DBM.Tests.Online
 
         public ScreenRecordEntry Find(string content)
         {
-            return ScreenRecord.LastFrame.LastOrDefault(e => e.Opacity > 0.5f && e.Content == content);
+            return ScreenRecord.LastFrame.LastOrDefault(e => e.Opacity > 0.5f && e.Content != null
+                && (e.Content == content || e.Content.Contains(">" + content + "<"))); // plain or rich text
         }
 
         public ScreenRecordEntry WaitFor(string content, int maxSeconds = 30)
@@ -145,9 +142,13 @@ namespace DBM.Tests.Online
             return this.Find(content);
         }
 
+        /// <summary>Taps what shows content: a text's button is the sprite beside it (sprites are placeholders).</summary>
         public void Tap(string content)
         {
             var entry = this.WaitFor(content);
+            string parent = entry.EntityPath.Substring(0, Math.Max(0, entry.EntityPath.LastIndexOf('.')));
+            entry = ScreenRecord.LastFrame.FirstOrDefault(e => entry.DrawableType == "TextDrawable" && e.DrawableType == "SpriteAtlasRenderer"
+                && e.EntityPath.StartsWith(parent + ".", StringComparison.Ordinal) && e.EntityPath.IndexOf('.', parent.Length + 1) < 0) ?? entry;
             this.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", entry.Rectangle.X + (entry.Rectangle.Width / 2), entry.Rectangle.Y + (entry.Rectangle.Height / 2)), "wait 1.5");
         }
 

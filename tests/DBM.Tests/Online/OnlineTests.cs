@@ -31,7 +31,6 @@ namespace DBM.Tests.Online
         {
             using (var host = new GameProcess("host", "-"))
             {
-                Assert.Equal("UNPAID FULL GAME NEEDED!", host.ReadLine("UNPAID"));
                 string code = host.ReadLine("CODE ").Substring(5);
                 using (var guest = new GameProcess("guest", code))
                 {

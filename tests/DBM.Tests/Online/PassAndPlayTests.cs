@@ -14,17 +14,18 @@ namespace DBM.Tests.Online
     public class PassAndPlayTests
     {
         [Fact]
-        public void TwoHumansOnOneDevicePlayFromMultiplayerSceneToTheEnd()
+        public void UnpaidMultiplayerNeedsTheFullGameThenTwoHumansPlayPassAndPlayToTheEnd()
         {
             Environment.SetEnvironmentVariable("DBM_STORAGE_DIR", Path.Combine(Path.GetTempPath(), "dbm-pap-" + Guid.NewGuid().ToString("N")));
             var game = new GameInstance();
             try
             {
-                WaveServices.ScreenContextManager.Push(new ScreenContext(new MultiplayerScene()));
-                game.Tap("PASS AND PLAY");
+                game.Tap("MULTIPLAYER"); // unpaid
                 game.WaitFor("FULL GAME NEEDED!");
+                game.Run("key back", "wait 3");
+
                 game.MarkFullGameBought();
-                game.Run("key back", "wait 1");
+                WaveServices.ScreenContextManager.Push(new ScreenContext(new MultiplayerScene())); // opened by nothing in the game
                 game.Tap("PASS AND PLAY");
                 game.Tap("ok_bt");
                 game.WaitUntil(() => game.Current<GamePlayPaPScene>() != null, 30);
