@@ -29,6 +29,7 @@ namespace DBM.Scenes.GamePlay
     using WaveEngine.Extensions.ITasks;
     using WaveEngine.Framework;
     using WaveEngine.Framework.Graphics;
+    using WaveEngine.Framework.Physics2D;
     using WaveEngine.Framework.Services;
     using WaveEngine.Framework.UI;
 
@@ -142,18 +143,11 @@ namespace DBM.Scenes.GamePlay
             this.InitializeGameboard();
 
             this.CreateBoardEntities();
-            this.DoDungeonFramesBinding();
-            this.BindPanels();
 
             foreach (var human in this.gameboard.GetPlayerInteractions<HumanPlayerInteraction>())
             {
                 human.ExternalInteractionResolver = this;
                 human.ExternalTargetResolver = this.targetResolverManager;
-            }
-
-            foreach (var opponent in this.gameboard.Players.Where(p => p != this.PlayerBoss))
-            {
-                this.bubbleEmitters[opponent] = new BubblesPlayerEmitter(opponent, this);
             }
 
             this.gameboard.AbilityApplyRequest += this.Gameboard_AbilityApplyRequest;
@@ -169,9 +163,18 @@ namespace DBM.Scenes.GamePlay
         {
             base.Start();
 
+            // The board's entities are initialized now: bind them to the players
+            this.DoDungeonFramesBinding();
+            this.BindPanels();
+            foreach (var opponent in this.gameboard.Players.Where(p => p != this.PlayerBoss))
+            {
+                this.bubbleEmitters[opponent] = new BubblesPlayerEmitter(opponent, this);
+            }
+
             this.CreateInitialiceStartTask()
                 .ContinueWith(this.CreateShowBossSelectionTask(0, this.userSelectedBosses))
-                .ContinueWith(this.CreateInitialiceEndTask())
+                .ContinueWith(() => this.BottomDungeon.FadeBehavior.CreateFadeInTask())
+                .ContinueWith(() => this.CreateInitialiceEndTask())
                 .Run();
         }
 
@@ -228,7 +231,8 @@ namespace DBM.Scenes.GamePlay
             this.CardDetailBehavior = new CardZoomComponent();
             var zoomEntity = new Entity("CardDetailZoom")
                 .AddComponent(new Transform2D() { DrawOrder = -0.5f })
-                .AddComponent(new TouchOutBehavior())
+                .AddComponent(new RectangleCollider2D())
+                .AddComponent(new TouchOutBehavior() { IsActive = false })
                 .AddComponent(new AppearBehavior())
                 .AddComponent(new EdgeAlignmentComponent())
                 .AddComponent(this.CardDetailBehavior);
