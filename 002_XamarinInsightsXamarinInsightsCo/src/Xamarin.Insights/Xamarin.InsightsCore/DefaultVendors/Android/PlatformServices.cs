@@ -80,6 +80,10 @@ namespace Xamarin.InsightsCore
 
 		public void OnActivityDestroyed(Activity activity)
 		{
+			// The process may end with its activity: the batch waiting to go out (Core sends 5 s after the first
+			// message) is sent first, then Core's terminate saves what is left to the journal.
+			if (Insights.IsInitialized)
+				Device.Core.PurgeAllPendingData().Wait();
 			Raise(Terminating, EventArgs.Empty);
 		}
 
