@@ -114,6 +114,24 @@ namespace DBM.Tests.Insights
 		}
 
 		[Fact]
+		public void GameErrorAfterTheActivityStartsReachesTheCollectorByTheActivitysEnd()
+		{
+			using (var collector = new TestCollector(200)) {
+				Environment.SetEnvironmentVariable("DBM_STORAGE_DIR", Path.Combine(Path.GetTempPath(), "dbm-insights-" + Guid.NewGuid().ToString("N")));
+				var device = new AndroidHost.Device(typeof(global::DBM.AndroidActivity).Assembly);
+				try {
+					Assert.True(Xamarin.Insights.IsInitialized);
+					global::DBM.Services.Log.LogService.Instance.LogError(global::DBM.Services.Log.LogCategory.UI, "deck art missing");
+				} finally {
+					device.Close();
+				}
+
+				var blobs = collector.Posts.Where(post => post.Key == global::DBM.Game.XAMARIN_INSIGHTS_KEY).SelectMany(post => JArray.Parse(post.Value));
+				Assert.Contains(blobs, blob => (string)blob["Endpoint"] == "track" && (string)JObject.Parse((string)blob["DataString"])["TrackId"] == "[UI] deck art missing");
+			}
+		}
+
+		[Fact]
 		public void CrashReportOfTheLastRunIsSentOnTheNextStart()
 		{
 			using (var collector = new TestCollector(200)) {
