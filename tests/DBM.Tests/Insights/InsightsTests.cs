@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -114,20 +115,30 @@ namespace DBM.Tests.Insights
 		}
 
 		[Fact]
-		public void GameErrorAfterTheActivityStartsReachesTheCollectorByTheActivitysEnd()
+		public void GameErrorAndExceptionOfAHostRunReachTheCollectorByTheProcessEnd()
 		{
 			using (var collector = new TestCollector(200)) {
-				Environment.SetEnvironmentVariable("DBM_STORAGE_DIR", Path.Combine(Path.GetTempPath(), "dbm-insights-" + Guid.NewGuid().ToString("N")));
-				var device = new AndroidHost.Device(typeof(global::DBM.AndroidActivity).Assembly);
-				try {
-					Assert.True(Xamarin.Insights.IsInitialized);
-					global::DBM.Services.Log.LogService.Instance.LogError(global::DBM.Services.Log.LogCategory.UI, "deck art missing");
-				} finally {
-					device.Close();
+				var folder = Path.Combine(Path.GetTempPath(), "dbm-insights-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(Path.Combine(folder, "storage"));
+				// Stats the game cannot read: its StorageHelper logs an error and the exception.
+				File.WriteAllText(Path.Combine(folder, "storage", "DBMGameProject.Storage.GameStats.json"), "not json {");
+				var host = Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll");
+				var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + host + "\"") {
+					UseShellExecute = false,
+					RedirectStandardInput = true
+				};
+				info.Environment["DBM_STORAGE_DIR"] = Path.Combine(folder, "storage");
+				info.Environment["ANDROID_DATA"] = Path.Combine(folder, "android");
+				using (var device = Process.Start(info)) {
+					device.StandardInput.WriteLine("wait 1");
+					device.StandardInput.WriteLine("quit");
+					Assert.True(device.WaitForExit(60000));
 				}
 
-				var blobs = collector.Posts.Where(post => post.Key == global::DBM.Game.XAMARIN_INSIGHTS_KEY).SelectMany(post => JArray.Parse(post.Value));
-				Assert.Contains(blobs, blob => (string)blob["Endpoint"] == "track" && (string)JObject.Parse((string)blob["DataString"])["TrackId"] == "[UI] deck art missing");
+				var messages = collector.Posts.Where(post => post.Key == global::DBM.Game.XAMARIN_INSIGHTS_KEY)
+					.SelectMany(post => JArray.Parse(post.Value)).Select(blob => JObject.Parse((string)blob["DataString"])).ToList();
+				Assert.Contains(messages, message => (string)message["TrackId"] == "[Crash] WaveServices.Storage.Read fails 8 times.");
+				Assert.Contains(messages, message => (string)message["Source"] == "X-Handled-Exception" && ((string)message["RawStackTrace"]["BaseException"]["Message"]).Contains("not json"));
 			}
 		}
 

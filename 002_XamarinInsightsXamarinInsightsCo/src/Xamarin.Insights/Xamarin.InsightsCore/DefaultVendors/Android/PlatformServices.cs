@@ -55,6 +55,19 @@ namespace Xamarin.InsightsCore
 			var application = context.ApplicationContext as Application;
 			if (application != null)
 				application.RegisterActivityLifecycleCallbacks(this);
+			AppDomain.CurrentDomain.ProcessExit += (sender, args) => OnProcessExit();
+		}
+
+		/// <summary>
+		///     Here the process ends with its activity (an Android process outlives it), before Core's batch that
+		///     waits 5 s after a message: the exit waits for that batch, and what could not be sent is kept in the journal.
+		/// </summary>
+		private static void OnProcessExit()
+		{
+			if (!Insights.IsInitialized)
+				return;
+			Device.Core.PurgeAllPendingData().Wait();
+			Device.Core.Save().Wait();
 		}
 
 		public void InjectMockEventEmitter(IMockUnhandledExceptionEventEmitter eventEmitter)
@@ -80,10 +93,6 @@ namespace Xamarin.InsightsCore
 
 		public void OnActivityDestroyed(Activity activity)
 		{
-			// The process may end with its activity: the batch waiting to go out (Core sends 5 s after the first
-			// message) is sent first, then Core's terminate saves what is left to the journal.
-			if (Insights.IsInitialized)
-				Device.Core.PurgeAllPendingData().Wait();
 			Raise(Terminating, EventArgs.Empty);
 		}
 
