@@ -55,6 +55,19 @@ namespace Xamarin.InsightsCore
 			var application = context.ApplicationContext as Application;
 			if (application != null)
 				application.RegisterActivityLifecycleCallbacks(this);
+			AppDomain.CurrentDomain.ProcessExit += (sender, args) => OnProcessExit();
+		}
+
+		/// <summary>
+		///     Here the process ends with its activity (an Android process outlives it), before Core's batch that
+		///     waits 5 s after a message: the exit waits for that batch, and what could not be sent is kept in the journal.
+		/// </summary>
+		private static void OnProcessExit()
+		{
+			if (!Insights.IsInitialized)
+				return;
+			Device.Core.PurgeAllPendingData().Wait();
+			Device.Core.Save().Wait();
 		}
 
 		public void InjectMockEventEmitter(IMockUnhandledExceptionEventEmitter eventEmitter)
