@@ -95,15 +95,14 @@ namespace DBM.Tests.Online
             WaveServices.GetService<AppPurchaseService>().ReloadProducsAndUpdate().Wait();
         }
 
-        /// <summary>Frames until the game shows its winner (the text printed) or leaves the gameplay.</summary>
+        /// <summary>Frames until the game shows its winner (the text printed) or the main menu is back.</summary>
         public string PlayToTheEnd(int leaveAtTurn, int maxSeconds = 1200)
         {
+            GameBoard board = this.Board;
             string result = null;
             this.WaitUntil(() =>
             {
-                var gameplay = this.Current<GamePlayBaseScene>();
-                var board = gameplay == null ? null : this.Board;
-                if (board != null && board.NumberOfTurns >= leaveAtTurn)
+                if (board.NumberOfTurns >= leaveAtTurn)
                 {
                     Environment.Exit(0); // the user closes the app mid-game
                 }
@@ -116,7 +115,8 @@ namespace DBM.Tests.Online
                 }
 
                 var winner = (object)this.Current<WinnerScene>() ?? this.Current<LoseScene>();
-                result = winner == null ? (gameplay == null ? "left the game" : null) : ((Boss)Field(winner, winner is WinnerScene ? "boss" : "winner")).UIName;
+                result = winner != null ? ((Boss)Field(winner, winner is WinnerScene ? "boss" : "winner")).UIName
+                    : this.Current<MainMenuScene>() != null ? "left the game" : null;
                 return result != null;
             }, maxSeconds);
             return result;

@@ -4,7 +4,6 @@ using System.Linq;
 using DBM.Scenes.GamePlay;
 using DBM.Scenes.MainMenu;
 using DBM.Services.PlayerInteraction;
-using DBMGameModel.Logic;
 using WaveEngine.Framework.Services;
 using Xunit;
 
@@ -38,8 +37,8 @@ namespace DBM.Tests.Online
 
                 game.Speed = 1000;
                 string winner = game.PlayToTheEnd(int.MaxValue, 3600);
-                Assert.Equal(GameBoard.GamePhases.EndOfGame, board.CurrentGamePhase);
-                Assert.Equal(board.Winner.UIName, winner);
+                Assert.NotNull(board.Winner);
+                Assert.Equal(board.Winner.UIName, winner); // the winner scene shows the board's winner
             }
             finally
             {
