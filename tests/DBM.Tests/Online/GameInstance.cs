@@ -61,6 +61,7 @@ namespace DBM.Tests.Online
                 {
                     game.Tap("WITH FRIENDS");
                     game.Tap("ROOM CODE");
+                    game.Tap("INSERT ROOM CODE"); // the code box takes the focus
                     game.Run("text " + args[2]);
                     game.Tap("ok_bt");
                 }

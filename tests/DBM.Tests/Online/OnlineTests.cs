@@ -34,6 +34,7 @@ namespace DBM.Tests.Online
                 string code = host.ReadLine("CODE ").Substring(5);
                 using (var guest = new GameProcess("guest", code))
                 {
+                    guest.ReadLine("PLAYING");
                     string hostEnd = host.ReadLine("END ");
                     Assert.Equal(hostEnd, guest.ReadLine("END "));
                     Assert.NotEqual("END left the game", hostEnd);
