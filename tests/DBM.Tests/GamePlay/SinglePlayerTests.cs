@@ -33,9 +33,10 @@ namespace DBM.Tests.GamePlay
             {
                 int winsBefore = WaveEngine.Components.Catalog.GetItem<GameStats>().SPWins;
                 game.Tap("SINGLE PLAYER");
-                TapAt(game, WaitFor(game, e => e.Content.Contains("Cancel"))); // no tutorial
-                game.Tap("ok_bt");
-                game.Tap("ok_bt");
+                game.Tap("Cancel"); // no tutorial
+                game.Tap("ok_bt"); // 2 players
+                game.Tap("ok_bt"); // no expansions
+                game.Tap("BOSS MONSTER!");
                 game.WaitUntil(() => game.Current<GamePlaySPScene>() != null, 30);
                 var board = game.Board;
                 Assert.Equal(2, board.Players.Count);
@@ -46,7 +47,8 @@ namespace DBM.Tests.GamePlay
                 Assert.True(won || game.Current<LoseScene>() != null);
                 Assert.Equal(winsBefore + (won ? 1 : 0), WaveServices.Storage.Read<GameStats>().SPWins);
 
-                game.Run("key back", "wait 2");
+                game.Run("wait 2");
+                game.Tap("ok_bt");
                 game.WaitUntil(() => game.Current<DBM.Scenes.MainMenu.MainMenuScene>() != null, 30);
             }
             finally
@@ -58,10 +60,9 @@ namespace DBM.Tests.GamePlay
         [Fact]
         public void ARoomDroppedOnASlotItMayNotTakeGoesBackToTheHandAndTheDoneButtonEndsTheBuildStep()
         {
-            var game = StartGame();
+            var game = StartGame(GameBoard.GamePhases.Setup_b, 0);
             try
             {
-                game.WaitUntil(() => (game.Board.CurrentGamePhase == GameBoard.GamePhases.Setup_b && IsWaitingForUser(game)) || PlayUserMoves(game), 600);
                 var user = UserBoss(game);
                 var room = EnabledHandCards(game).First(c => c.Item1 is Room);
 
@@ -73,8 +74,39 @@ namespace DBM.Tests.GamePlay
                 DragCard(game, EnabledHandCards(game).First(c => c.Item1 == room.Item1).Item2, SlotX(0));
                 Assert.Same(room.Item1, user.Dungeon.First().TopRoom);
 
-                game.Tap("done_button_timer");
-                game.WaitUntil(() => game.Board.CurrentGamePhase != GameBoard.GamePhases.Setup_b, 30);
+                TapDone(game);
+                game.WaitUntil(() => game.Board.CurrentGamePhase != GameBoard.GamePhases.Setup_b, 2);
+            }
+            finally
+            {
+                game.Device.Close();
+            }
+        }
+
+        [Fact]
+        public void ASpellNeedingATargetAsksForOneAndPlaysOnThePickedCard()
+        {
+            var game = StartGame(GameBoard.GamePhases.BuildPhase_a, 2); // the opponent has revealed rooms
+            try
+            {
+                var board = game.Board;
+                Assert.True(board.DrawToHand(UserBoss(game), "BMA046", true)); // Cave-In: destroy a room in an opponent's dungeon
+                game.Current<GamePlayBaseScene>().CreateRefreshHandTask().Run();
+                game.WaitUntil(() => EnabledHandCards(game).Any(c => c.Item1.CardNumber == "BMA046"), 5);
+                game.Run("wait 2"); // drawn into its place
+                var spell = EnabledHandCards(game).First(c => c.Item1.CardNumber == "BMA046");
+
+                game.Run(Touch("down 0", spell.Item2.X, spell.Item2.Y + 40), "wait 0.2", Touch("move 0", spell.Item2.X, 800), "wait 0.2", Touch("move 0", spell.Item2.X, 600), "wait 1");
+                var target = Find(IsTarget);
+                Assert.NotNull(target);
+                var opponentRoom = board.Players.First(p => p.PlayerType == Boss.PlayerTypes.AI).Dungeon.Select(s => s.TopRoom)
+                    .First(r => r != null && target.EntityPath.Contains("." + r.CardNumber.ToLowerInvariant()));
+                Assert.True(((TargetResolverManager)Field(game.Current<GamePlayBaseScene>(), "targetResolverManager")).HasUnresolvedTargets);
+                Assert.Contains(ScreenRecord.LastFrame, e => e.Content != null && e.Content.Contains("ROOM, MINION!")); // the boss's hint
+
+                game.Run(Touch("move 0", Center(target).Item1, Center(target).Item2), "wait 0.3", "up 0");
+                game.WaitUntil(() => board.DiscardPileRooms.Contains(opponentRoom), 15); // once the opponent lets it resolve
+                Assert.DoesNotContain(UserBoss(game).SpellsInHand, s => s.CardNumber == "BMA046");
             }
             finally
             {
@@ -88,16 +120,18 @@ namespace DBM.Tests.GamePlay
             return new GameInstance();
         }
 
-        private static GameInstance StartGame()
+        /// <summary>A game straight into GamePlaySPScene, played by the user until its build step of the given phase and turn.</summary>
+        private static GameInstance StartGame(GameBoard.GamePhases phase, int turn)
         {
             var game = Start();
             WaveServices.ScreenContextManager.To(new ScreenContext("GamePlayScene", new GamePlaySPScene(2, new GameDecks[0], null, 7)));
-            game.WaitUntil(() => game.Current<GamePlaySPScene>() != null, 30);
+            game.Tap("BOSS MONSTER!");
             game.Speed = 1000;
+            game.WaitUntil(() => (game.Board.CurrentGamePhase == phase && game.Board.NumberOfTurns == turn && IsBuildStep(game)) || (PlayUserMoves(game) && false), 600);
             return game;
         }
 
-        /// <summary>One look at the screen: the user answers what the game asks. True once the game has ended.</summary>
+        /// <summary>One look at the screen: the user answers what the game asks, one touch at a time. True once the game has ended.</summary>
         private static bool PlayUserMoves(GameInstance game)
         {
             if (game.Current<WinnerScene>() != null || game.Current<LoseScene>() != null)
@@ -105,56 +139,70 @@ namespace DBM.Tests.GamePlay
                 return true;
             }
 
-            var boss = Find(e => e.Content.Contains("BOSS MONSTER!"));
-            if (boss != null)
-            {
-                TapAt(game, boss);
-                return false;
-            }
-
-            var scene = game.Current<GamePlayBaseScene>();
-            if (scene == null || !IsWaitingForUser(game))
+            if (!IsWaitingForUser(game))
             {
                 return false;
             }
 
-            var selector = ScreenRecord.LastFrame.Where(e => e.EntityPath.StartsWith("MiddleCarrouselEntity.CarouselSelectorEntity.") && e.DrawableType == "CardRenderer").ToList();
-            var manager = (TargetResolverManager)Field(scene, "targetResolverManager");
-            if (selector.Any())
+            var continueButton = Find(e => e.Content == "continue_button");
+            var carouselCard = Find(e => e.EntityPath.StartsWith("MiddleCarrouselEntity.CarouselSelectorEntity.") && e.DrawableType == "CardRenderer"
+                && Find(g => g.EntityPath == e.EntityPath + ".CardGlow") == null);
+            var target = Find(IsTarget);
+            if (continueButton != null)
             {
-                foreach (var card in selector.Take(2))
-                {
-                    game.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", card.Rectangle.X + 40, card.Rectangle.Y + 150), "wait 0.5");
-                }
-
-                TapAt(game, WaitFor(game, e => e.EntityPath.EndsWith("ContinueCarouselButton")));
+                TapAt(game, Center(continueButton));
             }
-            else if (manager.HasUnresolvedTargets)
+            else if (carouselCard != null)
             {
-                var target = ScreenRecord.LastFrame.LastOrDefault(e => e.Content.Contains("yellow") && e.Opacity > 0.5f);
-                if (target != null)
-                {
-                    TapAt(game, target);
-                }
+                TapAt(game, Tuple.Create(carouselCard.Rectangle.X + 40, carouselCard.Rectangle.Y + 150));
             }
-            else if (game.Board.IsPlayerBuildTurn(UserBoss(game)))
+            else if (target != null)
             {
-                var room = EnabledHandCards(game).FirstOrDefault(c => c.Item1 is Room);
+                TapAt(game, Center(target));
+            }
+            else if (IsBuildStep(game))
+            {
                 int built = UserBoss(game).Dungeon.Count(s => s.TopRoom != null);
-                if (room != null && !UserBoss(game).Dungeon.Any(s => s.PendingToBeBuilt))
+                DragCard(game, EnabledHandCards(game).First(c => c.Item1 is Room).Item2, SlotX(built < 5 ? built : 0));
+                if (!UserBoss(game).Dungeon.Any(s => s.PendingToBeBuilt))
                 {
-                    DragCard(game, room.Item2, SlotX(built < 5 ? built : 0));
+                    TapDone(game); // refused there: the user builds nothing this turn
                 }
-
-                var done = Find(e => e.EntityPath == "DoneButtonEntity" && e.Content.Contains("button"));
-                if (done != null)
-                {
-                    TapAt(game, done);
-                    TapAt(game, done);
-                }
+            }
+            else if (Find(IsDoneButton) != null)
+            {
+                TapDone(game);
             }
 
             return false;
+        }
+
+        private static bool IsBuildStep(GameInstance game)
+        {
+            return IsWaitingForUser(game) && game.Board.IsPlayerBuildTurn(UserBoss(game)) && !UserBoss(game).Dungeon.Any(s => s.PendingToBeBuilt)
+                && EnabledHandCards(game).Any(c => c.Item1 is Room);
+        }
+
+        /// <summary>A card or boss highlighted for a pick (yellow border; a selected carousel card glows instead).</summary>
+        private static bool IsTarget(ScreenRecordEntry e)
+        {
+            return e.Content != null && e.Content.Contains("_yellow") && !e.Content.Contains("glow") && !e.EntityPath.EndsWith("SlotGlow");
+        }
+
+        private static bool IsDoneButton(ScreenRecordEntry e)
+        {
+            return e.EntityPath == "DoneButtonEntity" && e.DrawableType == "SpriteAtlasRenderer";
+        }
+
+        /// <summary>Taps the done button away from the level up button that it overlaps; passing (nothing built) asks for a second tap.</summary>
+        private static void TapDone(GameInstance game)
+        {
+            game.WaitUntil(() => Find(IsDoneButton) != null, 5);
+            var done = Find(IsDoneButton);
+            for (int i = done.Content.StartsWith("pass", StringComparison.Ordinal) ? 0 : 1; i < 2; i++)
+            {
+                TapAt(game, Tuple.Create(done.Rectangle.X + 20, done.Rectangle.Y + 20));
+            }
         }
 
         private static bool IsWaitingForUser(GameInstance game)
@@ -181,17 +229,20 @@ namespace DBM.Tests.GamePlay
                 .Select(c => Tuple.Create(c.Attributes.LogicCard, c.Transform2D.Position)).ToArray();
         }
 
+        /// <summary>A finger on the card, up out of the hand, over to the slot, and off.</summary>
         private static void DragCard(GameInstance game, WaveEngine.Common.Math.Vector2 from, float toX)
         {
-            game.Run(
-                string.Format(CultureInfo.InvariantCulture, "down 0 {0} {1}", from.X, from.Y + 40),
-                "wait 0.2",
-                string.Format(CultureInfo.InvariantCulture, "move 0 {0} 800", from.X),
-                "wait 0.2",
-                string.Format(CultureInfo.InvariantCulture, "move 0 {0} {1}", toX, BottomSlotY),
-                "wait 0.3",
-                "up 0",
-                "wait 1");
+            game.Run(Touch("down 0", from.X, from.Y + 40), "wait 0.2", Touch("move 0", from.X, 800), "wait 0.2", Touch("move 0", toX, BottomSlotY), "wait 0.3", "up 0", "wait 1");
+        }
+
+        private static string Touch(string command, float x, float y)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, x, y);
+        }
+
+        private static Tuple<float, float> Center(ScreenRecordEntry entry)
+        {
+            return Tuple.Create(entry.Rectangle.X + (entry.Rectangle.Width / 2), entry.Rectangle.Y + (entry.Rectangle.Height / 2));
         }
 
         private static ScreenRecordEntry Find(Func<ScreenRecordEntry, bool> match)
@@ -199,15 +250,9 @@ namespace DBM.Tests.GamePlay
             return ScreenRecord.LastFrame.LastOrDefault(e => e.Opacity > 0.5f && match(e));
         }
 
-        private static ScreenRecordEntry WaitFor(GameInstance game, Func<ScreenRecordEntry, bool> match)
+        private static void TapAt(GameInstance game, Tuple<float, float> point)
         {
-            game.WaitUntil(() => Find(match) != null, 30);
-            return Find(match);
-        }
-
-        private static void TapAt(GameInstance game, ScreenRecordEntry entry)
-        {
-            game.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", entry.Rectangle.X + (entry.Rectangle.Width / 2), entry.Rectangle.Y + (entry.Rectangle.Height / 2)), "wait 1");
+            game.Run(Touch("tap", point.Item1, point.Item2), "wait 0.5");
         }
 
         private static object Field(object owner, string name)
