@@ -17,6 +17,7 @@ namespace WaveEngine.Framework
 
         private readonly List<Component> components = new List<Component>();
         private readonly List<Entity> children = new List<Entity>();
+        private readonly List<Component> addedSinceRefresh = new List<Component>();
 
         public Entity()
             : this(null)
@@ -130,6 +131,7 @@ namespace WaveEngine.Framework
             {
                 component.DoResolveDependencies();
                 component.DoInitialize();
+                this.addedSinceRefresh.Add(component);
             }
 
             return this;
@@ -147,6 +149,7 @@ namespace WaveEngine.Framework
             if (component != null)
             {
                 this.components.Remove(component);
+                this.addedSinceRefresh.Remove(component);
                 component.DoDeleteDependencies();
                 component.Owner = null;
             }
@@ -159,7 +162,10 @@ namespace WaveEngine.Framework
             return (T)this.components.FirstOrDefault(c => isExactType ? c.GetType() == typeof(T) : c is T);
         }
 
-        /// <summary>Resolves the dependencies of every component again (after components were swapped).</summary>
+        /// <summary>
+        /// Resolves the dependencies of the components again (after components were swapped); those added since
+        /// the last refresh were resolved and initialized against the present components when added and stay so.
+        /// </summary>
         public void RefreshDependencies()
         {
             if (!this.IsInitialized)
@@ -167,12 +173,14 @@ namespace WaveEngine.Framework
                 return;
             }
 
-            foreach (Component component in this.components.ToArray())
+            Component[] present = this.components.Except(this.addedSinceRefresh).ToArray();
+            this.addedSinceRefresh.Clear();
+            foreach (Component component in present)
             {
                 component.DoDeleteDependencies();
             }
 
-            foreach (Component component in this.components.ToArray())
+            foreach (Component component in present)
             {
                 component.DoResolveDependencies();
                 if (!component.HasBeenInitialized)
@@ -310,6 +318,7 @@ namespace WaveEngine.Framework
                 component.DoDeleteDependencies();
             }
 
+            this.addedSinceRefresh.Clear();
             this.IsInitialized = false;
         }
 

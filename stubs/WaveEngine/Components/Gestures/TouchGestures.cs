@@ -96,9 +96,9 @@ namespace WaveEngine.Components.Gestures
             }
         }
 
-        protected override void Initialize()
+        protected override void ResolveDependencies()
         {
-            base.Initialize();
+            base.ResolveDependencies();
             WaveServices.TouchPanel.Subscribe(this);
         }
 

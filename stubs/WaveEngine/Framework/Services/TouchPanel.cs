@@ -1,7 +1,7 @@
 // Stand-in for the WaveEngine 2.x engine, written from the game's calls.
 //
 // Hook for touch gestures (hit testing): a component implementing ITouchable (TouchGestures) subscribes with
-// WaveServices.TouchPanel.Subscribe(this) (e.g. in Initialize) and unsubscribes when removed
+// WaveServices.TouchPanel.Subscribe(this) (e.g. in ResolveDependencies) and unsubscribes when removed
 // (DeleteDependencies). Each frame, after Input.UpdateState, a new finger goes to the one subscribed
 // touchable that is hit: active, its entity active and visible (with all parents), its scene in a screen
 // context being updated (the current one, or one below with UpdateInBackground), no screen transition

@@ -577,6 +577,14 @@ namespace DBM.Scenes.GamePlay
             var room = slot.LogicSlot.TopRoom;
             var position = slot.Owner.FindComponent<Transform2D>().Position;
             this.CardDetailBehavior.ShowZoom(room as ILogicCard, position, new Vector2(1f), HorizontalAlignment.Center, null, null, slot.Owner);
+
+            // The zoomed room plays its ability when its description (ability border) is tapped
+            var zoomed = this.CardDetailBehavior.Owner.ChildEntities.LastOrDefault(e => e.FindComponent<CardAttributesComponent>() != null && e.FindComponent<CardAttributesComponent>().LogicCard == room);
+            if (zoomed != null)
+            {
+                zoomed.AddComponent(this.CreateZoomCardPlayAbilityBehavior());
+            }
+
             this.OnRoomDetailShow(room);
         }
 
