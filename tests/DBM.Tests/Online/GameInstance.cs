@@ -7,6 +7,7 @@ using AndroidHost;
 using DBM.Scenes.GamePlay;
 using DBM.Scenes.MainMenu;
 using DBM.Services.AppPurchase;
+using DBM.Services.PlayerInteraction;
 using DBMGameModel.Logic;
 using DBMGameProject.Storage;
 using WaveEngine.Framework;
@@ -68,7 +69,9 @@ namespace DBM.Tests.Online
 
                 game.WaitUntil(() => game.Current<GamePlayMOScene>() != null, 120);
                 Console.WriteLine("PLAYING");
-                game.Speed = 8;
+                game.WaitUntil(() => game.Board.GetPlayerInteractions<HumanPlayerInteraction>().Any(), 30);
+                game.Board.GetPlayerInteractions<HumanPlayerInteraction>().Single().AutoPlayMode = true; // the user plays the game's own random moves
+                game.Speed = 1000;
                 int leaveAtTurn = args.Length > 3 ? int.Parse(args[3], CultureInfo.InvariantCulture) : int.MaxValue;
                 Console.WriteLine("END " + game.PlayToTheEnd(leaveAtTurn));
                 return 0;
@@ -106,6 +109,13 @@ namespace DBM.Tests.Online
                 if (board.NumberOfTurns >= leaveAtTurn)
                 {
                     Environment.Exit(0); // the user closes the app mid-game
+                }
+
+                var done = ScreenRecord.LastFrame.FirstOrDefault(e => e.EntityPath == "DoneButtonEntity" && e.DrawableType == "SpriteAtlasRenderer" && e.Opacity > 0.5f);
+                for (int i = done == null ? 2 : done.Content.StartsWith("pass", StringComparison.Ordinal) ? 0 : 1; i < 2; i++)
+                {
+                    // the user is done building (passing asks for a second tap), away from the level up button under it
+                    this.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", done.Rectangle.X + 20, done.Rectangle.Y + 20), "wait 0.5");
                 }
 
                 var message = this.Current<MessageBoxScene>();

@@ -1324,6 +1324,10 @@ namespace DBMGameModel.Logic
             GamePhases result;
             var hero = this.ActiveHero;
             result = GamePhases.AdventurePhase_c;
+            if (hero == null)
+            {
+                return GamePhases.AdventurePhase_b; // an ability killed or moved the active hero: the next one enters
+            }
 
             int newSlotIndex = 0;
             if (hero.InsideDungeonSlot == null)

@@ -20,6 +20,7 @@ namespace DBM.Services.PlayerInteraction
         private List<ChooseItemModel> receivedChooseItemModels;
         private Dictionary<int, ResolvedTargetModel> receivedResolvedTargetModels;
         private List<ChooseDeckToDrawModel> receivedChooseDeckToDrawModels;
+        private List<DiscardCardsModel> receivedDiscardCardsModels;
         private List<BuildRoomModel> receivedBuildRoomModels;
         private List<PlayCardAbilityModel> receivedPlayCardAbilityModels;
         private SpellBattleReadyModel lastSpellBattleReadyModelReceived;
@@ -72,6 +73,7 @@ namespace DBM.Services.PlayerInteraction
             this.receivedChooseItemModels = new List<ChooseItemModel>();
             this.receivedResolvedTargetModels = new Dictionary<int, ResolvedTargetModel>();
             this.receivedChooseDeckToDrawModels = new List<ChooseDeckToDrawModel>();
+            this.receivedDiscardCardsModels = new List<DiscardCardsModel>();
             this.receivedBuildRoomModels = new List<BuildRoomModel>();
             this.receivedPlayCardAbilityModels = new List<PlayCardAbilityModel>();
 
@@ -104,6 +106,20 @@ namespace DBM.Services.PlayerInteraction
         {
             if (this.playerOwner.UniqueID == message.ByBoss)
             {
+                this.receivedDiscardCardsModels.Add(message);
+                this.CleanDiscardCards();
+            }
+        }
+
+        /// <summary>
+        /// A discard may arrive before this gameboard asks for it (the other client went ahead): it waits for the request.
+        /// </summary>
+        private void CleanDiscardCards()
+        {
+            if (this.pendingDiscardMessages.Any() && this.receivedDiscardCardsModels.Any())
+            {
+                var message = this.receivedDiscardCardsModels.First();
+                this.receivedDiscardCardsModels.RemoveAt(0);
                 var pendingCallback = this.pendingDiscardMessages.First();
                 this.pendingDiscardMessages.RemoveAt(0);
 
@@ -287,6 +303,7 @@ namespace DBM.Services.PlayerInteraction
                 this.pendingChooseActiveItemMessages.Clear();
                 this.pendingToResolveTargets.Clear();
                 this.receivedChooseDeckToDrawModels.Clear();
+                this.receivedDiscardCardsModels.Clear();
                 this.receivedBuildRoomModels.Clear();
                 this.receivedResolvedTargetModels.Clear();
                 this.receivedChooseItemModels.Clear();
@@ -466,6 +483,7 @@ namespace DBM.Services.PlayerInteraction
         {
             this.pendingDiscardMessages.Add(callback);
             this.CleanPendingMessages();
+            this.CleanDiscardCards();
         }
 
         protected override void InternalChooseActiveItem(Action<Item> callback, IEnumerable<Item> items)
