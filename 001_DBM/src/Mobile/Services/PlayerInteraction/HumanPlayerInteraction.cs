@@ -67,10 +67,10 @@ namespace DBM.Services.PlayerInteraction
                     else
                     {
                         var validCardsDictionary = (target as ComposedTargetProvider).GetAvailableTargets(gameboard);
-                        affectedCards = RandomProvider.Shuffle(validCardsDictionary).First().Value;
+                        affectedCards = RandomProvider.Shuffle(validCardsDictionary, false).First().Value;
                     }
 
-                    affectedCards = RandomProvider.Shuffle(affectedCards).Take(target.TargetsAmount).ToList(); // CAREFUL: we have to shuffle the list in order to avoid being selected the cards in the same target order.
+                    affectedCards = RandomProvider.Shuffle(affectedCards, false).Take(target.TargetsAmount).ToList(); // CAREFUL: we have to shuffle the list in order to avoid being selected the cards in the same target order.
                 }
                 callback.Invoke(affectedCards);
             }
@@ -86,7 +86,7 @@ namespace DBM.Services.PlayerInteraction
         {
             if (autoPlayMode)
             {
-                var callbackResult = RandomProvider.Shuffle(options).Take(amount).ToList();
+                var callbackResult = RandomProvider.Shuffle(options, false).Take(amount).ToList(); // the user's choice, not the game's shared sequence
                 callback.Invoke(callbackResult);
             }
             else
@@ -140,11 +140,14 @@ namespace DBM.Services.PlayerInteraction
                     bool isAdventureInteraction = gameboard.IsAdventureInteractionTurn(false);
                     if (isPostOutsideBattlePhase || isAdventureInteraction)
                     {
-                        var useAbility = this.UseAbility();
-                        if (useAbility != null)
+                        toDoActions.Add(() =>
                         {
-                            toDoActions.Add(useAbility);
-                        }
+                            var useAbility = this.UseAbility(); // chosen after the rooms above are built
+                            if (useAbility != null)
+                            {
+                                useAbility();
+                            }
+                        });
                     }
                 }
             }
