@@ -6,6 +6,7 @@ using System.Reflection;
 using AndroidHost;
 using DBM.Scenes.GamePlay;
 using DBM.Scenes.MainMenu;
+using DBM.Scenes.MainMenu.Online;
 using DBM.Services.AppPurchase;
 using DBM.Services.PlayerInteraction;
 using DBMGameModel.Logic;
@@ -19,7 +20,7 @@ namespace DBM.Tests.Online
     /// <summary>
     /// One game on the device stand-in, driven as a user drives it: it finds what the screen shows and taps it.
     /// Run as its own process (`dotnet DBM.Tests.dll online ROLE [CODE]`) it plays one online game and prints
-    /// what the tests read: CODE, MESSAGE, END.
+    /// what the tests read: CODE, WAITING, PLAYING, MESSAGE, END.
     /// </summary>
     public class GameInstance
     {
@@ -44,6 +45,8 @@ namespace DBM.Tests.Online
                 {
                     game.Tap("WORLDWIDE");
                     game.Tap("ok_bt");
+                    game.WaitUntil(() => game.Current<WaitingPublicRoomScene>() != null, 60);
+                    Console.WriteLine("WAITING");
                 }
                 else if (args[1] == "host")
                 {
@@ -121,8 +124,8 @@ namespace DBM.Tests.Online
                 var message = this.Current<MessageBoxScene>();
                 if (message != null)
                 {
-                    Console.WriteLine("MESSAGE " + Field(message, "message"));
-                    this.Tap("ok_bt");
+                    Console.WriteLine("MESSAGE " + ((string)Field(message, "message")).Replace("\n", string.Empty));
+                    this.Tap("OK");
                 }
 
                 var winner = (object)this.Current<WinnerScene>() ?? this.Current<LoseScene>();

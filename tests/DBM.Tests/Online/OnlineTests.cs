@@ -47,11 +47,12 @@ namespace DBM.Tests.Online
         {
             using (var first = new GameProcess("public", "-"))
             {
-                using (var leaver = new GameProcess("public", "-", "3"))
+                first.ReadLine("WAITING"); // the first room is listed before the other player looks for one
+                using (var leaver = new GameProcess("public", "-", "4"))
                 {
                     first.ReadLine("PLAYING");
                     string message = first.ReadLine("MESSAGE ");
-                    Assert.Contains("The game will now end.", message);
+                    Assert.Equal("MESSAGE You win by desertion. The game will now end.", message); // after turn 2
                     Assert.Equal("END left the game", first.ReadLine("END "));
                 }
             }
