@@ -75,6 +75,7 @@ namespace DBM.Tests.Online
                 game.WaitUntil(() => game.Board.GetPlayerInteractions<HumanPlayerInteraction>().Any(), 30);
                 game.Board.GetPlayerInteractions<HumanPlayerInteraction>().Single().AutoPlayMode = true; // the user plays the game's own random moves
                 game.Speed = 1000;
+                game.TapDone = true;
                 int leaveAtTurn = args.Length > 3 ? int.Parse(args[3], CultureInfo.InvariantCulture) : int.MaxValue;
                 Console.WriteLine("END " + game.PlayToTheEnd(leaveAtTurn));
                 return 0;
@@ -114,7 +115,7 @@ namespace DBM.Tests.Online
                     Environment.Exit(0); // the user closes the app mid-game
                 }
 
-                var done = ScreenRecord.LastFrame.FirstOrDefault(e => e.EntityPath == "DoneButtonEntity" && e.DrawableType == "SpriteAtlasRenderer" && e.Opacity > 0.5f);
+                var done = !this.TapDone ? null : ScreenRecord.LastFrame.FirstOrDefault(e => e.EntityPath == "DoneButtonEntity" && e.DrawableType == "SpriteAtlasRenderer" && e.Opacity > 0.5f);
                 for (int i = done == null ? 2 : done.Content.StartsWith("pass", StringComparison.Ordinal) ? 0 : 1; i < 2; i++)
                 {
                     // the user is done building (passing asks for a second tap), away from the level up button under it
@@ -168,6 +169,9 @@ namespace DBM.Tests.Online
 
         /// <summary>Game time runs at most this many times faster than real time (1: the menus and rooms meet in real time).</summary>
         public double Speed = 1;
+
+        /// <summary>The user taps the done button as soon as it shows (the autoplay user has built by then).</summary>
+        public bool TapDone;
 
         public void WaitUntil(Func<bool> condition, int maxSeconds)
         {
