@@ -6,7 +6,9 @@ using System.Reflection;
 using AndroidHost;
 using DBM.Scenes.GamePlay;
 using DBM.Scenes.MainMenu;
+using DBM.Scenes.MainMenu.Online;
 using DBM.Services.AppPurchase;
+using DBM.Services.PlayerInteraction;
 using DBMGameModel.Logic;
 using DBMGameProject.Storage;
 using WaveEngine.Framework;
@@ -18,7 +20,7 @@ namespace DBM.Tests.Online
     /// <summary>
     /// One game on the device stand-in, driven as a user drives it: it finds what the screen shows and taps it.
     /// Run as its own process (`dotnet DBM.Tests.dll online ROLE [CODE]`) it plays one online game and prints
-    /// what the tests read: CODE, MESSAGE, END.
+    /// what the tests read: CODE, WAITING, PLAYING, MESSAGE, END.
     /// </summary>
     public class GameInstance
     {
@@ -43,6 +45,8 @@ namespace DBM.Tests.Online
                 {
                     game.Tap("WORLDWIDE");
                     game.Tap("ok_bt");
+                    game.WaitUntil(() => game.Current<WaitingPublicRoomScene>() != null, 60);
+                    Console.WriteLine("WAITING");
                 }
                 else if (args[1] == "host")
                 {
@@ -68,7 +72,9 @@ namespace DBM.Tests.Online
 
                 game.WaitUntil(() => game.Current<GamePlayMOScene>() != null, 120);
                 Console.WriteLine("PLAYING");
-                game.Speed = 8;
+                game.WaitUntil(() => game.Board.GetPlayerInteractions<HumanPlayerInteraction>().Any(), 30);
+                game.Board.GetPlayerInteractions<HumanPlayerInteraction>().Single().AutoPlayMode = true; // the user plays the game's own random moves
+                game.Speed = 1000;
                 int leaveAtTurn = args.Length > 3 ? int.Parse(args[3], CultureInfo.InvariantCulture) : int.MaxValue;
                 Console.WriteLine("END " + game.PlayToTheEnd(leaveAtTurn));
                 return 0;
@@ -108,11 +114,18 @@ namespace DBM.Tests.Online
                     Environment.Exit(0); // the user closes the app mid-game
                 }
 
+                var done = ScreenRecord.LastFrame.FirstOrDefault(e => e.EntityPath == "DoneButtonEntity" && e.DrawableType == "SpriteAtlasRenderer" && e.Opacity > 0.5f);
+                for (int i = done == null ? 2 : done.Content.StartsWith("pass", StringComparison.Ordinal) ? 0 : 1; i < 2; i++)
+                {
+                    // the user is done building (passing asks for a second tap), away from the level up button under it
+                    this.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", done.Rectangle.X + 20, done.Rectangle.Y + 20), "wait 0.5");
+                }
+
                 var message = this.Current<MessageBoxScene>();
                 if (message != null)
                 {
-                    Console.WriteLine("MESSAGE " + Field(message, "message"));
-                    this.Tap("ok_bt");
+                    Console.WriteLine("MESSAGE " + ((string)Field(message, "message")).Replace("\n", string.Empty));
+                    this.Tap("OK");
                 }
 
                 var winner = (object)this.Current<WinnerScene>() ?? this.Current<LoseScene>();
