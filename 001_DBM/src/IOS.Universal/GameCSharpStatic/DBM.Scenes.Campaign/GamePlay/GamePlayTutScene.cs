@@ -221,6 +221,7 @@ namespace DBM.Scenes.GamePlay
 
                     if (this.PlayerBoss == this.gameboard.ActivePlayer
                         && this.PlayerBoss.Souls == 0
+                        && this.BottomDungeon.TopHeroEntity != null
                         && this.tutorialUserAdventurePhaseVisible)
                     {
                         this.myHand.CardExtractBehavior.IsLocked = true;
