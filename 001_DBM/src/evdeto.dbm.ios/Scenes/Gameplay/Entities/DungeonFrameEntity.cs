@@ -171,7 +171,7 @@ namespace DBM.Scenes.GamePlay.Entities
             this.bossExpOrderInfo.Transform2D.LocalY = topFrame ? 20f : 10f;
             this.bossExpOrderInfo.Entity.AddComponent(new EdgeAlignmentComponent()
             {
-                HorizontalAlignment = HorizontalAlignment.Center,
+                HorizontalAlignment = HorizontalAlignment.Right,
                 Margin = new Thickness(0, 0, Game.MAX_SCREEN_WIDTH / 2, 0)
             });
 
@@ -192,7 +192,7 @@ namespace DBM.Scenes.GamePlay.Entities
                 .AddComponent(touchGestures)
                 .AddComponent(new EdgeAlignmentComponent()
                 {
-                    HorizontalAlignment = HorizontalAlignment.Center,
+                    HorizontalAlignment = HorizontalAlignment.Right,
                     UseTextureSize = false,
                 });
 
@@ -254,7 +254,7 @@ namespace DBM.Scenes.GamePlay.Entities
             var tombstoneEdgeAlignment = tombstoneEntity
                 .AddComponent(new EdgeAlignmentComponent()
                 {
-                    HorizontalAlignment = HorizontalAlignment.Center,
+                    HorizontalAlignment = HorizontalAlignment.Right,
                     Margin = new Thickness(0f, 0f, 920f, 0),
                 });
 
