@@ -138,15 +138,17 @@ namespace WaveEngine.Extensions.ITasks
             return Chain(task, () => condition() ? nextTask : null);
         }
 
+        /// <summary>Runs the other task together with the task; with a chain (ContinueWith, Delay...), together with its last step, after the earlier ones.</summary>
         public static ITaskSet AndParallely(this ITask task, ITask otherTask)
         {
-            return new ParallelTaskSet(task.Scene, new[] { task, otherTask });
+            var sequence = task as SequenceTask;
+            return sequence != null ? new LastStepTaskSet(sequence, otherTask) : (ITaskSet)new ParallelTaskSet(task.Scene, new[] { task, otherTask });
         }
 
         /// <summary>Runs the other task together with the task if the condition holds when they start.</summary>
         public static ITaskSet AndParallelyIfCondition(this ITask task, Func<bool> condition, ITask otherTask)
         {
-            return task.AndParallely(task.Scene.CreateConditionTask(condition, otherTask));
+            return new ParallelTaskSet(task.Scene, new[] { task, task.Scene.CreateConditionTask(condition, otherTask) });
         }
 
         /// <summary>Lets TrySkip end the task at once: the rest of its steps run without waiting.</summary>

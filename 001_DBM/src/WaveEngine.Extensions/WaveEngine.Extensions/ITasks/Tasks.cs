@@ -55,8 +55,8 @@ namespace WaveEngine.Extensions.ITasks
     /// <summary>Runs its first task, then the one made by next (none: completes).</summary>
     internal class SequenceTask : TaskBase
     {
-        private readonly ITask first;
-        private readonly Func<ITask> next;
+        internal readonly ITask first;
+        internal readonly Func<ITask> next;
 
         public SequenceTask(ITask first, Func<ITask> next)
             : base(first.Scene, "Sequence")
@@ -213,6 +213,39 @@ namespace WaveEngine.Extensions.ITasks
         public ITask WaitPredicate(Func<bool, ITask[]> waitingTaskPredicate)
         {
             return new WaitTasksTask(this.scene, this.tasks, waitingTaskPredicate(true) ?? new ITask[0], false);
+        }
+    }
+
+    /// <summary>A chain's earlier steps, then its last step and another task together (AndParallely on a chain).</summary>
+    internal class LastStepTaskSet : ITaskSet
+    {
+        private readonly SequenceTask sequence;
+        private readonly ITask otherTask;
+
+        public LastStepTaskSet(SequenceTask sequence, ITask otherTask)
+        {
+            this.sequence = sequence;
+            this.otherTask = otherTask;
+        }
+
+        public ITask WaitAll()
+        {
+            return this.Wait(set => set.WaitAll());
+        }
+
+        public ITask WaitAny()
+        {
+            return this.Wait(set => set.WaitAny());
+        }
+
+        public ITask WaitPredicate(Func<bool, ITask[]> waitingTaskPredicate)
+        {
+            return this.Wait(set => set.WaitPredicate(waitingTaskPredicate));
+        }
+
+        private ITask Wait(Func<ITaskSet, ITask> wait)
+        {
+            return new SequenceTask(this.sequence.first, () => wait(new ParallelTaskSet(this.sequence.Scene, new[] { this.sequence.next(), this.otherTask })));
         }
     }
 
