@@ -73,6 +73,14 @@ namespace DBMGameModel.Logic
 
         public void ResolveTarget(BaseTargetProvider target, Action<IEnumerable<ILogicCard>> callback, bool canBeCanceled)
         {
+            // A target with a single choice is taken at once, the same on every device (nothing is asked nor sent)
+            IEnumerable<ILogicCard> autoSelected;
+            if (target.TryToAutoresolve(this.gameboard, out autoSelected))
+            {
+                callback(autoSelected);
+                return;
+            }
+
             this.pendingInternalActions++;
             this.InternalResolveTarget(target, selected =>
             {

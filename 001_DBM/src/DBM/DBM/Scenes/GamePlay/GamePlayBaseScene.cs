@@ -522,6 +522,11 @@ namespace DBM.Scenes.GamePlay
                 {
                     human.SetSpellBattleReady();
                 }
+
+                if (!this.gameboard.IsSpellBattleActive)
+                {
+                    this.stopwatchService.PopTimer(timerId); // a looped timer (tutorial) leaves once its battle is over
+                }
             }
         }
 
