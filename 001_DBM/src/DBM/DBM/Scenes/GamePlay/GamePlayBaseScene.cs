@@ -454,7 +454,8 @@ namespace DBM.Scenes.GamePlay
         private bool IsInteractionFinished()
         {
             bool playersWaiting = this.gameboard.Players.Any(p => p.PlayerInteraction != null && p.PlayerInteraction.WaitingInternalPlayerActions);
-            return !this.isInteractionTimerRunning
+            bool timerRunning = this.isInteractionTimerRunning && this.stopwatchService.CurrentTime(this.interactionTimer) > TimeSpan.Zero; // the heroes queue pops the adventure timer when its hero leaves
+            return !timerRunning
                 && !playersWaiting
                 && !this.gameboard.IsSpellBattleActive
                 && !this.targetResolverManager.HasUnresolvedTargets
