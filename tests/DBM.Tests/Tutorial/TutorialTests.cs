@@ -35,7 +35,7 @@ namespace DBM.Tests.Tutorial
         private GameInstance game;
         private bool triedLockedDone;
 
-        [Fact(Skip = "The tutorial game stalls after its last spell lesson (page 29): the adventure timer stops counting; see the closing note")]
+        [Fact]
         public void FirstSinglePlayerPlaysTheTutorialLessonsToTheEndAndAsksOnlyOnce()
         {
             Environment.SetEnvironmentVariable("DBM_STORAGE_DIR", Path.Combine(Path.GetTempPath(), "dbm-tut-" + Guid.NewGuid().ToString("N")));
@@ -50,13 +50,14 @@ namespace DBM.Tests.Tutorial
                 this.game.WaitUntil(this.Step, 3600);
 
                 string all = string.Join("\n", this.lessons);
-                foreach (string lesson in new[] { "TutorialIntroScene: OH, THERE YOU ARE", "TutorialIntroScene: YOU LOSE IF YOU GAIN FIVE WOUNDS", "TutorialDiscardTwoCardsScene: YOU START WITH SEVEN CARDS",
+                foreach (string[] lesson in new[] { "TutorialIntroScene: OH, THERE YOU ARE", "TutorialIntroScene: YOU LOSE IF YOU GAIN FIVE WOUNDS", "TutorialDiscardTwoCardsScene: YOU START WITH SEVEN CARDS",
                                                   "TutorialDragCardScene: THEN IT'S TIME FOR THE MEAT", "TutorialDoneButtonScene: WHEN THE \"PASS TURN\"", "TutorialDragCardScene: NOW YOU CAN BUILD AN EXTRA ROOM",
                                                   "TutorialFirstDrawedCardScene: \nAT THE BEGINNING", "TutorialBaitScene: THE HEROES SHOW UP", "TutorialDragCardScene: YOU HAVE REACHED THE BUILD PHASE",
                                                   "TutorialAdventureScene: NOW THE ADVENTURE PHASE BEGINS", "TutorialAdventureScene: TAP THE ROOM DESCRIPTION", "TutorialDragCardScene: \nLOOKS LIKE SOMEONE HAS VISIT",
-                                                  "TutorialAdventureScene: HAHA! LOOK WHAT YOU DID!", "TutorialLevelUpScene: " })
+                                                  "TutorialAdventureScene: HAHA! LOOK WHAT YOU DID!", "TutorialLevelUpScene: " }.Select(l => l.Split(new[] { ": " }, 2, StringSplitOptions.None)))
                 {
-                    Assert.True(all.Contains(lesson), lesson + " not seen in:\n" + all);
+                    // the lesson's scene showing its text (the game's texts drawn under it come first)
+                    Assert.True(this.lessons.Any(l => l.StartsWith(lesson[0] + ": ") && l.Contains(lesson[1])), string.Join(": ", lesson) + " not seen in:\n" + all);
                 }
 
                 this.game.Run("key back", "wait 2");
@@ -194,7 +195,7 @@ namespace DBM.Tests.Tutorial
 
             if (board.IsPlayerBuildTurn(user))
             {
-                if (board.CurrentGamePhase == GameBoard.GamePhases.Setup_b && !this.triedLockedDone)
+                if (board.CurrentGamePhase == GameBoard.GamePhases.Setup_b && !this.triedLockedDone && gameplay.IsUserInteractionActive)
                 {
                     this.triedLockedDone = true;
                     this.game.Run("tap 1290 990", "wait 1"); // done while a room must be built: the drag lesson
