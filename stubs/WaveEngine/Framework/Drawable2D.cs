@@ -38,17 +38,25 @@ namespace WaveEngine.Framework
         /// <summary>Records that this drawable showed content, over its owner's Transform2D rectangle.</summary>
         internal void RecordDrawn(string content)
         {
-            Transform2D transform = this.Owner.FindComponent<Transform2D>(false);
-            RectangleF rectangle = transform != null ? transform.ScreenRectangle : new RectangleF(0, 0, 0, 0);
-            this.RecordDrawn(content, rectangle);
+            this.RecordDrawn(content, null);
         }
 
         /// <summary>Records that this drawable showed content over the given virtual-screen rectangle.</summary>
         internal void RecordDrawn(string content, RectangleF rectangle)
         {
-            Transform2D transform = this.Owner.FindComponent<Transform2D>(false);
-            float opacity = transform != null ? transform.GlobalOpacity : 1;
-            ScreenRecord.Add(new ScreenRecordEntry(this.Owner.Path, this.GetType().Name, content, rectangle, opacity));
+            this.RecordDrawn(content, (RectangleF?)rectangle);
+        }
+
+        private void RecordDrawn(string content, RectangleF? rectangle)
+        {
+            Entity owner = this.Owner;
+            Transform2D transform = owner.FindComponent<Transform2D>(false);
+            ScreenRecord.Add(() => new ScreenRecordEntry(
+                owner.Path,
+                this.GetType().Name,
+                content,
+                rectangle ?? (transform != null ? transform.ScreenRectangle : new RectangleF(0, 0, 0, 0)),
+                transform != null ? transform.GlobalOpacity : 1));
         }
     }
 }

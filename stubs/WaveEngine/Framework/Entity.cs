@@ -159,7 +159,15 @@ namespace WaveEngine.Framework
 
         public T FindComponent<T>(bool isExactType = true) where T : Component
         {
-            return (T)this.components.FirstOrDefault(c => isExactType ? c.GetType() == typeof(T) : c is T);
+            foreach (Component component in this.components)
+            {
+                if (isExactType ? component.GetType() == typeof(T) : component is T)
+                {
+                    return (T)component;
+                }
+            }
+
+            return null;
         }
 
         /// <summary>
@@ -332,16 +340,24 @@ namespace WaveEngine.Framework
             this.IsDisposed = true;
         }
 
-        /// <summary>This entity and its descendants, parents first.</summary>
-        internal IEnumerable<Entity> SelfAndDescendants()
+        /// <summary>The components as they are (for the frame loop, which does not change them while it reads).</summary>
+        internal List<Component> ComponentList
         {
-            yield return this;
-            foreach (Entity child in this.children.ToArray())
+            get { return this.components; }
+        }
+
+        /// <summary>Adds this entity and its descendants, parents first; with activeOnly (visibleOnly) an inactive (invisible) subtree is left out.</summary>
+        internal void CollectTree(List<Entity> into, bool activeOnly, bool visibleOnly)
+        {
+            if ((activeOnly && !this.IsActive) || (visibleOnly && !this.IsVisible))
             {
-                foreach (Entity entity in child.SelfAndDescendants())
-                {
-                    yield return entity;
-                }
+                return;
+            }
+
+            into.Add(this);
+            foreach (Entity child in this.children)
+            {
+                child.CollectTree(into, activeOnly, visibleOnly);
             }
         }
     }

@@ -137,14 +137,20 @@ namespace WaveEngine.Framework
         {
             this.UpdateSceneBehaviors(SceneBehavior.Order.PreUpdate, gameTime);
 
-            var behaviors = this.EntityManager.AllEntities
-                .Where(e => e.IsActiveInHierarchy)
-                .SelectMany(e => e.Components.OfType<Behavior>())
-                .Where(b => b.IsActive)
-                .Select((b, i) => new { Behavior = b, Index = i })
-                .OrderBy(x => x.Behavior.UpdateOrder).ThenBy(x => x.Index)
-                .Select(x => x.Behavior)
-                .ToArray();
+            var behaviors = new List<Behavior>();
+            foreach (Entity entity in this.EntityManager.Collect(true, false))
+            {
+                foreach (Component component in entity.ComponentList)
+                {
+                    var behavior = component as Behavior;
+                    if (behavior != null && behavior.IsActive)
+                    {
+                        behaviors.Add(behavior);
+                    }
+                }
+            }
+
+            behaviors = behaviors.OrderBy(b => b.UpdateOrder).ToList(); // a stable sort
 
             foreach (Behavior behavior in behaviors)
             {
@@ -165,16 +171,20 @@ namespace WaveEngine.Framework
         /// <summary>Draws the visible drawables: by layer (registration order), then back (higher DrawOrder) to front.</summary>
         internal void DrawScene(TimeSpan gameTime)
         {
-            var drawables = this.EntityManager.AllEntities
-                .Where(e => e.IsVisibleInHierarchy)
-                .SelectMany(e => e.Components.OfType<Drawable2D>())
-                .Where(d => d.IsActive)
-                .Select((d, i) => new { Drawable = d, Index = i })
-                .OrderBy(x => this.RenderManager.LayerIndex(x.Drawable.LayerType))
-                .ThenByDescending(x => DrawOrderOf(x.Drawable.Owner))
-                .ThenBy(x => x.Index)
-                .Select(x => x.Drawable)
-                .ToArray();
+            var drawables = new List<Drawable2D>();
+            foreach (Entity entity in this.EntityManager.Collect(false, true))
+            {
+                foreach (Component component in entity.ComponentList)
+                {
+                    var drawable = component as Drawable2D;
+                    if (drawable != null && drawable.IsActive)
+                    {
+                        drawables.Add(drawable);
+                    }
+                }
+            }
+
+            drawables = drawables.OrderBy(d => this.RenderManager.LayerIndex(d.LayerType)).ThenByDescending(d => DrawOrderOf(d.Owner)).ToList(); // a stable sort
 
             Layer currentLayer = null;
             foreach (Drawable2D drawable in drawables)

@@ -12,7 +12,7 @@ namespace DBM.Tests.Online
     [Collection("Engine")]
     public class PassAndPlayTests
     {
-        [Fact(Skip = "Its run time swings from under 2 to over 8 minutes; see the closing note")]
+        [Fact]
         public void UnpaidMultiplayerNeedsTheFullGameThenTwoHumansPlayPassAndPlayToTheEnd()
         {
             Environment.SetEnvironmentVariable("DBM_STORAGE_DIR", Path.Combine(Path.GetTempPath(), "dbm-pap-" + Guid.NewGuid().ToString("N")));

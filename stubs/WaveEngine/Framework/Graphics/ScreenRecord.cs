@@ -51,11 +51,16 @@ namespace WaveEngine.Framework.Graphics
         }
     }
 
+    /// <summary>
+    /// What was drawn, in order. Each entry is described (path, rectangle, opacity) when the frame is first read,
+    /// between frames, from the state the frame left: most frames are never read.
+    /// </summary>
     public static class ScreenRecord
     {
         private static readonly object Sync = new object();
-        private static List<ScreenRecordEntry> building = new List<ScreenRecordEntry>();
-        private static List<ScreenRecordEntry> lastFrame = new List<ScreenRecordEntry>();
+        private static List<Func<ScreenRecordEntry>> building = new List<Func<ScreenRecordEntry>>();
+        private static List<Func<ScreenRecordEntry>> drawn = new List<Func<ScreenRecordEntry>>();
+        private static IList<ScreenRecordEntry> lastFrame;
 
         /// <summary>The entries of the last drawn frame, back to front.</summary>
         public static IList<ScreenRecordEntry> LastFrame
@@ -64,43 +69,38 @@ namespace WaveEngine.Framework.Graphics
             {
                 lock (Sync)
                 {
-                    return lastFrame.AsReadOnly();
+                    if (lastFrame == null)
+                    {
+                        lastFrame = drawn.ConvertAll(describe => describe()).AsReadOnly();
+                    }
+
+                    return lastFrame;
                 }
             }
         }
 
         internal static void BeginFrame()
         {
-            lock (Sync)
-            {
-                building = new List<ScreenRecordEntry>();
-            }
+            building = new List<Func<ScreenRecordEntry>>(building.Count);
         }
 
-        internal static void Add(ScreenRecordEntry entry)
+        // The frame being drawn is only touched by the game loop; the lock guards the hand-over to readers.
+        internal static void Add(Func<ScreenRecordEntry> describe)
         {
-            lock (Sync)
-            {
-                building.Add(entry);
-            }
+            building.Add(describe);
         }
 
         internal static int Count
         {
-            get
-            {
-                lock (Sync)
-                {
-                    return building.Count;
-                }
-            }
+            get { return building.Count; }
         }
 
         internal static void EndFrame()
         {
             lock (Sync)
             {
-                lastFrame = building;
+                drawn = building;
+                lastFrame = null;
             }
         }
     }

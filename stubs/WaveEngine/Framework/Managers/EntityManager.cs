@@ -27,7 +27,7 @@ namespace WaveEngine.Framework.Managers
         /// <summary>Every entity of the scene, children included, parents first.</summary>
         public IEnumerable<Entity> AllEntities
         {
-            get { return this.entities.ToArray().SelectMany(e => e.SelfAndDescendants()).ToArray(); }
+            get { return this.Collect(false, false); }
         }
 
         public void Add(Entity entity)
@@ -125,6 +125,18 @@ namespace WaveEngine.Framework.Managers
             Entity entity = this.Find(name);
             BaseDecorator decorator;
             return entity != null && this.decorators.TryGetValue(entity, out decorator) ? decorator as T : null;
+        }
+
+        /// <summary>The entities, parents first; with activeOnly (visibleOnly) the inactive (invisible) subtrees are left out.</summary>
+        internal List<Entity> Collect(bool activeOnly, bool visibleOnly)
+        {
+            var all = new List<Entity>(this.entities.Count * 4);
+            foreach (Entity entity in this.entities)
+            {
+                entity.CollectTree(all, activeOnly, visibleOnly);
+            }
+
+            return all;
         }
 
         internal void InitializeEntities()

@@ -90,8 +90,18 @@ namespace WaveEngine.Framework.Services
         {
             lock (Services)
             {
-                Service exact = Services.FirstOrDefault(s => s.GetType() == typeof(T));
-                return (T)(exact ?? Services.FirstOrDefault(s => s is T));
+                T found = null;
+                foreach (Service service in Services)
+                {
+                    if (service.GetType() == typeof(T))
+                    {
+                        return (T)service;
+                    }
+
+                    found = found ?? service as T;
+                }
+
+                return found;
             }
         }
 
