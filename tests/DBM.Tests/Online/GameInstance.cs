@@ -179,7 +179,11 @@ namespace DBM.Tests.Online
             for (int i = 0; i < maxSeconds * 10 && !condition(); i++)
             {
                 this.Run("wait 0.1");
-                System.Threading.Thread.Sleep(Math.Max(1, (int)((i * 100 / this.Speed) - clock.ElapsedMilliseconds)));
+                int ahead = (int)((i * 100 / this.Speed) - clock.ElapsedMilliseconds);
+                if (ahead > 0)
+                {
+                    System.Threading.Thread.Sleep(ahead); // game time no faster than Speed times real time
+                }
             }
 
             if (!condition())
