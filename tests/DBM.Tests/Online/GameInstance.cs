@@ -38,6 +38,7 @@ namespace DBM.Tests.Online
             var game = new GameInstance();
             try
             {
+                game.Speed = 1; // the menus and rooms meet in real time
                 game.MarkFullGameBought();
                 game.Tap("MULTIPLAYER");
                 game.Tap("ok_bt"); // the first time: name and avatar
@@ -164,11 +165,12 @@ namespace DBM.Tests.Online
             string parent = entry.EntityPath.Substring(0, Math.Max(0, entry.EntityPath.LastIndexOf('.')));
             entry = ScreenRecord.LastFrame.FirstOrDefault(e => entry.DrawableType == "TextDrawable" && e.DrawableType == "SpriteAtlasRenderer"
                 && e.EntityPath.StartsWith(parent + ".", StringComparison.Ordinal) && e.EntityPath.IndexOf('.', parent.Length + 1) < 0) ?? entry;
-            this.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", entry.Rectangle.X + (entry.Rectangle.Width / 2), entry.Rectangle.Y + (entry.Rectangle.Height / 2)), "wait 1.5");
+            this.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", entry.Rectangle.X + (entry.Rectangle.Width / 2), entry.Rectangle.Y + (entry.Rectangle.Height / 2)));
+            this.Wait(1.5);
         }
 
-        /// <summary>Game time runs at most this many times faster than real time (1: the menus and rooms meet in real time).</summary>
-        public double Speed = 1;
+        /// <summary>Game time runs at most this many times faster than real time in Wait, Tap and WaitUntil.</summary>
+        public double Speed = 1000;
 
         /// <summary>The user taps the done button as soon as it shows (the autoplay user has built by then).</summary>
         public bool TapDone;
@@ -176,19 +178,35 @@ namespace DBM.Tests.Online
         public void WaitUntil(Func<bool> condition, int maxSeconds)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            for (int i = 0; i < maxSeconds * 10 && !condition(); i++)
+            for (int i = 1; i <= maxSeconds * 10 && !condition(); i++)
             {
-                this.Run("wait 0.1");
-                int ahead = (int)((i * 100 / this.Speed) - clock.ElapsedMilliseconds);
-                if (ahead > 0)
-                {
-                    System.Threading.Thread.Sleep(ahead); // game time no faster than Speed times real time
-                }
+                this.Step(clock, i);
             }
 
             if (!condition())
             {
                 throw new TimeoutException("not seen in time; the screen:\n" + string.Join("\n", ScreenRecord.LastFrame));
+            }
+        }
+
+        /// <summary>Lets game time pass (in tenths of a second).</summary>
+        private void Wait(double seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 1; i <= Math.Round(seconds * 10); i++)
+            {
+                this.Step(clock, i);
+            }
+        }
+
+        /// <summary>The i-th tenth of a second of game time since the clock started, no sooner than Speed allows.</summary>
+        private void Step(System.Diagnostics.Stopwatch clock, int i)
+        {
+            this.Run("wait 0.1");
+            int ahead = (int)((i * 100 / this.Speed) - clock.ElapsedMilliseconds);
+            if (ahead > 0)
+            {
+                System.Threading.Thread.Sleep(ahead);
             }
         }
 
