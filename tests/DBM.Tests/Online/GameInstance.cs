@@ -75,10 +75,11 @@ namespace DBM.Tests.Online
                 Console.WriteLine("PLAYING");
                 game.WaitUntil(() => game.Board.GetPlayerInteractions<HumanPlayerInteraction>().Any(), 30);
                 game.Board.GetPlayerInteractions<HumanPlayerInteraction>().Single().AutoPlayMode = true; // the user plays the game's own random moves
-                game.Speed = 1000;
+                game.Speed = 10; // the moves come over the client's real-time service loop: far faster, the loser (who leaves at once) is gone before the other game has ended
                 game.TapDone = true;
                 int leaveAtTurn = args.Length > 3 ? int.Parse(args[3], CultureInfo.InvariantCulture) : int.MaxValue;
                 Console.WriteLine("END " + game.PlayToTheEnd(leaveAtTurn));
+                System.Threading.Thread.Sleep(TimeSpan.FromMinutes(2)); // stays in the room until the test has the other game's end
                 return 0;
             }
             finally

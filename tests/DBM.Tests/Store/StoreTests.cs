@@ -114,7 +114,13 @@ namespace DBM.Tests.Store
 
         private string Submit(string code)
         {
-            string screen = this.Run("tap 700 500", "text " + code, "tap 1240 960", "wait 6", "screen");
+            string screen = this.Run("tap 700 500", "text " + code, "tap 1240 960", "wait 1", "screen");
+            for (int i = 0; i < 100 && !new[] { "INVALID FORMAT CODE", "INVALID CODE", "SERVER ERROR" }.Any(screen.Contains); i++)
+            {
+                System.Threading.Thread.Sleep(100); // the server answers in real time
+                screen = this.Run("wait 0.1", "screen");
+            }
+
             this.Run("tap 720 605", "wait 1");
             return screen;
         }
