@@ -137,20 +137,7 @@ namespace WaveEngine.Framework
         {
             this.UpdateSceneBehaviors(SceneBehavior.Order.PreUpdate, gameTime);
 
-            var behaviors = new List<Behavior>();
-            foreach (Entity entity in this.EntityManager.Collect(true, false))
-            {
-                foreach (Component component in entity.ComponentList)
-                {
-                    var behavior = component as Behavior;
-                    if (behavior != null && behavior.IsActive)
-                    {
-                        behaviors.Add(behavior);
-                    }
-                }
-            }
-
-            behaviors = behaviors.OrderBy(b => b.UpdateOrder).ToList(); // a stable sort
+            var behaviors = this.EntityManager.CollectComponents<Behavior>(true, false).OrderBy(b => b.UpdateOrder).ToList(); // a stable sort
 
             foreach (Behavior behavior in behaviors)
             {
@@ -171,20 +158,8 @@ namespace WaveEngine.Framework
         /// <summary>Draws the visible drawables: by layer (registration order), then back (higher DrawOrder) to front.</summary>
         internal void DrawScene(TimeSpan gameTime)
         {
-            var drawables = new List<Drawable2D>();
-            foreach (Entity entity in this.EntityManager.Collect(false, true))
-            {
-                foreach (Component component in entity.ComponentList)
-                {
-                    var drawable = component as Drawable2D;
-                    if (drawable != null && drawable.IsActive)
-                    {
-                        drawables.Add(drawable);
-                    }
-                }
-            }
-
-            drawables = drawables.OrderBy(d => this.RenderManager.LayerIndex(d.LayerType)).ThenByDescending(d => DrawOrderOf(d.Owner)).ToList(); // a stable sort
+            var drawables = this.EntityManager.CollectComponents<Drawable2D>(false, true)
+                .OrderBy(d => this.RenderManager.LayerIndex(d.LayerType)).ThenByDescending(d => DrawOrderOf(d.Owner)).ToList(); // a stable sort
 
             Layer currentLayer = null;
             foreach (Drawable2D drawable in drawables)

@@ -139,6 +139,25 @@ namespace WaveEngine.Framework.Managers
             return all;
         }
 
+        /// <summary>The active components of type T of the entities that Collect gives, in their order.</summary>
+        internal List<T> CollectComponents<T>(bool activeOnly, bool visibleOnly) where T : Component
+        {
+            var found = new List<T>();
+            foreach (Entity entity in this.Collect(activeOnly, visibleOnly))
+            {
+                foreach (Component component in entity.ComponentList)
+                {
+                    var match = component as T;
+                    if (match != null && match.IsActive)
+                    {
+                        found.Add(match);
+                    }
+                }
+            }
+
+            return found;
+        }
+
         internal void InitializeEntities()
         {
             this.EntitiesInitialized = true;
