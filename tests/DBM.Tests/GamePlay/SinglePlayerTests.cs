@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DBM.Scenes.GamePlay;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Scenes.GamePlay.UITargetResolution;
@@ -101,7 +100,7 @@ namespace DBM.Tests.GamePlay
                 Assert.NotNull(target);
                 var opponentRoom = board.Players.First(p => p.PlayerType == Boss.PlayerTypes.AI).Dungeon.Select(s => s.TopRoom)
                     .First(r => r != null && target.EntityPath.Contains("." + r.CardNumber.ToLowerInvariant()));
-                Assert.True(((TargetResolverManager)Field(game.Current<GamePlayBaseScene>(), "targetResolverManager")).HasUnresolvedTargets);
+                Assert.True(((TargetResolverManager)GameInstance.Field(game.Current<GamePlayBaseScene>(), "targetResolverManager")).HasUnresolvedTargets);
                 Assert.Contains(ScreenRecord.LastFrame, e => e.Content != null && e.Content.Contains("ROOM, MINION!")); // the boss's hint
 
                 game.Run(Touch("move 0", Center(target).Item1, Center(target).Item2), "wait 0.3", "up 0");
@@ -253,20 +252,6 @@ namespace DBM.Tests.GamePlay
         private static void TapAt(GameInstance game, Tuple<float, float> point)
         {
             game.Run(Touch("tap", point.Item1, point.Item2), "wait 0.5");
-        }
-
-        private static object Field(object owner, string name)
-        {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                {
-                    return field.GetValue(owner);
-                }
-            }
-
-            return null;
         }
     }
 }

@@ -211,7 +211,8 @@ namespace DBM.Tests.Online
             }
         }
 
-        private static object Field(object owner, string name)
+        /// <summary>A field of the owner's type or of a base type (the game keeps its state in non-public fields).</summary>
+        public static object Field(object owner, string name)
         {
             for (Type type = owner.GetType(); type != null; type = type.BaseType)
             {

@@ -79,11 +79,6 @@ namespace DBM.Tests.Tutorial
             return contexts.Select(c => c.FindScene<T>()).LastOrDefault(s => s != null);
         }
 
-        private static object Field(object owner, string name)
-        {
-            return typeof(GamePlayBaseScene).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
-        }
-
         private static ScreenRecordEntry Seen(Func<ScreenRecordEntry, bool> match)
         {
             return ScreenRecord.LastFrame.LastOrDefault(e => e.Opacity > 0.5f && e.Content != null && match(e));
@@ -124,7 +119,7 @@ namespace DBM.Tests.Tutorial
                 return false;
             }
 
-            var board = (GameBoard)Field(gameplay, "gameboard");
+            var board = (GameBoard)GameInstance.Field(gameplay, "gameboard");
             var user = gameplay.PlayerBoss;
             var hand = gameplay.EntityManager.Find<HandEntity>("HandEntity");
             var selector = ScreenRecord.LastFrame.Where(e => e.EntityPath.StartsWith("MiddleCarrouselEntity.CarouselSelectorEntity.") && e.DrawableType == "CardRenderer").ToList();
@@ -156,7 +151,7 @@ namespace DBM.Tests.Tutorial
                 return false;
             }
 
-            if (((TargetResolverManager)Field(gameplay, "targetResolverManager")).HasUnresolvedTargets)
+            if (((TargetResolverManager)GameInstance.Field(gameplay, "targetResolverManager")).HasUnresolvedTargets)
             {
                 var target = Seen(e => e.Content.Contains("yellow"));
                 if (target != null)
