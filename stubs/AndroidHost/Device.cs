@@ -96,7 +96,7 @@ namespace AndroidHost
                     return;
                 }
 
-                box.Text = line.TrimStart().Substring(4).Trim();
+                box.Entity.FindComponent<TextBoxBehavior>().EnterText(line.TrimStart().Substring(4).Trim());
                 this.RunFrames(1);
                 return;
             }

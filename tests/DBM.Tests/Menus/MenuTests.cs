@@ -32,6 +32,19 @@ namespace DBM.Tests.Menus
         }
 
         [Fact]
+        public void BackFromTheMainMenuShowsTheIntroWhoseTapOpensTheMenuAgain()
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                this.Run("key back", "wait 3");
+                Assert.NotNull(this.Find("TAP TO START"));
+                Assert.Null(this.Find("SINGLE PLAYER"));
+                this.Run("tap 720 540", "wait 3");
+                Assert.NotNull(this.Find("SINGLE PLAYER"));
+            }
+        }
+
+        [Fact]
         public void OptionsOpenAndTheBackKeyLeavesThem()
         {
             this.Tap("OPTIONS");

@@ -107,7 +107,9 @@ namespace DBM.Tests.Store
 
             Assert.Contains("INVALID FORMAT CODE", this.Submit("abc"));
             Environment.SetEnvironmentVariable("DBM_ACTIVATION_URL", ActivationUrl);
-            Assert.Contains("INVALID CODE", this.Submit("ABCD-1234-EFGH-5678"));
+            string refused = this.Submit("abcd1234efgh5678");
+            Assert.Contains("\"ABCD-1234-EFGH-5678\"", refused); // cleaned up as the box loses the focus
+            Assert.Contains("INVALID CODE", refused);
             Environment.SetEnvironmentVariable("DBM_ACTIVATION_URL", "http://127.0.0.1:" + FreePort() + "/DBM/ValidateCodeWithPlatform/");
             Assert.Contains("SERVER ERROR", this.Submit("ABCD-1234-EFGH-5678"));
         }

@@ -6,7 +6,8 @@ namespace WaveEngine.Components.UI
 {
     /// <summary>
     /// The focus of a TextBox. Setting IsFocus does not raise GotFocus/LostFocus (the game raises its own);
-    /// a focused text box is the one TextBox.Focused returns, the one typed text goes to.
+    /// a focused text box is the one TextBox.Focused returns, the one typed text goes to. The text that the
+    /// keyboard's input dialog gives (EnterText) ends the focus, raising LostFocus.
     /// </summary>
     public class TextBoxBehavior : Behavior
     {
@@ -43,6 +44,17 @@ namespace WaveEngine.Components.UI
         }
 
         internal TextBox TextBox { get; private set; }
+
+        public void EnterText(string text)
+        {
+            this.TextBox.Text = text;
+            this.IsFocus = false;
+            var handler = this.LostFocus;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
 
         protected override void Update(TimeSpan gameTime)
         {

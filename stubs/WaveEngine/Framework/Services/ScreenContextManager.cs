@@ -12,9 +12,8 @@ namespace WaveEngine.Framework.Services
     /// The stack of screen contexts; the top one is CurrentContext.
     /// Entering a context initializes its scenes (Initialize, once) and starts them (Start, once).
     /// Push pauses the scenes of the context below unless it has UpdateInBackground.
-    /// Pop(true) ends the popped context (OnDesactivatingScene for each scene, then End and Dispose) and enters
-    /// the one revealed, resuming its paused scenes; Pop(false) only takes the top context off the stack,
-    /// keeping its scenes alive (to be pushed again) and leaving the one below as it is.
+    /// Pop enters the context revealed, resuming its paused scenes; Pop(true) ends the popped context
+    /// (OnDesactivatingScene for each scene, then End and Dispose), Pop(false) keeps its scenes alive (to be pushed again).
     /// To ends every context (or only drops them with To(context, false)) and enters the new one.
     /// With a transition, the contexts being ended are ended when it finishes.
     /// </summary>
@@ -83,7 +82,7 @@ namespace WaveEngine.Framework.Services
 
             this.contexts.RemoveAt(this.contexts.Count - 1);
             ScreenContext revealed = this.CurrentContext;
-            if (enterNewContext && revealed != null)
+            if (revealed != null)
             {
                 this.Enter(revealed);
                 revealed.ResumeScenes();
