@@ -57,7 +57,7 @@ namespace DBM.Tests.GamePlay
         }
 
         [Fact]
-        public void ARoomDroppedOnASlotItMayNotTakeGoesBackToTheHandAndTheDoneButtonEndsTheBuildStep()
+        public void ARoomDroppedOnASlotItMayNotTakeGoesBackToTheHandAnotherRoomTakenOutReplacesTheBuiltOneAndTheDoneButtonEndsTheBuildStep()
         {
             var game = StartGame(GameBoard.GamePhases.Setup_b, 0);
             try
@@ -72,6 +72,12 @@ namespace DBM.Tests.GamePlay
 
                 DragCard(game, EnabledHandCards(game).First(c => c.Item1 == room.Item1).Item2, SlotX(0));
                 Assert.Same(room.Item1, user.Dungeon.First().TopRoom);
+
+                // Changing one's mind: the built room goes back to the hand (face up again) and the other takes its slot
+                var other = EnabledHandCards(game).First(c => c.Item1 is Room && c.Item1 != room.Item1);
+                DragCard(game, other.Item2, SlotX(0));
+                Assert.Same(other.Item1, user.Dungeon.First().TopRoom);
+                Assert.Contains(room.Item1 as Room, user.RoomsInHand);
 
                 TapDone(game);
                 game.WaitUntil(() => game.Board.CurrentGamePhase != GameBoard.GamePhases.Setup_b, 2);

@@ -27,7 +27,7 @@ namespace WaveEngine.Extensions.ITasks
         public event Action Cancelled;
         public event Action Skipped;
 
-        public Scene Scene { get; private set; }
+        public Scene Scene { get; internal set; }
 
         public TaskState TaskState { get; private set; }
 
@@ -155,11 +155,6 @@ namespace WaveEngine.Extensions.ITasks
 
         protected void WaitFrames()
         {
-            if (this.Scene == null)
-            {
-                throw new InvalidOperationException("Task '" + this.TaskName + "' waits on frames but has no scene.");
-            }
-
             TaskSceneBehavior.Register(this);
         }
 
@@ -234,10 +229,18 @@ namespace WaveEngine.Extensions.ITasks
     internal class TaskSceneBehavior : SceneBehavior
     {
         private static readonly ConditionalWeakTable<Scene, TaskSceneBehavior> behaviors = new ConditionalWeakTable<Scene, TaskSceneBehavior>();
+        private static readonly List<TaskBase> sceneless = new List<TaskBase>();
         private readonly List<TaskBase> tasks = new List<TaskBase>();
 
+        /// <summary>A task with no scene (started on an entity between parents) waits for the next scene that updates its tasks.</summary>
         public static void Register(TaskBase task)
         {
+            if (task.Scene == null)
+            {
+                sceneless.Add(task);
+                return;
+            }
+
             TaskSceneBehavior behavior;
             if (!behaviors.TryGetValue(task.Scene, out behavior))
             {
@@ -254,6 +257,7 @@ namespace WaveEngine.Extensions.ITasks
 
         public static void Unregister(TaskBase task)
         {
+            sceneless.Remove(task);
             TaskSceneBehavior behavior;
             if (task.Scene != null && behaviors.TryGetValue(task.Scene, out behavior))
             {
@@ -263,6 +267,13 @@ namespace WaveEngine.Extensions.ITasks
 
         protected override void Update(TimeSpan gameTime)
         {
+            foreach (var task in sceneless.ToArray())
+            {
+                sceneless.Remove(task);
+                task.Scene = this.Scene;
+                Register(task);
+            }
+
             foreach (var task in this.tasks.ToArray())
             {
                 if (this.tasks.Contains(task))
