@@ -89,7 +89,7 @@ namespace DBM.Tests.GamePlay
         }
 
         [Fact]
-        public void ASpellNeedingATargetAsksForOneAndPlaysOnThePickedCard()
+        public void ASpellNeedingATargetAsksForOneAndPlaysOnThePickedCardThenARoomIsBuiltInTheSameStep()
         {
             var game = StartGame(GameBoard.GamePhases.BuildPhase_a, 2); // the opponent has revealed rooms
             try
@@ -112,6 +112,12 @@ namespace DBM.Tests.GamePlay
                 game.Run(Touch("move 0", Center(target).Item1, Center(target).Item2), "wait 0.3", "up 0");
                 game.WaitUntil(() => board.DiscardPileRooms.Contains(opponentRoom), 15); // once the opponent lets it resolve
                 Assert.DoesNotContain(UserBoss(game).SpellsInHand, s => s.CardNumber == "BMA046");
+
+                game.Run("wait 1"); // the battle is over: the rooms in the hand may be built again
+                int built = UserBoss(game).Dungeon.Count(s => s.TopRoom != null);
+                DragCard(game, EnabledHandCards(game).First(c => c.Item1 is Room).Item2, SlotX(built));
+                Assert.Contains(UserBoss(game).Dungeon, s => s.PendingToBeBuilt);
+                Assert.True(game.Board.IsPlayerBuildTurn(UserBoss(game)));
             }
             finally
             {

@@ -152,6 +152,7 @@ namespace DBM.Scenes.GamePlay
 
             this.gameboard.AbilityApplyRequest += this.Gameboard_AbilityApplyRequest;
             this.gameboard.AbilityApplyDone += this.Gameboard_AbilityApplyDone;
+            this.gameboard.SpellBattleReadyReceived += this.Gameboard_SpellBattleReadyReceived;
             this.gameboard.LevelUpActivated += this.Gameboard_LevelUpActivated;
             this.stopwatchService.Elapsed += this.StopwatchService_Elapsed;
 
@@ -570,6 +571,17 @@ namespace DBM.Scenes.GamePlay
             }
         }
 
+        /// <summary>
+        /// The battle's abilities were applied while it was still active; once it is over, rooms may be built again.
+        /// </summary>
+        private void Gameboard_SpellBattleReadyReceived(object sender, Boss boss)
+        {
+            if (!this.gameboard.IsSpellBattleActive && this.handleAbilityDoneHandRefresh)
+            {
+                this.CreateRefreshHandTask().Run();
+            }
+        }
+
         private void Gameboard_LevelUpActivated(object sender, Boss boss)
         {
             if (!this.pendingLevelUps.Contains(boss))
@@ -907,6 +919,7 @@ namespace DBM.Scenes.GamePlay
             this.stopwatchService.Elapsed -= this.StopwatchService_Elapsed;
             this.gameboard.AbilityApplyRequest -= this.Gameboard_AbilityApplyRequest;
             this.gameboard.AbilityApplyDone -= this.Gameboard_AbilityApplyDone;
+            this.gameboard.SpellBattleReadyReceived -= this.Gameboard_SpellBattleReadyReceived;
             this.gameboard.LevelUpActivated -= this.Gameboard_LevelUpActivated;
             foreach (var human in this.gameboard.GetPlayerInteractions<HumanPlayerInteraction>())
             {
