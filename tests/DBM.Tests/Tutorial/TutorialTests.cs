@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DBM.Scenes.GamePlay;
 using DBM.Scenes.GamePlay.Entities;
 using DBM.Scenes.GamePlay.UITargetResolution;
@@ -75,7 +74,7 @@ namespace DBM.Tests.Tutorial
         /// <summary>The scene of that type in any open screen context (the lessons are pushed over the game's).</summary>
         private static T Find<T>() where T : Scene
         {
-            var contexts = (List<ScreenContext>)typeof(ScreenContextManager).GetField("contexts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(WaveServices.ScreenContextManager);
+            var contexts = (List<ScreenContext>)GameInstance.Field(WaveServices.ScreenContextManager, "contexts");
             return contexts.Select(c => c.FindScene<T>()).LastOrDefault(s => s != null);
         }
 
