@@ -145,10 +145,10 @@ namespace WaveEngine.Extensions.ITasks
             return sequence != null ? new LastStepTaskSet(sequence, otherTask) : (ITaskSet)new ParallelTaskSet(task.Scene, new[] { task, otherTask });
         }
 
-        /// <summary>Runs the other task together with the task if the condition holds when they start.</summary>
+        /// <summary>As AndParallely, if the condition holds when the other task starts.</summary>
         public static ITaskSet AndParallelyIfCondition(this ITask task, Func<bool> condition, ITask otherTask)
         {
-            return new ParallelTaskSet(task.Scene, new[] { task, task.Scene.CreateConditionTask(condition, otherTask) });
+            return task.AndParallely(task.Scene.CreateConditionTask(condition, otherTask));
         }
 
         /// <summary>Lets TrySkip end the task at once: the rest of its steps run without waiting.</summary>
