@@ -2,6 +2,7 @@ namespace DBM.Scenes.GamePlay.Components
 {
     using DBMGameModel.Logic;
     using System.Collections.Generic;
+    using System.Linq;
     using Common.Entities;
     using Factories;
     using WaveEngine.Framework;
@@ -37,6 +38,8 @@ namespace DBM.Scenes.GamePlay.Components
                 }
 
                 this.SelectedBoss = boss;
+                this.visibleCards = this.cardsByBoss[this.SelectedBoss].ToList();
+                this.logicCards = this.visibleCards.Select(card => card.Attributes.LogicCard as LogicCardBase).ToList();
                 
                 foreach (CardEntity card in this.cardsByBoss[this.SelectedBoss])
                 {

@@ -21,8 +21,8 @@ namespace DBM.Scenes.GamePlay.Components
         [RequiredComponent]
         protected Transform2D transform2D;
 
-        private List<CardEntity> visibleCards;
-        private List<LogicCardBase> logicCards;
+        protected List<CardEntity> visibleCards;
+        protected List<LogicCardBase> logicCards;
         private List<CardEntity> pendingCardsToAdd;
 
         /// <summary>
