@@ -79,9 +79,12 @@ namespace DBM.Scenes.GamePlay
 
         #region Properties
 
+        /// <summary>
+        /// The player whose dungeon is at the bottom: the user (pass and play: the human whose turn it is).
+        /// </summary>
         public Boss PlayerBoss
         {
-            get { return this.myHand != null && this.myHand.CardManagerComponent.SelectedBoss != null ? this.myHand.CardManagerComponent.SelectedBoss : this.GetLocalHumanPlayer(); }
+            get { return this.BottomDungeon != null && this.BottomDungeon.Boss != null ? this.BottomDungeon.Boss : this.GetLocalHumanPlayer(); }
         }
 
         public DungeonFrameEntity BottomDungeon { get; protected set; }
@@ -487,14 +490,13 @@ namespace DBM.Scenes.GamePlay
 
         private bool CheckEndOfGame()
         {
-            var user = this.GetLocalHumanPlayer();
             bool ended = this.gameboard.CurrentGamePhase == GameBoard.GamePhases.EndOfGame || this.gameboard.Winner != null;
             if (ended && !this.isGameFinished)
             {
                 this.isGameFinished = true;
                 this.stopwatchService.ResetAll();
                 LogService.Instance.LogInfo(LogCategory.UI, string.Format("Game finished. Winner: {0}", this.gameboard.Winner));
-                if (this.gameboard.Winner == user)
+                if (this.gameboard.Winner != null && this.gameboard.Winner.PlayerType == Boss.PlayerTypes.Human) // a user of this device (pass and play: either human)
                 {
                     this.OnUserPlayerVictory();
                 }
@@ -698,11 +700,33 @@ namespace DBM.Scenes.GamePlay
         public virtual void ChooseCardsToDiscard(List<ILogicCard> options, int ammount, Action<List<LogicCardBase>> callback)
         {
             var text = string.Format("SELECT {0} CARDS TO DISCARD", ammount);
-            this.middleCarousel.ShowHideComponent.ShowCardSelector(options, ammount, false, text, selection =>
-            {
-                callback(selection);
-                this.CreateRefreshHandTask().Run();
-            }, CardSelectorType.Default);
+            var owner = this.gameboard.Players.First(p => p.AllCardsInHand.Contains(options.First()));
+
+            // One selection at a time, over the hand of the player who discards (pass and play asks both humans at once)
+            TaskFactory.CreateWaitConditionTask(this, () => !this.middleCarousel.ShowHideComponent.IsCarouselSelectorVisible && !this.CardDrawEmitter.DrawEmitterComponent.IsRefreshing)
+                .ContinueWith(() =>
+                {
+                    this.ShowHand(owner);
+                    this.middleCarousel.ShowHideComponent.ShowCardSelector(options, ammount, false, text, selection =>
+                    {
+                        callback(selection);
+                        TaskFactory.CreateWaitConditionTask(this, () => !this.CardDrawEmitter.DrawEmitterComponent.IsRefreshing)
+                            .ContinueWith(() => this.ShowHand(this.PlayerBoss))
+                            .Run();
+                    }, CardSelectorType.Default);
+                })
+                .Run();
+        }
+
+        /// <summary>
+        /// Shows the cards of the given player in the hand (the player at the bottom, or a human of this device who discards).
+        /// </summary>
+        private void ShowHand(Boss boss)
+        {
+            this.myHand.CardManagerComponent.SwitchToBoss(boss);
+            this.CardDrawEmitter.DrawEmitterComponent.Refresh(boss, this.myHand)
+                .ContinueWith(() => this.myHand.CardManagerComponent.RefreshCardsStatus(boss, this.gameboard, this.IsUserInteractionActive))
+                .Run();
         }
 
         public void ChooseActiveItem(IEnumerable<Item> item, Action<Item> callback)
