@@ -706,26 +706,22 @@ namespace DBM.Scenes.GamePlay
             TaskFactory.CreateWaitConditionTask(this, () => !this.middleCarousel.ShowHideComponent.IsCarouselSelectorVisible && !this.CardDrawEmitter.DrawEmitterComponent.IsRefreshing)
                 .ContinueWith(() =>
                 {
-                    this.ShowHand(owner);
+                    this.myHand.CardManagerComponent.SwitchToBoss(owner);
+                    this.CardDrawEmitter.DrawEmitterComponent.Refresh(owner, this.myHand)
+                        .ContinueWith(() => this.myHand.CardManagerComponent.RefreshCardsStatus(owner, this.gameboard, this.IsUserInteractionActive))
+                        .Run();
                     this.middleCarousel.ShowHideComponent.ShowCardSelector(options, ammount, false, text, selection =>
                     {
                         callback(selection);
                         TaskFactory.CreateWaitConditionTask(this, () => !this.CardDrawEmitter.DrawEmitterComponent.IsRefreshing)
-                            .ContinueWith(() => this.ShowHand(this.PlayerBoss))
+                            .ContinueWith(() =>
+                            {
+                                this.myHand.CardManagerComponent.SwitchToBoss(this.PlayerBoss);
+                                return this.CreateRefreshHandTask();
+                            })
                             .Run();
                     }, CardSelectorType.Default);
                 })
-                .Run();
-        }
-
-        /// <summary>
-        /// Shows the cards of the given player in the hand (the player at the bottom, or a human of this device who discards).
-        /// </summary>
-        private void ShowHand(Boss boss)
-        {
-            this.myHand.CardManagerComponent.SwitchToBoss(boss);
-            this.CardDrawEmitter.DrawEmitterComponent.Refresh(boss, this.myHand)
-                .ContinueWith(() => this.myHand.CardManagerComponent.RefreshCardsStatus(boss, this.gameboard, this.IsUserInteractionActive))
                 .Run();
         }
 
