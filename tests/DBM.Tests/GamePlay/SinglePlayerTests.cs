@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using DBM.Scenes.GamePlay;
@@ -101,7 +100,7 @@ namespace DBM.Tests.GamePlay
                 game.Run("wait 2"); // drawn into its place
                 var spell = EnabledHandCards(game).First(c => c.Item1.CardNumber == "BMA046");
 
-                game.Run(Touch("down 0", spell.Item2.X, spell.Item2.Y + 40), "wait 0.2", Touch("move 0", spell.Item2.X, 800), "wait 0.2", Touch("move 0", spell.Item2.X, 600), "wait 1");
+                game.Run(GameInstance.Touch("down 0", spell.Item2.X, spell.Item2.Y + 40), "wait 0.2", GameInstance.Touch("move 0", spell.Item2.X, 800), "wait 0.2", GameInstance.Touch("move 0", spell.Item2.X, 600), "wait 1");
                 var target = Find(IsTarget);
                 Assert.NotNull(target);
                 var opponentRoom = board.Players.First(p => p.PlayerType == Boss.PlayerTypes.AI).Dungeon.Select(s => s.TopRoom)
@@ -109,7 +108,7 @@ namespace DBM.Tests.GamePlay
                 Assert.True(((TargetResolverManager)GameInstance.Field(game.Current<GamePlayBaseScene>(), "targetResolverManager")).HasUnresolvedTargets);
                 Assert.Contains(ScreenRecord.LastFrame, e => e.Content != null && e.Content.Contains("ROOM, MINION!")); // the boss's hint
 
-                game.Run(Touch("move 0", Center(target).Item1, Center(target).Item2), "wait 0.3", "up 0");
+                game.Run(GameInstance.Touch("move 0", Center(target).Item1, Center(target).Item2), "wait 0.3", "up 0");
                 game.WaitUntil(() => board.DiscardPileRooms.Contains(opponentRoom), 15); // once the opponent lets it resolve
                 Assert.DoesNotContain(UserBoss(game).SpellsInHand, s => s.CardNumber == "BMA046");
 
@@ -243,12 +242,7 @@ namespace DBM.Tests.GamePlay
         /// <summary>A finger on the card, up out of the hand, over to the slot, and off.</summary>
         private static void DragCard(GameInstance game, WaveEngine.Common.Math.Vector2 from, float toX)
         {
-            game.Run(Touch("down 0", from.X, from.Y + 40), "wait 0.2", Touch("move 0", from.X, 800), "wait 0.2", Touch("move 0", toX, BottomSlotY), "wait 0.3", "up 0", "wait 1");
-        }
-
-        private static string Touch(string command, float x, float y)
-        {
-            return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, x, y);
+            game.Run(GameInstance.Touch("down 0", from.X, from.Y + 40), "wait 0.2", GameInstance.Touch("move 0", from.X, 800), "wait 0.2", GameInstance.Touch("move 0", toX, BottomSlotY), "wait 0.3", "up 0", "wait 1");
         }
 
         private static Tuple<float, float> Center(ScreenRecordEntry entry)
@@ -263,7 +257,7 @@ namespace DBM.Tests.GamePlay
 
         private static void TapAt(GameInstance game, Tuple<float, float> point)
         {
-            game.Run(Touch("tap", point.Item1, point.Item2), "wait 0.5");
+            game.Run(GameInstance.Touch("tap", point.Item1, point.Item2), "wait 0.5");
         }
     }
 }

@@ -121,7 +121,7 @@ namespace DBM.Tests.Online
                 for (int i = done == null ? 2 : done.Content.StartsWith("pass", StringComparison.Ordinal) ? 0 : 1; i < 2; i++)
                 {
                     // the user is done building (passing asks for a second tap), away from the level up button under it
-                    this.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", done.Rectangle.X + 20, done.Rectangle.Y + 20), "wait 0.5");
+                    this.Run(Touch("tap", done.Rectangle.X + 20, done.Rectangle.Y + 20), "wait 0.5");
                 }
 
                 var message = this.Current<MessageBoxScene>();
@@ -147,6 +147,12 @@ namespace DBM.Tests.Online
             }
         }
 
+        /// <summary>A touch command (tap, down ID, move ID) at a point of the screen.</summary>
+        public static string Touch(string command, float x, float y)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, x, y);
+        }
+
         public ScreenRecordEntry Find(string content)
         {
             return ScreenRecord.LastFrame.LastOrDefault(e => e.Opacity > 0.5f && e.Content != null
@@ -166,7 +172,7 @@ namespace DBM.Tests.Online
             string parent = entry.EntityPath.Substring(0, Math.Max(0, entry.EntityPath.LastIndexOf('.')));
             entry = ScreenRecord.LastFrame.FirstOrDefault(e => entry.DrawableType == "TextDrawable" && e.DrawableType == "SpriteAtlasRenderer"
                 && e.EntityPath.StartsWith(parent + ".", StringComparison.Ordinal) && e.EntityPath.IndexOf('.', parent.Length + 1) < 0) ?? entry;
-            this.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", entry.Rectangle.X + (entry.Rectangle.Width / 2), entry.Rectangle.Y + (entry.Rectangle.Height / 2)));
+            this.Run(Touch("tap", entry.Rectangle.X + (entry.Rectangle.Width / 2), entry.Rectangle.Y + (entry.Rectangle.Height / 2)));
             this.Wait(1.5);
         }
 

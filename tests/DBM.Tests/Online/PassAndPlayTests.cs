@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using DBM.Common.Components;
@@ -46,7 +45,14 @@ namespace DBM.Tests.Online
                 foreach (var unused in humans)
                 {
                     Boss owner = null;
-                    game.WaitUntil(() => (owner = humans.Except(discarding).FirstOrDefault(human => Cards(selector).Count == 7 && Cards(selector).All(human.AllCardsInHand.Contains))) != null, 60);
+                    game.WaitUntil(
+                        () =>
+                        {
+                            var options = Cards(selector);
+                            owner = humans.Except(discarding).FirstOrDefault(human => options.Count == 7 && options.All(human.AllCardsInHand.Contains));
+                            return owner != null;
+                        },
+                        60);
                     game.WaitUntil(() => Cards(hand).Count == 7, 30);
                     Assert.True(Cards(hand).All(owner.AllCardsInHand.Contains));
                     game.Run("wait 2"); // the options are laid out
@@ -123,7 +129,7 @@ namespace DBM.Tests.Online
         /// <summary>A touch command at a point of what the screen shows (from its top left corner).</summary>
         private static string At(string command, ScreenRecordEntry entry, float x, float y)
         {
-            return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, entry.Rectangle.X + x, entry.Rectangle.Y + y);
+            return GameInstance.Touch(command, entry.Rectangle.X + x, entry.Rectangle.Y + y);
         }
     }
 }
