@@ -45,7 +45,7 @@ namespace DBM.AI
             {
                 IOrderedEnumerable<AIItemInfo> weightedItems = cardInfoService.AIItems
                     .OrderByDescending(i => i.Hero.Targets.Sum(t => (int)t))
-                    .OrderByDescending(i => i.Hero.Factors.Sum(t => (int)t));
+                    .ThenByDescending(i => i.Hero.Factors.Sum(t => (int)t));
                 foreach (var item in weightedItems)
                 {
                     heroCarryingItems.Add(item.CardNumber);
@@ -487,7 +487,7 @@ namespace DBM.AI
             double wound = 0.0;
             var score = GetScore(gameState, player, AllHeroesLured(gameState, player));
 
-            int heroesNoWound = score.Where(t => t.Item2 == 0).Count();
+            int heroesNoWound = score.Where(t => t.Item2 <= 0).Count();
             int heroesWeaked = score.Where(t => t.Item2 > 0).Count();
 
             wound += (heroesNoWound - heroesWeaked) * 0.1;
