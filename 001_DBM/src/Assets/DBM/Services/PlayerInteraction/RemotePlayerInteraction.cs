@@ -246,7 +246,7 @@ namespace DBM.Services.PlayerInteraction
             var min = pendingTarget.Target.MinTargetsAmount;
             var max = pendingTarget.Target.TargetsAmount;
 
-            if (resolvedCards.Count < min && resolvedCards.Count > max)
+            if (resolvedCards.Count < min || resolvedCards.Count > max)
             {
                 LogService.Instance.LogError(LogCategory.Multiplayer, string.Format("Target {0} [{1}] from {2} can not be resolved by {3}. {4} is not in range [{5},{6}]", pendingTarget.Target.GetType().Name, resolvedTarget.TargetID, pendingTarget.AbilityOwner, this.playerOwner, resolvedCards.Count, min, max));
                 this.onlineFlowManager.RaiseOnErrorOccurred();
@@ -312,7 +312,7 @@ namespace DBM.Services.PlayerInteraction
 
         private void ProcessReceivedBuildMessages()
         {
-            for (int i = this.receivedBuildRoomModels.Count - 1; i >= 0; i--)
+            for (int i = 0; i < this.receivedBuildRoomModels.Count; i++)
             {
                 var message = this.receivedBuildRoomModels[i];
                 if (message.NextStep < this.gameboard.CurrentNextStep)
@@ -324,6 +324,7 @@ namespace DBM.Services.PlayerInteraction
                 {
                     this.RunBuildRoomMessage(message);
                     this.receivedBuildRoomModels.RemoveAt(i);
+                    i--;
                 }
             }
         }
@@ -345,7 +346,7 @@ namespace DBM.Services.PlayerInteraction
 
         private void ProcessReceivedPlayAbilityMessages()
         {
-            for (int i = this.receivedPlayCardAbilityModels.Count - 1; i >= 0; i--)
+            for (int i = 0; i < this.receivedPlayCardAbilityModels.Count; i++)
             {
                 var message = this.receivedPlayCardAbilityModels[i];
                 if (message.NextStep < this.gameboard.CurrentNextStep)
@@ -357,6 +358,7 @@ namespace DBM.Services.PlayerInteraction
                 {
                     this.RunPlayAbilityMessage(message);
                     this.receivedPlayCardAbilityModels.RemoveAt(i);
+                    i--;
                 }
             }
         }
