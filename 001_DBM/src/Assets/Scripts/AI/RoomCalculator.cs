@@ -132,6 +132,7 @@ namespace DBM.AI.Statistics
             double value = 0;
 
             // Si hay alguna sala avanzada con para los habitantes con esa sala se obtiene un extra.
+            setupConstructionZoneComboActive = player.RoomsInHand.Any(r => r.CardNumber == "BMA034");
             if (setupConstructionZoneComboActive)
             {
                 value += SetupConstrucionZoneComboAdvancedRoom(room);
