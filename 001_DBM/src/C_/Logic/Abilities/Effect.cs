@@ -231,7 +231,7 @@ namespace DBMGameModel.Logic.Abilities {
             {
                 foreach (var field in cmd.GetTargetsFieldsInfo())
                 {
-                    var targetValue = field.GetValue(this);
+                    var targetValue = field.GetValue(cmd);
                     if (targetValue is List<ILogicCard>)
                     {
                         var newList = Activator.CreateInstance(field.FieldType) as List<ILogicCard>;
@@ -246,8 +246,14 @@ namespace DBMGameModel.Logic.Abilities {
 
                 foreach (var field in cmd.GetTargetsFieldsInfo())
                 {
-                    var targetValue = field.GetValue(cmd) as ILogicCard;
-                    field.SetValue(cmd, visited[targetValue]);
+                    var targetList = field.GetValue(cmd) as List<ILogicCard>;
+                    if (targetList != null)
+                    {
+                        for (int i = 0; i < targetList.Count; i++)
+                        {
+                            targetList[i] = visited[targetList[i]];
+                        }
+                    }
                 }
             }
         }
