@@ -69,7 +69,7 @@ namespace DBM.Common.Entities
                                 .AddComponent(new MovementBehavior())
                                 .AddComponent(new TouchGestures())
                                 .AddComponent(new DummyRenderer2D());
-            entity.Enabled = isHidden;
+            entity.Enabled = true;
             this.spriteAtlasEnum = entity.FindComponent<SpriteAtlasEnum>();
 
             this.TouchGestures.TouchPressed += (object o, GestureEventArgs e) =>
