@@ -88,10 +88,13 @@ namespace DBM.Scenes.GamePlay.Entities
                         break;
                 }
 
-                if (isNegativePhase && this.visibility.IsVisible)
+                if (isNegativePhase)
                 {
                     // Ocultar
-                    this.visibility.JumpTask(false).Run();
+                    if (this.visibility.IsVisible)
+                    {
+                        this.visibility.JumpTask(false).Run();
+                    }
                 }
                 else if (!this.visibility.IsVisible)
                 {
