@@ -149,7 +149,7 @@ namespace DBM.Common.Components
                 {
                     if (cardIndex < 0)
                     {
-                        item = this.itemList.ElementAt(this.itemList.Count + cardIndex);
+                        item = this.itemList.ElementAt(((cardIndex % this.itemList.Count) + this.itemList.Count) % this.itemList.Count);
                     }
                     else if (cardIndex >= this.itemList.Count)
                     {
@@ -215,7 +215,7 @@ namespace DBM.Common.Components
 
             // Update and Draw
             this.lastIndex = -1;
-            this.UpdateValues();
+            this.Index = this.index;
         }
     }
 }
