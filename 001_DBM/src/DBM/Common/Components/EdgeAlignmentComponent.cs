@@ -186,7 +186,7 @@ namespace DBM.Common.Components
             else if (this.HorizontalAlignment == HorizontalAlignment.Center)
             {
                 this.SetXPosition((WaveServices.ViewportManager.VirtualWidth * 0.5f) -
-                                   (textureWidth * (1 - this.transform2D.Origin.X) * 0.5f) +
+                                   (textureWidth * (0.5f - this.transform2D.Origin.X)) +
                                    this.margin.Left + this.margin.Right + offsetX);
             }
 
@@ -203,7 +203,7 @@ namespace DBM.Common.Components
             else if (this.VerticalAlignment == VerticalAlignment.Center)
             {
                 this.SetYPosition((WaveServices.ViewportManager.VirtualHeight * 0.5f) -
-                                  (textureHeight * (1 - this.transform2D.Origin.Y) * 0.5f) +
+                                  (textureHeight * (0.5f - this.transform2D.Origin.Y)) +
                                   this.margin.Top + this.margin.Bottom + offsetY);
             }
         }
