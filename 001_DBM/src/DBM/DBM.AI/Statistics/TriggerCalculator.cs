@@ -29,6 +29,7 @@ namespace DBM.AI.Statistics
         public IEnumerable<ILogicCard> CalculateCommandTargets(GameBoard gameState, BaseTargetProvider command)
         {
             targetIndex = 0;
+            selectedTargets = null;
 
             if (command is SpellInHand)
             {
@@ -50,6 +51,7 @@ namespace DBM.AI.Statistics
         private IEnumerable<ILogicCard> InternalCalculateTriggerTargets(GameBoard gameState, Boss player, BaseTargetProvider trigger)
         {
             targetIndex = 0;
+            selectedTargets = null;
 
             switch (trigger.Ability.AbilityOwner.CardNumber)
             {
@@ -156,7 +158,7 @@ namespace DBM.AI.Statistics
 
         private IEnumerable<ILogicCard> InternalObtainCalculatedTarget()
         {
-            var result = selectedTargets[targetIndex++];
+            var result = selectedTargets == null ? Enumerable.Empty<ILogicCard>() : selectedTargets[targetIndex++];
 
             targetIndex = 0;
             resolvingCard = null;
@@ -169,7 +171,7 @@ namespace DBM.AI.Statistics
             if (gameState.DiscardPileRooms.Any())
             {
                 var cardToReincarnate = gameState.DiscardPileRooms.
-                                        OrderBy(r => player.CanBuildRoom(gameState, r)).
+                                        OrderByDescending(r => player.CanBuildRoom(gameState, r)).
                                         ThenByDescending(r => RoomCalculator.CalculateValue(gameState, player, r)).
                                         First();
 
@@ -268,6 +270,11 @@ namespace DBM.AI.Statistics
                             }
                         }
                     }
+                }
+
+                if (bestCombo != null)
+                {
+                    break;
                 }
             }
 
@@ -655,6 +662,7 @@ namespace DBM.AI.Statistics
                     ClearSelectedTargets();
                     selectedTargets.Add(new List<ILogicCard> { toSteal });
                     selectedTargets.Add(new List<ILogicCard> { player });
+                    break;
                 }
             }
         }
@@ -815,7 +823,7 @@ namespace DBM.AI.Statistics
         private List<ILogicCard> BreakDizzygasCombo(Boss player)
         {
             var dizzygas = player.Dungeon.FirstOrDefault(s => !s.IsEmpty && s.TopRoom.CardNumber == "BMA029");
-            var trap = player.Dungeon.FirstOrDefault(s => !s.IsEmpty && s.TopRoom.CardNumber != "BMA029");
+            var trap = player.Dungeon.FirstOrDefault(s => !s.IsEmpty && s.TopRoom.CardNumber != "BMA029" && s.TopRoom.RoomType == RoomInfo.RoomTypes.Trap);
             if (dizzygas != null && trap != null && player.Dungeon.IndexOf(trap) < player.Dungeon.IndexOf(dizzygas))
             {
                 return new List<ILogicCard> { dizzygas.TopRoom, trap.TopRoom };
