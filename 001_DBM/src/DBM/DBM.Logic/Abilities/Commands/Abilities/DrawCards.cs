@@ -64,6 +64,8 @@ namespace DBMGameModel.Logic.Abilities.Commands
         public override void Execute(GameBoard gameboard)
         {
             drawedCards = new List<ILogicCard>();
+            List<ILogicCard> inHand = new List<ILogicCard>(this.Target1.RoomsInHand);
+            inHand.AddRange(this.Target1.SpellsInHand);
             if (this.CardType == CardTypes.Room)
                 gameboard.DrawToHand(this.Target1, typeof(Room), this.Number);
 
@@ -71,6 +73,12 @@ namespace DBMGameModel.Logic.Abilities.Commands
                 gameboard.DrawToHand(this.Target1, typeof(Spell), this.Number);
             else
                 throw new NotSupportedException();
+            foreach (ILogicCard card in this.Target1.RoomsInHand)
+                if (!inHand.Contains(card))
+                    drawedCards.Add(card);
+            foreach (ILogicCard card in this.Target1.SpellsInHand)
+                if (!inHand.Contains(card))
+                    drawedCards.Add(card);
        
         }
 
