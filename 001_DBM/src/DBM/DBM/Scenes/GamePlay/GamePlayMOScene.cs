@@ -113,6 +113,8 @@ namespace DBM.Scenes.GamePlay
                     if (this.gameboard.NumberOfTurns > 2 && this.gameboard.Winner == null)
                     {
                         gameStats.OnlineWins++;
+                        gameStats.OnlineDefeats--;
+                        gameStats.SaveToDisk();
                         message = "You win by desertion.\n The game will now end.";
                         this.ShowMessageBox(string.Empty, message, true);
                     }
