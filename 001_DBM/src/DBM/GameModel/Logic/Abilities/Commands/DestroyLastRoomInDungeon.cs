@@ -34,6 +34,7 @@ namespace DBMGameModel.Logic.Abilities.Commands
         public override void Clear()
         {
             this.Target1 = null;
+            this.Target2 = null;
         }
 
         public override void Undo(GameBoard gameboard)
