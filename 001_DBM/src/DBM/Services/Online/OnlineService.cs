@@ -167,7 +167,11 @@ namespace DBM.Services.Online
             {
                 if (r.Value.PlayerCount == joinedPlayers)
                 {
-                    roomCreationResult = this.JoinRandomRoom(options, false);
+                    roomCreationResult = this.JoinRoomByName(r.Value.Name, options, false);
+                    if (roomCreationResult == CreateJoinRoomResults.Success)
+                    {
+                        break;
+                    }
                 }
             }
 
