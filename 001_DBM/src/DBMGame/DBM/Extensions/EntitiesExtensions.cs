@@ -64,7 +64,7 @@ namespace DBM.Extensions
             {
                 foreach (var child in entity.ChildEntities)
                 {
-                    ChangeLayer(child, newLayerType);
+                    ChangeLayer(child, newLayerType, fromLayerType, recursive);
                 }
             }
         }
