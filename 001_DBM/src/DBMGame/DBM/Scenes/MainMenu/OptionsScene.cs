@@ -144,9 +144,12 @@ namespace DBM.Scenes.MainMenu
         {
             base.Resume();
 
-            this.EntityManager.Remove(this.smallLogo);
+            Entity logoContainer = this.smallLogo.Parent;
+            logoContainer.RemoveChild(this.smallLogo.Name);
             this.smallLogo = ControlsFactory.CreateLogo(false);
-            this.EntityManager.Add(this.smallLogo);
+            this.fadeLogo = new FadeBehavior(TimeSpan.FromSeconds(0.5f));
+            this.smallLogo.AddComponent(this.fadeLogo);
+            logoContainer.AddChild(this.smallLogo);
 
          
         }
