@@ -36,7 +36,7 @@ namespace DBMGameModel.Logic.Abilities.Commands
 
         public override void Undo(GameBoard gameboard)
         {
-            gameboard.GetOwnerPlayer(this.Target1).Dungeon.First(slot => slot.TopRoom == this.Target1).IsActive = true;
+            gameboard.GetOwnerPlayer(this.Target1).Dungeon.First(slot => slot.RoomStack.Contains(this.Target1)).IsActive = true;
         }
 
         public override void Execute(GameBoard gameboard)
