@@ -438,7 +438,7 @@ namespace DBMGameModel.Logic
                     nexActivePlayer.IsActivePlayer = true;
                     DBM.Services.Log.LogService.Instance.LogInfo(LogCategory.GameLogic, string.Format("{0}: Starts EXTRA Build phase", nexActivePlayer));
 
-                    nextPhase = this.CurrentGamePhase;
+                    nextPhase = this.CurrentGamePhase == GamePhases.EndOfTurnPhase ? GamePhases.Setup_c : this.CurrentGamePhase;
                     break;
                 case GamePhases.BaitPhase:
                     this.AssignHeroesToDungeons();
