@@ -26,7 +26,7 @@ namespace DBM.Services.Online {
                 Boolean? isPublic = null;
                 if (client != null && client.CurrentRoom != null) {
                     object isPublicPropObj = client.CurrentRoom.CustomProperties[OnlineKeys.ISPRIVATE];
-                    isPublic = (Boolean)isPublicPropObj;
+                    isPublic = !(Boolean)isPublicPropObj;
                 }
                 return isPublic;
             }
