@@ -261,7 +261,7 @@ namespace DBM.Extensions
                 foreach (var slot in player.Dungeon)
                 {
                     var clonedSlot = slot.ShallowCopy();
-                    clonedSlot.RoomStack = new Stack<Room>(CloneDeck(clonedSlot.RoomStack, ref visited));
+                    clonedSlot.RoomStack = new Stack<Room>(CloneDeck(clonedSlot.RoomStack, ref visited).Reverse());
 
                     // Check if this slot is the Hero's slot to update the reference
                     if(clonedActiveHero != null && clonedActiveHero.InsideDungeonSlot == slot)
@@ -324,7 +324,7 @@ namespace DBM.Extensions
                 foreach (var slot in player.Dungeon)
                 {
                     var clonedSlot = slot.ShallowCopy();
-                    clonedSlot.RoomStack = new Stack<Room>(CloneDeck(clonedSlot.RoomStack, ref visited));
+                    clonedSlot.RoomStack = new Stack<Room>(CloneDeck(clonedSlot.RoomStack, ref visited).Reverse());
 
                     // Check if this slot is the Hero's slot to update the reference
                     if (clonedActiveHero != null && clonedActiveHero.InsideDungeonSlot == slot)
@@ -339,8 +339,8 @@ namespace DBM.Extensions
 
             clone.DeckRooms = new Queue<Room>(CloneDeck(clone.DeckRooms, ref visited));
             clone.DeckSpells = new Queue<Spell>(CloneDeck(clone.DeckSpells, ref visited));
-            ShuffleSpells(gameboard, clone, knownPlayer, ref visited);
-            ShuffleRooms(gameboard, clone, knownPlayer, ref visited);
+            ShuffleSpells(gameboard, clone, knownPlayer, ref visited, true);
+            ShuffleRooms(gameboard, clone, knownPlayer, ref visited, true);
 
             var clonedPendingTransactions = new List<AbilityTransaction>();
             foreach (var transaction in clone.PendingAbilityTransactions)
@@ -411,6 +411,10 @@ namespace DBM.Extensions
                     clone.Players[i].SpellsInHand = new List<Spell>(CloneDeck(cards, ref visited, canExists));
                     counter += gameboard.Players[i].SpellsInHand.Count;
                 }
+                else
+                {
+                    clone.Players[i].SpellsInHand = new List<Spell>(CloneDeck(gameboard.Players[i].SpellsInHand, ref visited, canExists));
+                }
             }
             clone.DeckSpells = new Queue<Spell>(CloneDeck(transcientCards.Skip(counter), ref visited, canExists));
         }
@@ -439,6 +443,10 @@ namespace DBM.Extensions
                     var cards = transcientCards.Skip(counter).Take(gameboard.Players[i].RoomsInHand.Count);
                     clone.Players[i].RoomsInHand = new List<Room>(CloneDeck(cards, ref visited, canExists));
                     counter += gameboard.Players[i].RoomsInHand.Count;
+                }
+                else
+                {
+                    clone.Players[i].RoomsInHand = new List<Room>(CloneDeck(gameboard.Players[i].RoomsInHand, ref visited, canExists));
                 }
             }
             clone.DeckRooms = new Queue<Room>(CloneDeck(transcientCards.Skip(counter), ref visited, canExists));
