@@ -576,6 +576,7 @@ namespace DBM.Common.Components
                     .AddComponent(new SpriteAtlasInfo(bossInfo))
                     .AddComponent(new SpriteAtlasRenderer(layerType));
 
+                this.Owner.RemoveChild("BossIcon");
                 this.Owner.AddChild(bossIcon);
             }
             else
