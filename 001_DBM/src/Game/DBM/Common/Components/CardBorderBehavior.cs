@@ -37,10 +37,13 @@ namespace DBM.Common.Components
 
             set
             {
-                if (this.isInitialized && this.borderStyle != value)
+                if (this.borderStyle != value)
                 {
                     this.borderStyle = value;
-                    this.UpdateBorderStyle();
+                    if (this.isInitialized)
+                    {
+                        this.UpdateBorderStyle();
+                    }
                 }
             }
         }
