@@ -58,7 +58,8 @@ namespace DBMGameModel.Logic.Abilities.Commands
 
         public override void Undo(GameBoard gameboard)
         {
-            this.Target1.Deal(this.Number);
+            this.Target1.Deal(-(this.roomCounter * this.Number));
+            this.Target1.AddBuff(-(this.roomCounter * this.Number));
         }
 
         public override void Execute(GameBoard gameboard)
