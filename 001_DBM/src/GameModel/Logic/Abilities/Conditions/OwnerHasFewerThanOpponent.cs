@@ -24,7 +24,7 @@ namespace DBMGameModel.Logic.Abilities.Conditions
                 while (enumerator.MoveNext())
                 {
                     Boss current = enumerator.Current;
-                    if (boss == null || (boss.RoomsInHand.Count < current.RoomsInHand.Count && boss.SpellsInHand.Count < current.SpellsInHand.Count))
+                    if (((this.CardType == CardTypes.Any || this.CardType == CardTypes.Room) && ownerPlayer.RoomsInHand.Count < current.RoomsInHand.Count) || ((this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell) && ownerPlayer.SpellsInHand.Count < current.SpellsInHand.Count))
                     {
                         boss = current;
                     }
