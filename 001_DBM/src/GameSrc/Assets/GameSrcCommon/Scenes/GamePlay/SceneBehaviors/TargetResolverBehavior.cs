@@ -55,6 +55,7 @@ namespace DBM.Scenes.GamePlay.UITargetResolution
 		public void ResolveTargetProvider (TargetResolverUnit targetResolverUnit)
 		{
 			currentTargetResolverUnit = targetResolverUnit;
+			RaiseOnResolvingStateChanged (true);
 			var targetProvider = targetResolverUnit.TargetProvider;
 			currentResolutionType = targetProvider.GetResolutionType (gameboard);
 
@@ -70,8 +71,6 @@ namespace DBM.Scenes.GamePlay.UITargetResolution
 			} else {
 				HighlightTargetProviderCards (targetProvider);
 			}
-
-			RaiseOnResolvingStateChanged (true);
 		}
 
 		public void CancelTargetResolution (BaseTargetProvider targetProvider)
