@@ -277,6 +277,7 @@ namespace DBMGameModel.Logic
             }
             LastRoomBuilded = null;
             UntilEndOfTurnWounds = 0;
+            UntilEndOfTurnSouls = 0;
             CannotDieByWounds = false;
 
             RestoreDungeon();
@@ -470,7 +471,7 @@ namespace DBMGameModel.Logic
 
         public int GetTotalDamage(GameBoard gameboard, Room room, IEnumerable<Room> rooms = null)
         {
-            return GetTotalDamage(gameboard, this.Dungeon.FirstOrDefault(s => s.TopRoom == room), null);
+            return GetTotalDamage(gameboard, this.Dungeon.FirstOrDefault(s => s.TopRoom == room), rooms);
         }
 
         public int GetTotalDamage(GameBoard gameboard, DungeonSlot slot, IEnumerable<Room> rooms = null)
