@@ -47,7 +47,10 @@ namespace DBM.Services.PlayerInteraction
                 this.SimulateHumanCallback(
                     () =>
                     {
-                        this.UseAbility();
+                        var useAbility = this.UseAbility();
+                        if (useAbility != null)
+                            useAbility();
+                        else
                             SimulateHumanCallback(() => this.SetSpellBattleReady());
                     });
             }
