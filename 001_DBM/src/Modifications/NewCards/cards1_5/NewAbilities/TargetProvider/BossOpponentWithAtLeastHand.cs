@@ -36,7 +36,7 @@ namespace DBMGameModel.Logic.Abilities.Targets
 			{
 				if (CardType == CardTypes.Any || CardType == CardTypes.Room)
 				{
-					if (opponent.RoomsInHand.Count - us.RoomsInHand.Count > Difference)
+					if (opponent.RoomsInHand.Count - us.RoomsInHand.Count >= Difference)
 					{
 						yield return opponent;
 						continue;
@@ -46,7 +46,7 @@ namespace DBMGameModel.Logic.Abilities.Targets
 
 				if (CardType == CardTypes.Any || CardType == CardTypes.Spell)
 				{
-					if (opponent.SpellsInHand.Count - us.SpellsInHand.Count > Difference)
+					if (opponent.SpellsInHand.Count - us.SpellsInHand.Count >= Difference)
 					{
 						yield return opponent;
 					}
