@@ -39,7 +39,7 @@ namespace DBMGameModel.Logic.Abilities.Targets
 		{
 			var availableTargets = new List<Room>();
 			var owner = bossOwner ?? gameBoard.GetOwnerPlayer(Ability.AbilityOwner);
-			for (int i = owner.DungeonSize - 1; i > 0; i--)
+			for (int i = owner.DungeonSize - 1; i >= 0; i--)
 			{
 				var room = owner.Dungeon[i].TopRoom;
 				if (room != null && room.Check(RoomLevel) && room.Check(RoomType))
