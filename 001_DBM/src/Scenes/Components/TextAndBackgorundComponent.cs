@@ -36,7 +36,7 @@ namespace DBM.Scenes.GamePlay.Components
 
             this.spriteAtlasEnum = new SpriteAtlasEnum(backgroundSprite);
             this.margin = margin;
-            this.layerType = CustomLayers.CarouselLayer;
+            this.layerType = layerType;
 
             this.fadeBehavior = new FadeBehavior(TimeSpan.FromSeconds(fadeTime));
         }
