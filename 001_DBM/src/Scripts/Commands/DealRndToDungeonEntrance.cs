@@ -52,9 +52,10 @@ namespace DBMGameModel.Logic.Abilities.Commands
 
         public override void Undo(GameBoard gameboard)
         {
-            foreach (var item in Target1.EntranceQueue)
+            foreach (var item in Target1.EntranceQueue.Where(hero => hero.InsideDungeonSlot == null))
             {
                 item.Deal(damageToDeal);
+                item.AddBuff(damageToDeal);
             }
         }
 
