@@ -51,7 +51,7 @@ namespace DBMGameModel.Logic.Abilities.Commands
 
         public override void Clear()
         {
-
+            Hero = null;
         }
 
         public override void Undo(GameBoard gameboard)
