@@ -66,7 +66,7 @@ namespace DBMGameModel.Logic.Abilities.Commands
             //si es 0 lo debemos dejar en su lugar
             if (indexSlot != 0)
             {
-                int newSlotIndex = Math.Min(4, indexSlot + Number);
+                int newSlotIndex = Math.Min(4, indexSlot - Number);
                 DungeonSlot newSlot = null;
                 if (newSlotIndex >= 0)
                 {
