@@ -107,7 +107,7 @@ namespace DBM.Scenes.GamePlay.Components
 
 
                 })
-                           .ContinueWith(AppearInTask(entity));
+                           .ContinueWith(() => AppearInTask(entity));
             }
 
             return task;
