@@ -111,8 +111,8 @@ namespace DBM.Factories
                     upperCase++;
                 }
             }
-            var width = (StringFactory.upperCaseCase * new Vector2(upperCase, 0) + StringFactory.lowerCase*new Vector2(lowerCase, 0) +  StringFactory.whiteSpaces *new Vector2(whiteSpaces,0)).X * scaleFactor.X;
-            var height = ((upperCase > 0) ? upperCaseCase.Y : StringFactory.lowerCase.Y) * scaleFactor.Y;
+            var width = (StringFactory.upperCaseCase * new Vector2(upperCase, 0) + StringFactory.lowerCase*new Vector2(lowerCase, 0) +  StringFactory.whiteSpaces *new Vector2(whiteSpaces,0)).X * scaleFactor.X * scale;
+            var height = ((upperCase > 0) ? upperCaseCase.Y : StringFactory.lowerCase.Y) * scaleFactor.Y * scale;
 
             return new Vector2(width, height*numberOfLines);
         }
