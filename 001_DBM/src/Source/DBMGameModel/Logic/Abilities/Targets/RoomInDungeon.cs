@@ -123,11 +123,11 @@ namespace DBMGameModel.Logic.Abilities.Targets
                     roomQuery = roomQuery.Where(room => room.RoomType.ToString() == this.RoomType.ToString());
                 }
 
-                if(this.HasHeroInside &&
-                    gameBoard.ActiveHero != null &&
-                    gameBoard.ActiveHero.InsideDungeonSlot != null)
+                if(this.HasHeroInside)
                 {
-                    roomQuery = roomQuery.Where(room => room == gameBoard.ActiveHero.InsideDungeonSlot.TopRoom);
+                    roomQuery = roomQuery.Where(room => gameBoard.ActiveHero != null &&
+                        gameBoard.ActiveHero.InsideDungeonSlot != null &&
+                        room == gameBoard.ActiveHero.InsideDungeonSlot.TopRoom);
                 }
                 
                 result.Add(ownerPlayerEntry.Key, roomQuery.Reverse());
