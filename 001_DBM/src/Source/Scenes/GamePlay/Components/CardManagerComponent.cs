@@ -136,6 +136,7 @@ namespace DBM.Scenes.GamePlay.Components
             else if (this.pendingCardsToAdd.Remove(card))
             {
                 this.Owner.Scene.EntityManager.Remove(card);
+                this.logicCards.Remove(card.Attributes.LogicCard as LogicCardBase);
             }
 
             this.OnCardsCollectionChanged();
