@@ -35,7 +35,7 @@ namespace DBM.Scenes.GamePlay.Entities
         public BossDetailHeaderControl(float localX, float localY, bool textWrapping = true, float localDrawOrder = -1E-05f)
         {
             this.cardInfoService = WaveServices.GetService<CardInfoService>();
-            this.entity = (new Entity(string.Concat("BossDetailHeaderControl", BossDetailHeaderControl.instances))).AddComponent(new Transform2D() {
+            this.entity = (new Entity(string.Concat("BossDetailHeaderControl", BossDetailHeaderControl.instances++))).AddComponent(new Transform2D() {
                 LocalX = localX,
                 LocalY = localY
             });
