@@ -111,13 +111,15 @@ namespace WaveEngine.Extensions.ITasks
 
         public static ITaskSet ContinueWith(this ITask task, IEnumerable<ITask> nextTasks)
         {
-            return new ParallelTaskSet(task.Scene, new[] { task }.Concat(nextTasks.Select(next => task.ContinueWith(next))));
+            var continuations = nextTasks.Select(next => task.ContinueWith(next)).ToArray();
+            return new ParallelTaskSet(task.Scene, continuations.Length > 0 ? continuations : new[] { task });
         }
 
         /// <summary>After the task, the tasks made by the given functions run together.</summary>
         public static ITaskSet ContinueWith(this ITask task, params Func<ITask>[] createNextTasks)
         {
-            return new ParallelTaskSet(task.Scene, new[] { task }.Concat(createNextTasks.Select(create => task.ContinueWith(create))));
+            var continuations = createNextTasks.Select(create => task.ContinueWith(create)).ToArray();
+            return new ParallelTaskSet(task.Scene, continuations.Length > 0 ? continuations : new[] { task });
         }
 
         /// <summary>After the task, waits the given game time.</summary>
