@@ -232,6 +232,7 @@ namespace DBM.Scenes.GamePlay.Entities
                     {
                         var backIconImageTransform2D = this.backIconImages[i].FindComponent<Transform2D>();
                         backIconImageTransform2D.LocalX = i * (backIconImageTransform2D.Rectangle.Width + this.elementsMargin);
+                        taskList.Add(this.backIconImages[i].FindComponent<FadeBehavior>().CreateFadeInTask());
                     }
                 }
 
