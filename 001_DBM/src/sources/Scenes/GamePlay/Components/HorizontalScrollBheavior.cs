@@ -82,10 +82,10 @@ namespace DBM.Scenes.GamePlay.Components
                 if (this.clampActive)
                 {
                     float currentPositionX = this.containerPanelTransform2D.LocalX;
-                    if (currentPositionX > this.maxLeft)
+                    if (currentPositionX > 0)
                     {
-                        this.containerPanelTransform2D.LocalX = MathHelper.Lerp(currentPositionX, this.maxLeft, 0.4f);
-                        if (MathHelper.Distance(currentPositionX, this.maxLeft) < 0.8f)
+                        this.containerPanelTransform2D.LocalX = MathHelper.Lerp(currentPositionX, 0, 0.4f);
+                        if (MathHelper.Distance(currentPositionX, 0) < 0.8f)
                         {
                             this.clampActive = false;
                         }
