@@ -12,7 +12,7 @@ namespace Xamarin.InsightsCore
     {
 		public void WebPostBlob(string host, string apiKey, ApiBlob blob)
 		{
-			WebPostString (host + blob.GetApiPath (apiKey), blob.DataString);
+			WebPostString (host + blob.GetApiPath (apiKey), blob.DataString, CompressionType.None);
 		}
 
 		public void WebPostBytes(string endpoint, byte[] data, CompressionType compressionType = CompressionType.None)
