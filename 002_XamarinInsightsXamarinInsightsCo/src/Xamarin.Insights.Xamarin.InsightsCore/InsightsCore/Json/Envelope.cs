@@ -23,7 +23,7 @@ namespace Xamarin.InsightsCore.Json
     {
       LinkedIdentity = linkedIdentity;
       DeviceId = uniqueDeviceId;
-      ApiRevision = apiRevision + 5;
+      ApiRevision = apiRevision;
       Timestamp = Utilities.GetMillisecondsSinceEpoch();
       lock (syncRoot)
       {
