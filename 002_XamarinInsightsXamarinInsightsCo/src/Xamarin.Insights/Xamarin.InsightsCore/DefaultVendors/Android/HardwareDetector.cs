@@ -317,7 +317,7 @@ namespace Xamarin.InsightsCore
 			{
 			}
 
-			return States.FuzzyNetworkState.Unlimited;
+			return States.FuzzyNetworkState.None;
 		}
 
 		public string GetNetworkTypeName()
