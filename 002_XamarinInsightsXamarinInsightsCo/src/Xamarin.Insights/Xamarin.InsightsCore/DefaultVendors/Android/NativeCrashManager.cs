@@ -95,17 +95,18 @@ namespace Xamarin.InsightsCore
 					{
 						var buffer = new byte[chunkSize];
 						var readSize = stream.Read(buffer, 0, buffer.Length);
-						currByte += readSize;
 
 						if (readSize < 1)
 							break;
 
+						currByte += readSize;
+						Array.Resize(ref buffer, readSize);
 						dataList.Add(buffer);
 					}
 
 					if (dataList.Count > 0)
 					{
-						data = new byte[dataList.Count*chunkSize];
+						data = new byte[currByte];
 						using (var writeStream = new MemoryStream(data))
 						{
 							foreach (var b in dataList)
