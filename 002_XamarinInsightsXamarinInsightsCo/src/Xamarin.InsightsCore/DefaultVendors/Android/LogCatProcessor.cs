@@ -54,9 +54,9 @@ namespace Xamarin.InsightsCore
 			{
 			}
 
-			Buffer.BlockCopy(buffer, obsoleteBytesEnd, buffer, 0, minBufferSize);
+			Buffer.BlockCopy(buffer, obsoleteBytesEnd, buffer, 0, bufferSeekPos - obsoleteBytesEnd);
 
-			bufferSeekPos = minBufferSize;
+			bufferSeekPos -= obsoleteBytesEnd;
 		}
 	}
 
