@@ -11,20 +11,20 @@ namespace Xamarin.InsightsCore
 	{
 		public void WebPostBlob(string host, string apiKey, ApiBlob blob)
 		{
-			WebPostString(host + blob.GetApiPath(apiKey), blob.DataString);
+			WebPostString(host + blob.GetApiPath(apiKey), blob.DataString, CompressionType.None);
 		}
 
 		static Task<WebResponse> Submit(WebRequest request, byte[] data)
 		{
 			return Task.Factory.StartNew(() =>
 			{
-				request.BeginGetRequestStream(result =>
+				if(request.Method != "GET")
 				{
-					using(var requestStream = request.EndGetRequestStream(result))
+					using(var requestStream = request.EndGetRequestStream(request.BeginGetRequestStream(null, null)))
 					{
 						IOWriter.WriteByteArrayToStream(requestStream, data, CompressionType.None);
 					}
-				}, null);
+				}
 
 				var task = Task.Factory.FromAsync<WebResponse>(request.BeginGetResponse, request.EndGetResponse, null);
 
@@ -69,8 +69,10 @@ namespace Xamarin.InsightsCore
 		{
 			var task = Submit(CreateWebRequest(endpoint, compressionType), data);
 			task.Wait();
-			var response = task.Result;
-			Device.PlatformServices.LogDebug("response headers: " + response.Headers);
+			using(var response = task.Result)
+			{
+				Device.PlatformServices.LogDebug("response headers: " + response.Headers);
+			}
 		}
 
 		public IDictionary<string, string> TestPing(string host)
@@ -85,20 +87,26 @@ namespace Xamarin.InsightsCore
 
 				var task = Submit(request, new byte[]{});
 				task.Wait();
-				var response = task.Result;
-				var headerRaw = response.Headers;
-				var allKeys = headerRaw.AllKeys;
-
-				var dict = new Dictionary<string, string>();
-
-				foreach(var key in allKeys)
+				using(var response = task.Result)
 				{
-					dict[key] = headerRaw[key];
-				}
+					var headerRaw = response.Headers;
+					var allKeys = headerRaw.AllKeys;
 
-				return dict;
+					var dict = new Dictionary<string, string>();
+
+					foreach(var key in allKeys)
+					{
+						dict[key] = headerRaw[key];
+					}
+
+					return dict;
+				}
 			}
 			catch(WebException e)
+			{
+				return new Dictionary<string, string>();
+			}
+			catch(System.AggregateException)
 			{
 				return new Dictionary<string, string>();
 			}
