@@ -65,6 +65,7 @@ namespace DBMGameModel.Logic.Abilities.Commands
 
         public override void Clear()
         {
+            Target1 = null;
         }
 
         public override void SetParameters(string[] parameters)
