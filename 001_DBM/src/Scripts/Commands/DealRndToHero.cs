@@ -51,6 +51,7 @@ namespace DBMGameModel.Logic.Abilities.Commands
         public override void Undo(GameBoard gameboard)
         {
             Target1.Deal(damageToDeal);
+            Target1.AddBuff(damageToDeal);
         }
 
         public override void Execute(GameBoard gameboard)
