@@ -57,6 +57,7 @@ namespace DBM.Tests.Insights
 			Assert.Equal(first, oldest.JournalName);
 			var blob = JArray.Parse(IOWriter.ReadDiskImage(oldest.JournalName)).Single();
 			Assert.Equal("track", (string)blob["Endpoint"]);
+			Assert.Equal(1, (int)blob["ApiRevision"]);
 			Assert.Equal("Level Up", (string)JObject.Parse((string)blob["DataString"])["TrackId"]);
 
 			JournalManager.DeleteJournal(first);

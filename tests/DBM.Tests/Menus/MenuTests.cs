@@ -89,6 +89,17 @@ namespace DBM.Tests.Menus
         }
 
         [Fact]
+        public void BackFromSettingsTheOptionsShowOneLogoWhichFadesWhenTheCreditsOpen()
+        {
+            this.Tap("OPTIONS");
+            this.Tap("SETTINGS");
+            this.Run("key back", "wait 2");
+            Assert.Single(ScreenRecord.LastFrame, e => e.Opacity > 0.5f && e.Content == "MenuLogo");
+            this.Tap("CREDITS");
+            Assert.Null(this.Find("MenuLogo"));
+        }
+
+        [Fact]
         public void CreditsScrollAndTheBackButtonClosesThem()
         {
             this.Tap("OPTIONS");

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace DBM.Tests.Online
@@ -55,6 +56,10 @@ namespace DBM.Tests.Online
                     Assert.Equal("MESSAGE You win by desertion. The game will now end.", message); // after turn 2
                     Assert.Equal("END left the game", first.ReadLine("END "));
                 }
+
+                var stats = JObject.Parse(File.ReadAllText(Path.Combine(first.Storage, "DBMGameProject.Storage.GameStats.json")));
+                Assert.Equal(1, (int)stats["OnlineWins"]);
+                Assert.Equal(0, (int)stats["OnlineDefeats"]);
             }
         }
 
@@ -63,6 +68,7 @@ namespace DBM.Tests.Online
             private readonly Process process;
             private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
             private readonly ConcurrentQueue<string> errors = new ConcurrentQueue<string>();
+            public readonly string Storage = Path.Combine(Path.GetTempPath(), "dbm-online-" + Guid.NewGuid().ToString("N"));
 
             public GameProcess(params string[] args)
             {
@@ -76,7 +82,7 @@ namespace DBM.Tests.Online
                 };
                 info.Environment["PHOTON_SERVER"] = Server.Value;
                 info.Environment["DBM_PING_HOST"] = "127.0.0.1";
-                info.Environment["DBM_STORAGE_DIR"] = Path.Combine(Path.GetTempPath(), "dbm-online-" + Guid.NewGuid().ToString("N"));
+                info.Environment["DBM_STORAGE_DIR"] = this.Storage;
                 info.Environment["INSIGHTS_API_URL"] = "http://127.0.0.1:9/api";
                 this.process = Process.Start(info);
                 this.process.OutputDataReceived += (s, e) =>

@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using DBM.AI;
 using DBM.Extensions;
 using DBM.Services;
+using DBM.Services.Online;
 using DBM.Services.PlayerInteraction;
 using DBMGameModel;
 using DBMGameModel.Info;
 using DBMGameModel.Logic;
+using DBMGameModel.Logic.OnlineModels;
 using WaveEngine.Framework.Services;
 using Xunit;
 
@@ -164,6 +167,78 @@ namespace DBM.Tests.Rules
             Assert.Equal(2, owner.RoomsInHand.Count);
             Assert.Equal(2, opponent.RoomsInHand.Count);
             Assert.Contains(windfall, gameBoard.DiscardPileSpells);
+        }
+
+        [Fact]
+        public void OvertimePlayedAtTheEndOfTheTurnGivesAnExtraBuildBeforeTheNextTurnWithoutEndingTheTurnTwice()
+        {
+            Boss owner, opponent;
+            var gameBoard = NewBoard(out owner, out opponent);
+            var overtime = new Spell(Cards.GetCardInfo<SpellInfo>("BMA050"), 91);
+            owner.SpellsInHand.Add(overtime);
+            gameBoard.NextGamePhase = GameBoard.GamePhases.EndOfTurnPhase;
+
+            owner.PlayerInteraction.PlaySpell(overtime);
+            owner.PlayerInteraction.SetSpellBattleReady();
+            opponent.PlayerInteraction.SetSpellBattleReady();
+            Assert.Contains(owner, gameBoard.PendingExtraBuiltTurns);
+
+            gameBoard.NextStep();
+            Assert.Equal(1, gameBoard.NumberOfTurns);
+            gameBoard.NextStep();
+            Assert.Equal(GameBoard.GamePhases.ExtraBuildPhase, gameBoard.CurrentGamePhase);
+            owner.PlayerInteraction.BuildRoom(InHand(owner, "BMA016"), owner.Dungeon[0]);
+
+            gameBoard.NextStep();
+            Assert.Equal(1, gameBoard.NumberOfTurns);
+            Assert.False(owner.IsActivePlayer);
+            Assert.False(owner.Dungeon[0].PendingToBeBuilt);
+            Assert.Equal(GameBoard.GamePhases.BeginningOfTurn, gameBoard.NextGamePhase);
+        }
+
+        [Fact]
+        public void AComputerTriggerThatFindsNoTargetDoesNotTakeThePreviousCardsTarget()
+        {
+            Boss owner, opponent;
+            var gameBoard = NewBoard(out owner, out opponent);
+            var discarded = NewRoom("BMA016");
+            gameBoard.DiscardPileRooms.Add(discarded);
+            var calculator = new DBM.AI.Statistics.TriggerCalculator();
+
+            // Bone Yard: a room of the discard pile goes to the hand
+            var boneYard = NewRoom("BMA010").Ability.AbilityUnits[0].Effects[0].TargetsProviders[0];
+            Assert.Contains(discarded, calculator.CalculateTriggerTargets(gameBoard, owner, boneYard));
+
+            // King Croak's level up wants an advanced monster room, and none can be built now
+            var kingCroak = new Boss(Cards.GetCardInfo<BossInfo>("BMA003"), 3, gameboard: gameBoard);
+            var levelUp = kingCroak.Ability.AbilityUnits[0].Effects[0].TargetsProviders[0];
+            Assert.DoesNotContain(discarded, calculator.CalculateTriggerTargets(gameBoard, owner, levelUp));
+        }
+
+        [Fact]
+        public void AnOnlineRoomBuiltAndTakenBackInOneStepIsReplayedInTheOrderSent()
+        {
+            if (WaveServices.GetService<OnlineService>() == null)
+            {
+                WaveServices.RegisterService(new OnlineService());
+            }
+
+            Boss owner, opponent;
+            var gameBoard = NewBoard(out owner, out opponent);
+            var remote = new RemotePlayerInteraction(gameBoard, owner, null);
+            owner.PlayerInteraction = remote;
+            var room = InHand(owner, "BMA016");
+            int step = gameBoard.CurrentNextStep + 1; // both arrive before the step they were sent in
+            var receive = typeof(RemotePlayerInteraction).GetMethod("OnlineService_OnBuildRoom", BindingFlags.NonPublic | BindingFlags.Instance);
+            receive.Invoke(remote, new object[] { null, new BuildRoomModel(owner, room, owner.Dungeon[0], step) });
+            receive.Invoke(remote, new object[] { null, new BuildRoomModel(owner, room, null, step) });
+            typeof(GameBoard).GetProperty("CurrentNextStep").SetValue(gameBoard, step);
+
+            remote.DoPlayerActions();
+
+            Assert.True(owner.Dungeon[0].IsEmpty);
+            Assert.Contains(room, owner.RoomsInHand);
+            remote.Dispose();
         }
 
         /// <summary>
