@@ -39,14 +39,10 @@ namespace DBMGameModel.Logic.Abilities.Commands
 
         public override void Execute(GameBoard gameboard)
         {
-            using (System.Collections.Generic.IEnumerator<Hero> enumerator = this.Target1.EntranceQueue.GetEnumerator())
+            foreach (Hero current in this.Target1.EntranceQueue)
             {
-                while (enumerator.MoveNext())
-                {
-                    Hero current = enumerator.Current;
-                    current.Deal(this.Number);
-                    current.AddBuff(this.Number);
-                }
+                current.Deal(this.Number);
+                current.AddBuff(this.Number);
             }
         }
 

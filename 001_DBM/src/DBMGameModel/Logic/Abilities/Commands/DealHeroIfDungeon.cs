@@ -64,15 +64,11 @@ namespace DBMGameModel.Logic.Abilities.Commands
 
         public override void Execute(GameBoard gameboard)
         {
-            using (System.Collections.Generic.IEnumerator<Room> enumerator = this.Target2.DungeonActiveRooms.GetEnumerator())
+            foreach (Room current in this.Target2.DungeonActiveRooms)
             {
-                while (enumerator.MoveNext())
+                if (current != null && current.Check(this.RoomType) && current.Check(this.RoomLevel))
                 {
-                    Room current = enumerator.Current;
-                    if (current != null && current.Check(this.RoomType) && current.Check(this.RoomLevel))
-                    {
-                        this.roomCounter++;
-                    }
+                    this.roomCounter++;
                 }
             }
             this.Target1.Deal(this.roomCounter * this.Number);

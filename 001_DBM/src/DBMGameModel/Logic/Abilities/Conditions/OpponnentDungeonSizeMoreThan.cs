@@ -13,13 +13,9 @@ namespace DBMGameModel.Logic.Abilities.Conditions
         {
             bool result = false;
             Boss ownerPlayer = gameboard.GetOwnerPlayer(this.ability.AbilityOwner);
-            using (System.Collections.Generic.IEnumerator<Boss> enumerator = gameboard.GetOpponents(ownerPlayer).GetEnumerator())
+            foreach (Boss current in gameboard.GetOpponents(ownerPlayer))
             {
-                while (enumerator.MoveNext())
-                {
-                    Boss current = enumerator.Current;
-                    result = (result || current.DungeonSize - ownerPlayer.DungeonSize >= this.Number);
-                }
+                result = (result || current.DungeonSize - ownerPlayer.DungeonSize >= this.Number);
             }
             return result;
         }

@@ -18,19 +18,15 @@ namespace DBMGameModel.Logic.Abilities.Conditions
         {
             bool result = false;
             Boss ownerPlayer = gameboard.GetOwnerPlayer(base.ability.AbilityOwner);
-            using (System.Collections.Generic.IEnumerator<Boss> enumerator = gameboard.GetOpponents(ownerPlayer).GetEnumerator())
+            foreach (Boss current in gameboard.GetOpponents(ownerPlayer))
             {
-                while (enumerator.MoveNext())
+                if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Room)
                 {
-                    Boss current = enumerator.Current;
-                    if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Room)
-                    {
-                        result = (result || current.RoomsInHand.Count - ownerPlayer.RoomsInHand.Count >= this.Number);
-                    }
-                    if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell)
-                    {
-                        result = (result || current.SpellsInHand.Count - ownerPlayer.SpellsInHand.Count >= this.Number);
-                    }
+                    result = (result || current.RoomsInHand.Count - ownerPlayer.RoomsInHand.Count >= this.Number);
+                }
+                if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell)
+                {
+                    result = (result || current.SpellsInHand.Count - ownerPlayer.SpellsInHand.Count >= this.Number);
                 }
             }
             return result;

@@ -19,15 +19,11 @@ namespace DBMGameModel.Logic.Abilities.Conditions
             Boss ownerPlayer = gameboard.GetOwnerPlayer(this.ability.AbilityOwner);
             IEnumerable<Boss> opponents = gameboard.GetOpponents(ownerPlayer);
             Boss boss = null;
-            using (System.Collections.Generic.IEnumerator<Boss> enumerator = opponents.GetEnumerator())
+            foreach (Boss current in opponents)
             {
-                while (enumerator.MoveNext())
+                if (((this.CardType == CardTypes.Any || this.CardType == CardTypes.Room) && ownerPlayer.RoomsInHand.Count < current.RoomsInHand.Count) || ((this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell) && ownerPlayer.SpellsInHand.Count < current.SpellsInHand.Count))
                 {
-                    Boss current = enumerator.Current;
-                    if (((this.CardType == CardTypes.Any || this.CardType == CardTypes.Room) && ownerPlayer.RoomsInHand.Count < current.RoomsInHand.Count) || ((this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell) && ownerPlayer.SpellsInHand.Count < current.SpellsInHand.Count))
-                    {
-                        boss = current;
-                    }
+                    boss = current;
                 }
             }
             if (boss != null)

@@ -93,13 +93,9 @@ namespace DBMGameModel.Logic.Abilities.Targets
                 {
                     throw new NotSupportedException("Invalid playerType");
                 }
-                using (System.Collections.Generic.IEnumerator<Boss> enumerator = opponents.GetEnumerator())
+                foreach (Boss current in opponents)
                 {
-                    while (enumerator.MoveNext())
-                    {
-                        Boss current = enumerator.Current;
-                        dictionary.Add(current, this.GetValidSpellsInHand(current, gameBoard));
-                    }
+                    dictionary.Add(current, this.GetValidSpellsInHand(current, gameBoard));
                 }
             }
             return dictionary;
