@@ -54,9 +54,7 @@ namespace DBM.Scenes.GamePlay
             this.onlineService.OnDisconnect += OnlineService_OnDisconnect;
 
             var gameStats = Catalog.GetItem<GameStats>();
-            int temp;
-            temp = gameStats.OnlineDefeats;
-            gameStats.OnlineDefeats = temp + 1;
+            gameStats.OnlineDefeats++;
             gameStats.SaveToDisk();
         }
 
@@ -271,11 +269,8 @@ namespace DBM.Scenes.GamePlay
         protected override void OnUserPlayerVictory()
         {
             var gameStats = Catalog.GetItem<GameStats>();
-            int temp;
-            temp = gameStats.OnlineDefeats;
-            gameStats.OnlineDefeats = temp - 1;
-            temp = gameStats.OnlineWins;
-            gameStats.OnlineWins = temp + 1;
+            gameStats.OnlineDefeats--;
+            gameStats.OnlineWins++;
             gameStats.SaveToDisk();
 
             this.UnsubscribeOnlineEvents();
