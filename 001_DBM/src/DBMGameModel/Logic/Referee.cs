@@ -49,7 +49,7 @@ namespace DBMGameModel.Logic
         private Boss GetWinnerWhenSomePlayersAlive(IEnumerable<Boss> alivePlayers)
         {
             Boss winner = null;
-            var playersWhoAchievementDoomRequierement = alivePlayers.Where(p => p.Souls >= 10 && p.Wounds < GameBoard.WOUNDS_TO_DIE);
+            var playersWhoAchievementDoomRequierement = alivePlayers.Where(p => p.Souls >= GameBoard.SOULS_TO_WIN && p.Wounds < GameBoard.WOUNDS_TO_DIE);
             if (playersWhoAchievementDoomRequierement.Count() == 1)
             {
                 winner = playersWhoAchievementDoomRequierement.First();
