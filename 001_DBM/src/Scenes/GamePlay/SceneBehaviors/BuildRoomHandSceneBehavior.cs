@@ -56,7 +56,7 @@ namespace DBM.Scenes.GamePlay.SceneBehaviors
 				from c in this.toRevealRooms
 				where !c.Entity.IsDisposed
 				select c;
-			if (cardEntities.Any<CardEntity>((CardEntity c) => c.Attributes.LogicCard == roomCard))
+			if (cardEntities.Any((CardEntity c) => c.Attributes.LogicCard == roomCard))
 			{
 				foreach (CardEntity cardEntity in cardEntities)
 				{
@@ -79,7 +79,7 @@ namespace DBM.Scenes.GamePlay.SceneBehaviors
 			return (
 				from c in this.toRevealRooms
 				where c.Attributes.LogicCard == card
-				select c).FirstOrDefault<CardEntity>();
+				select c).FirstOrDefault();
 		}
 
 		public void LockTouchPendingCardEntities()
@@ -102,7 +102,7 @@ namespace DBM.Scenes.GamePlay.SceneBehaviors
 		protected override void Update(TimeSpan gameTime)
 		{
 			Boss playerBoss = this.gameplayBaseScene.PlayerBoss;
-			this.doneButtonBehavior.IsPassTurnModeActive = (this.IsBuildTurnDone ? false : this.gameboard.IsPlayerBuildTurn(playerBoss)) && playerBoss.RoomsInHand.Any<Room>((Room r) => playerBoss.CanBuildRoom(this.gameboard, r, false));
+			this.doneButtonBehavior.IsPassTurnModeActive = (this.IsBuildTurnDone ? false : this.gameboard.IsPlayerBuildTurn(playerBoss)) && playerBoss.RoomsInHand.Any((Room r) => playerBoss.CanBuildRoom(this.gameboard, r, false));
 			if (this.currentDragRoom != null)
 			{
 				Entity entity = this.FindHoverBuildableSlot(this.currentDragRoom);
@@ -184,7 +184,7 @@ namespace DBM.Scenes.GamePlay.SceneBehaviors
 			int maxBuildRoomLimit = this.gameplayBaseScene.PlayerBoss.MaxBuildRoomLimit;
 			if (this.toRevealRooms.Count > 0 && this.toRevealRooms.Count >= maxBuildRoomLimit)
 			{
-				CardEntity cardEntity = this.toRevealRooms.First<CardEntity>();
+				CardEntity cardEntity = this.toRevealRooms.First();
 				this.UndoBuild(cardEntity);
 				this.handEntity.CardManagerComponent.Attach(cardEntity, -1, false);
 			}
@@ -195,16 +195,16 @@ namespace DBM.Scenes.GamePlay.SceneBehaviors
 			Boss playerBoss = this.gameplayBaseScene.PlayerBoss;
 			Room logicCard = cardToUndoBuild.Attributes.LogicCard as Room;
 			CardEntity cardEntity = cardToUndoBuild;
-			DungeonSlot dungeonSlot = playerBoss.Dungeon.FirstOrDefault<DungeonSlot>((DungeonSlot slot) => slot.TopRoom == logicCard);
+			DungeonSlot dungeonSlot = playerBoss.Dungeon.FirstOrDefault((DungeonSlot slot) => slot.TopRoom == logicCard);
 			cardToUndoBuild.ChangeLayer(CustomLayers.TopCardsLayer, null, true);
 			if (dungeonSlot != null)
 			{
 				this.gameplayBaseScene.PlayerBoss.PlayerInteraction.UndoBuildRoom(logicCard);
 				int undoneIndex = this.toRevealRooms.IndexOf(cardToUndoBuild);
-				foreach (CardEntity toRevealRoom in this.toRevealRooms.Skip<CardEntity>(undoneIndex + 1))
+				foreach (CardEntity toRevealRoom in this.toRevealRooms.Skip(undoneIndex + 1))
 				{
 					Room room = toRevealRoom.Attributes.LogicCard as Room;
-					DungeonSlot movedRoomSlot = playerBoss.Dungeon.FirstOrDefault<DungeonSlot>((DungeonSlot slot) => slot.TopRoom == room);
+					DungeonSlot movedRoomSlot = playerBoss.Dungeon.FirstOrDefault((DungeonSlot slot) => slot.TopRoom == room);
 					if (movedRoomSlot != null)
 					{
 						playerBoss.PlayerInteraction.UndoBuildRoom(room);

@@ -59,7 +59,7 @@ namespace DBM.Scenes.GamePlay.SceneBehaviors
                 }
                 if (this.lastKeyboardState.IsKeyReleased(Keys.F) && keyboardState.IsKeyPressed(Keys.F))
                 {
-                    this.gameboard.DiscardFromHand(boss, boss.AllCardsInHand.ToList<ILogicCard>());
+                    this.gameboard.DiscardFromHand(boss, boss.AllCardsInHand.ToList());
                     this.gameScene.CreateRefreshHandTask().Run();
                 }
                 if (this.lastKeyboardState.IsKeyReleased(Keys.Q) && keyboardState.IsKeyPressed(Keys.Q))
@@ -67,12 +67,12 @@ namespace DBM.Scenes.GamePlay.SceneBehaviors
                     int woundsToAdd = 1;
                     if (isShiftPressed)
                     {
-                        woundsToAdd = GameBoard.WOUNDS_TO_DIE - boss.WoundsHeroes.Count<Hero>();
+                        woundsToAdd = GameBoard.WOUNDS_TO_DIE - boss.WoundsHeroes.Count();
                     }
                     for (int i = 0; i < woundsToAdd; i++)
                     {
                         boss.AddWound(
-                            this.gameboard.DeckHeroes.OrderBy<Hero, bool>((Hero h) => h.HeroType == HeroInfo.HeroTypes.Ordinary).LastOrDefault<Hero>());
+                            this.gameboard.DeckHeroes.OrderBy((Hero h) => h.HeroType == HeroInfo.HeroTypes.Ordinary).LastOrDefault());
                     }
                 }
                 if (this.lastKeyboardState.IsKeyReleased(Keys.S) && keyboardState.IsKeyPressed(Keys.S))
@@ -80,12 +80,12 @@ namespace DBM.Scenes.GamePlay.SceneBehaviors
                     int soulsToAdd = 1;
                     if (isShiftPressed)
                     {
-                        soulsToAdd = GameBoard.SOULS_TO_WIN - boss.SoulsHeroes.Count<Hero>();
+                        soulsToAdd = GameBoard.SOULS_TO_WIN - boss.SoulsHeroes.Count();
                     }
                     for (int j = 0; j < soulsToAdd; j++)
                     {
                         boss.AddSoul(
-                            this.gameboard.DeckHeroes.OrderBy<Hero, bool>((Hero h) => h.HeroType == HeroInfo.HeroTypes.Ordinary).LastOrDefault<Hero>());
+                            this.gameboard.DeckHeroes.OrderBy((Hero h) => h.HeroType == HeroInfo.HeroTypes.Ordinary).LastOrDefault());
                     }
                 }
                 if (this.lastKeyboardState.IsKeyReleased(Keys.R) && keyboardState.IsKeyPressed(Keys.R))

@@ -48,7 +48,7 @@ namespace DBM.Scenes.GamePlay.SceneBehaviors
 
         public void BindGameboard(GameBoard gameboard)
         {
-            this.remotePlayerInteractions = gameboard.GetPlayerInteractions<RemotePlayerInteraction>().ToList<RemotePlayerInteraction>();
+            this.remotePlayerInteractions = gameboard.GetPlayerInteractions<RemotePlayerInteraction>().ToList();
             base.IsActive = true;
         }
     }

@@ -15,7 +15,7 @@ namespace DBMGameModel.Logic.Abilities.LuredConditions
 
         public override Hero GetHero(GameBoard gameboard)
         {
-            return base.GetUnAttachedHeroes(gameboard).FirstOrDefault<Hero>();
+            return base.GetUnAttachedHeroes(gameboard).FirstOrDefault();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace DBMGameModel.Logic.Abilities.LuredConditions
 
         public override Hero GetHero(GameBoard gameboard)
         {
-            return base.GetUnAttachedHeroes(gameboard).FirstOrDefault((Hero h) => h.Treasures.Intersect(this.cardOwner.Treasures).Any<CardInfo.TreasureTypes>());
+            return base.GetUnAttachedHeroes(gameboard).FirstOrDefault((Hero h) => h.Treasures.Intersect(this.cardOwner.Treasures).Any());
         }
     }
 }

@@ -13,9 +13,9 @@ namespace DBMGameModel.Logic.Abilities.LuredConditions
         public Boss GetBoss(GameBoard gameboard)
         {
             System.Collections.Generic.IEnumerable<Boss> bosses = this.GetBosses(gameboard);
-            if (bosses.Count<Boss>() == 1)
+            if (bosses.Count() == 1)
             {
-                return bosses.Single<Boss>();
+                return bosses.Single();
             }
             return null;
         }

@@ -31,7 +31,7 @@ namespace DBMGameModel.Logic.Abilities.LuredConditions
                 CardInfo.TreasureTypes treasure = treasures[i];
                 num += (from t in boss.DungeonTreasures(null, null)
                         where t == treasure
-                        select t).Count<CardInfo.TreasureTypes>();
+                        select t).Count();
             }
             return num;
         }

@@ -105,7 +105,7 @@ namespace DBMGameModel.Logic.Abilities.Targets
         {
             return (from spell in player.SpellsInHand
                     where spell != this.Ability.AbilityOwner && !gameboard.PendingAbilityTransactions.Any((AbilityTransaction t) => t.AbilityOwner == spell)
-                    select spell).ToList<Spell>();
+                    select spell).ToList();
         }
     }
 }
