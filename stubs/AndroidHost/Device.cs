@@ -3,7 +3,7 @@
 // `dotnet run --project stubs/AndroidHost` does Android's part in running the game and no more: it creates the
 // game's activity marked [Activity(MainLauncher = true)], runs OnCreate and OnResume, drives its frames at 60 per
 // second of game time (the first frame initializes the game), gives it the window focus, then reads commands
-// from standard input, one a line (see PLAN.md):
+// from standard input, one a line (see the README):
 //   screen                  each visible thing of the last frame (not empty texts, not fully transparent ones):
 //                           entity path, drawable, text or sprite, rectangle
 //   tap X Y                 a finger down and up at X Y (screen = virtual screen, 1440x1080)
