@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using static DBMGameModel.Info.CardInfo;
 
 namespace DBMGameModel.Logic.Abilities.Commands
@@ -64,8 +65,7 @@ namespace DBMGameModel.Logic.Abilities.Commands
         public override void Execute(GameBoard gameboard)
         {
             drawedCards = new List<ILogicCard>();
-            List<ILogicCard> inHand = new List<ILogicCard>(this.Target1.RoomsInHand);
-            inHand.AddRange(this.Target1.SpellsInHand);
+            List<ILogicCard> inHand = this.Target1.AllCardsInHand;
             if (this.CardType == CardTypes.Room)
                 gameboard.DrawToHand(this.Target1, typeof(Room), this.Number);
 
@@ -73,12 +73,7 @@ namespace DBMGameModel.Logic.Abilities.Commands
                 gameboard.DrawToHand(this.Target1, typeof(Spell), this.Number);
             else
                 throw new NotSupportedException();
-            foreach (ILogicCard card in this.Target1.RoomsInHand)
-                if (!inHand.Contains(card))
-                    drawedCards.Add(card);
-            foreach (ILogicCard card in this.Target1.SpellsInHand)
-                if (!inHand.Contains(card))
-                    drawedCards.Add(card);
+            drawedCards.AddRange(this.Target1.AllCardsInHand.Except(inHand));
        
         }
 
