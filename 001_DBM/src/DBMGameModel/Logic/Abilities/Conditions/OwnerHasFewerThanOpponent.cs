@@ -18,23 +18,15 @@ namespace DBMGameModel.Logic.Abilities.Conditions
             bool result = false;
             Boss ownerPlayer = gameboard.GetOwnerPlayer(this.ability.AbilityOwner);
             IEnumerable<Boss> opponents = gameboard.GetOpponents(ownerPlayer);
-            Boss boss = null;
             foreach (Boss current in opponents)
-            {
-                if (((this.CardType == CardTypes.Any || this.CardType == CardTypes.Room) && ownerPlayer.RoomsInHand.Count < current.RoomsInHand.Count) || ((this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell) && ownerPlayer.SpellsInHand.Count < current.SpellsInHand.Count))
-                {
-                    boss = current;
-                }
-            }
-            if (boss != null)
             {
                 if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Room)
                 {
-                    result = (result || ownerPlayer.RoomsInHand.Count < boss.RoomsInHand.Count);
+                    result = (result || ownerPlayer.RoomsInHand.Count < current.RoomsInHand.Count);
                 }
                 if (this.CardType == CardTypes.Any || this.CardType == CardTypes.Spell)
                 {
-                    result = (result || ownerPlayer.SpellsInHand.Count < boss.SpellsInHand.Count);
+                    result = (result || ownerPlayer.SpellsInHand.Count < current.SpellsInHand.Count);
                 }
             }
             return result;
