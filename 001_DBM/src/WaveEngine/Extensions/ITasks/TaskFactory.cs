@@ -111,8 +111,7 @@ namespace WaveEngine.Extensions.ITasks
 
         public static ITaskSet ContinueWith(this ITask task, IEnumerable<ITask> nextTasks)
         {
-            var continuations = nextTasks.Select(next => task.ContinueWith(next)).ToArray();
-            return new ParallelTaskSet(task.Scene, continuations.Length > 0 ? continuations : new[] { task });
+            return task.ContinueWith(nextTasks.Select(next => (Func<ITask>)(() => next)).ToArray());
         }
 
         /// <summary>After the task, the tasks made by the given functions run together.</summary>
