@@ -20,7 +20,7 @@ namespace Xamarin.InsightsCore
 			{
 				if(request.Method != "GET")
 				{
-					using(var requestStream = request.EndGetRequestStream(request.BeginGetRequestStream(null, null)))
+					using(var requestStream = request.GetRequestStream())
 					{
 						IOWriter.WriteByteArrayToStream(requestStream, data, CompressionType.None);
 					}
