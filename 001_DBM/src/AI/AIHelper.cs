@@ -235,7 +235,7 @@ namespace DBM.AI
                 Room room = slot.TopRoom;
                 result.Add(new Tuple<Room, IEnumerable<Tuple<Hero, int>>>(room, Instance.GetScore(gameState, player, roomToSkip: room)));
             }
-            return result.Distinct().OrderByDescending(i => i.Item2.Count(s => s.Item2 > 0)).OrderByDescending(i => i.Item1.Damage);
+            return result.Distinct().OrderByDescending(i => i.Item2.Count(s => s.Item2 > 0)).ThenByDescending(i => i.Item1.Damage);
         }
 
         public IEnumerable<DungeonSlot> DungeonIterator(Boss player, Hero hero = null, Room roomToSkip = null, DungeonSlot slotToSkip = null)

@@ -216,6 +216,23 @@ namespace DBM.Tests.Rules
         }
 
         [Fact]
+        public void TheComputerRanksRoomsByTheHeroesTheirLossWouldSaveAndCountsNoTreasureOfARoomItTakesAway()
+        {
+            Boss owner, opponent;
+            var gameBoard = NewBoard(out owner, out opponent);
+            var armory = NewRoom("BMA015"); // 1 damage, Fighter treasure, alone in its slot
+            owner.Dungeon[0].RoomStack.Push(armory);
+            owner.Dungeon[0].Deal(3);
+            var spikePit = NewRoom("BMA016"); // 2 damage
+            owner.Dungeon[1].RoomStack.Push(spikePit);
+            owner.EntranceQueue.Enqueue(new Hero(Cards.GetCardInfo<HeroInfo>("BMA060"), 300)); // 4 health
+
+            // Without the buffed armory the hero lives; without the spike pit it dies all the same
+            Assert.Same(armory, AIHelper.Instance.RoomsByWounds(gameBoard, owner).First().Item1);
+            Assert.DoesNotContain(CardInfo.TreasureTypes.Fighter, owner.DungeonTreasures(null, armory));
+        }
+
+        [Fact]
         public void AnOnlineRoomBuiltAndTakenBackInOneStepIsReplayedInTheOrderSent()
         {
             if (WaveServices.GetService<OnlineService>() == null)

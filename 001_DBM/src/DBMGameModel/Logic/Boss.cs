@@ -290,9 +290,9 @@ namespace DBMGameModel.Logic
             foreach (var slot in slots)
             {
                 Room room = slot.TopRoom;
-                if (room == roomToSkip && slot.RoomStack.Count > 1)
+                if (room == roomToSkip)
                 {
-                    room = slot.RoomStack.ToList()[1];
+                    room = slot.RoomStack.Count > 1 ? slot.RoomStack.ToList()[1] : null;
                 }
                 if (room != null)
                 {
